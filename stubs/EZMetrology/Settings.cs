@@ -1,0 +1,1 @@
+namespace EZMetrology.Data { public static class Settings { public static string AppFullPath => ""; } }
