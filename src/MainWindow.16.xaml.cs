@@ -525,13 +525,13 @@ namespace Audit
             if (currentValue > 99.99)
             {
                 currentValue = 99.99;
-                ezenergyMaxAngleEditor.Value = 99.99M;
+                ezEnergyMultimodeEditor.Value = 99.99M;
                 App.SessionSettings.EzEnergyMmAngleBase = currentValue;
             }
             else if (currentValue < 0)
             {
                 currentValue = 0;
-                ezenergyMaxAngleEditor.Value = 0.0M;
+                ezEnergyMultimodeEditor.Value = 0.0M;
                 App.SessionSettings.EzEnergyMmAngleBase = currentValue;
             }
 

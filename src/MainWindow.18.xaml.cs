@@ -148,7 +148,7 @@ namespace Audit
                 if (device.Type == DeviceType.EzSpeed)
                 {
                     double EzSpeedUpperTolerance = App.SessionSettings.ActualEzSpeedUpperTolerance;
-                    if (EzSpeedUpperTolerance % 1 > 1)
+                    if (EzSpeedUpperTolerance % 1 > 0)
                     {
                         EzSpeedUpperTolerance = Math.Truncate(EzSpeedUpperTolerance * 100) / 100;
                     }
@@ -159,7 +159,7 @@ namespace Audit
 
 
                     double EzSpeedUpperWarning = App.SessionSettings.ActualEzSpeedUpperWarning;
-                    if (EzSpeedUpperWarning % 1 > 1)
+                    if (EzSpeedUpperWarning % 1 > 0)
                     {
                         EzSpeedUpperWarning = Math.Truncate(EzSpeedUpperWarning * 100) / 100;
                     }
@@ -168,7 +168,7 @@ namespace Audit
 
 
                     double EzSpeedLowerWarning = App.SessionSettings.ActualEzSpeedLowerWarning;
-                    if (EzSpeedLowerWarning % 1 > 1)
+                    if (EzSpeedLowerWarning % 1 > 0)
                     {
                         EzSpeedLowerWarning = Math.Truncate(EzSpeedLowerWarning * 100) / 100;
                     }
@@ -176,7 +176,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetLowerWarning(EzSpeedLowerWarning);
 
                     double EzSpeedLowerTolerance = App.SessionSettings.ActualEzSpeedLowerTolerance;
-                    if (EzSpeedLowerTolerance % 1 > 1)
+                    if (EzSpeedLowerTolerance % 1 > 0)
                     {
                         EzSpeedLowerTolerance = Math.Truncate(EzSpeedLowerTolerance * 100) / 100;
                     }
@@ -184,7 +184,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetLowerTolerance(EzSpeedLowerTolerance);
 
                     double EzSpeedGapTolerance = App.SessionSettings.ActualEzSpeedGapTolerance;
-                    if (EzSpeedGapTolerance % 1 > 1)
+                    if (EzSpeedGapTolerance % 1 > 0)
                     {
                         EzSpeedGapTolerance = Math.Truncate(EzSpeedGapTolerance * 100) / 100;
                     }

@@ -119,13 +119,11 @@ namespace Audit {
 
             var activeLocation = mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive);
             if (activeLocation == true) {
-                // ShowDialog returns only after the countdown window has closed, so
-                // CountdownClosed has already run by the time IsManual is set.
+                IsManual = true;
                 countdownWin	= new CountDownWindow(mainViewModel, this);
                 countdownWin.Closed += CountdownClosed;
                 countdownWin.ShowDialog();
 
-                IsManual = true;
             } else {
                 Application.Current.Dispatcher.Invoke(() => {
                     this.SetStatusText(WarningColor, "No door active. Please select door before going into manual mode");

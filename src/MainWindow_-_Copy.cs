@@ -390,7 +390,7 @@ namespace Audit
                 {
 
                     double num = App.SessionSettings.ActualEzSpeedUpperTolerance;
-                    if (num % 1 > 1)
+                    if (num % 1 > 0)
                     {
                         num = (Math.Truncate(num * 100)) / 100;
                     }
@@ -399,7 +399,7 @@ namespace Audit
                     num = UnitConverters.SpeedUnitsToBase(num, App.SessionSettings.SpeedUnits);
                     mainViewModel.Connect.Select(device).SetUpperTolerance(num);
                     num = App.SessionSettings.ActualEzSpeedUpperWarning;
-                    if (num % 1 > 1)
+                    if (num % 1 > 0)
                     {
                         num = (Math.Truncate(num * 100)) / 100;
                     }
@@ -407,7 +407,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetUpperWarning(num);
 
                     num = App.SessionSettings.ActualEzSpeedLowerTolerance;
-                    if (num % 1 > 1)
+                    if (num % 1 > 0)
                     {
                         num = (Math.Truncate(num * 100)) / 100;
                     }
@@ -415,7 +415,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetLowerTolerance(num);
 
                     num = App.SessionSettings.ActualEzSpeedLowerWarning;
-                    if (num % 1 > 1)
+                    if (num % 1 > 0)
                     {
                         num = (Math.Truncate(num * 100)) / 100;
                     }
@@ -423,7 +423,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetLowerWarning(num);
                     mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZSpeedMode);
                     num = App.SessionSettings.ActualEzSpeedGapTolerance;
-                    if (num % 1 > 1)
+                    if (num % 1 > 0)
                     {
                         num = (Math.Truncate(num * 100)) / 100;
                     }
@@ -443,28 +443,28 @@ namespace Audit
                     // Energy values are sent without any unit conversion, unlike the speed values
                     // above.
                     double number = App.SessionSettings.EzEnergyUtBase;
-                    if (number % 1 > 1)
+                    if (number % 1 > 0)
                     {
                         number = Math.Truncate(number * 100) / 100;
                     }
                     mainViewModel.Connect.Select(device).SetUpperTolerance(number);
 
                     number = App.SessionSettings.EzEnergyUwBase;
-                    if (number % 1 > 1)
+                    if (number % 1 > 0)
                     {
                         number = Math.Truncate(number * 100) / 100;
                     }
                     mainViewModel.Connect.Select(device).SetUpperWarning(number);
 
                     number = App.SessionSettings.EzEnergyLtBase;
-                    if (number % 1 > 1)
+                    if (number % 1 > 0)
                     {
                         number = Math.Truncate(number * 100) / 100;
                     }
                     mainViewModel.Connect.Select(device).SetLowerTolerance(number);
 
                     number = App.SessionSettings.EzEnergyLwBase;
-                    if (number % 1 > 1)
+                    if (number % 1 > 0)
                     {
                         number = Math.Truncate(number * 100) / 100;
                     }

@@ -509,6 +509,11 @@ namespace Audit.CustomDialogs
 
             vehicle = s2.Name;
             vehiclelocationguid = s2.ID;
+            if (cmbLocationAll.SelectedItem == null)
+            {
+                return false;
+            }
+            string location = cmbLocationAll.SelectedItem.ToString();
 
             // The same vehicle is applied to every row. The row panels are still walked to collect
             // each Id and current door.
@@ -539,7 +544,7 @@ namespace Audit.CustomDialogs
                 //Done if door string is blank, stack panel not found or success. Basically runs once  
                 if (door != "")
                 {
-                    MakeDataBaseChangeAndSave(vehicle, "", vehiclelocationguid, id, door);
+                    MakeDataBaseChangeAndSave(vehicle, location, vehiclelocationguid, id, door);
                 }
             }
 

@@ -373,7 +373,7 @@ namespace Audit.Data
                 string Eval = 0.ToString();
                 string Type = 0.ToString();
                 string IsClosed = false.ToString();
-                string IsLowestClosed = 0.ToString();
+                string IsLowestClosed = false.ToString();
                 string IsAssumedClosed = false.ToString();
                 string EZDeviceSerial = "";
                 string EZDeviceType = "";

@@ -638,13 +638,12 @@ namespace Audit.Data.ViewModels {
         private void MeasurementTimerComplete(object sender, ElapsedEventArgs e) {
             String deviceList = "";
 
-            var measurementDeviceNames =
-                currentCompleteMeasurement.Measurements.Select(
-                    m => m.Device.Name).ToList();
-
             // MeasurementLocker is static, so closing groups is serialized across all instances.
             lock (MeasurementLocker) {
                 if (currentCompleteMeasurement != null) {
+            var measurementDeviceNames =
+                currentCompleteMeasurement.Measurements.Select(
+                    m => m.Device.Name).ToList();
 
 
                     try {

@@ -253,9 +253,7 @@ namespace Audit.Data.ViewModels
         {
             Console.WriteLine("in downloaddata");
             List<EZSimpleDevice> newDevice = Connect.Devices.Where(d=>( d.Type == DeviceType.Force || d.Type == DeviceType.Pressure) && (d.SessionActive || d.Mode == DeviceMode.ManualSetup)).ToList();
-            // Last() throws when CompleteMeasurements is empty, so at least one complete
-            // measurement must exist before a download starts.
-            CompleteMeasurement targetCm = CompleteMeasurementsViewModel.CompleteMeasurements.Last();
+            CompleteMeasurement targetCm = CompleteMeasurementsViewModel.CompleteMeasurements.LastOrDefault();
             // Progress steps: each force gauge yields two curves (force, then gyro) and each
             // pressure gauge one. For example, 2 force and 1 pressure gauges give 2*2+1 = 5, and
             // the bar maximum is 6.
@@ -731,12 +729,12 @@ namespace Audit.Data.ViewModels
                             var newVehicle = new Vehicle("Unassigned Vehicle", "", "");
                             var newExpVehicle = new ExpVehicle(newVehicle);
                             LocationViewModel.CreateLocation("Unassigned Vehicle", "Unassigned Location");
-                            // The vehicle is attached only if the first location has none yet.
-                            if (LocationViewModel.Locations.First().Vehicle == null)
+                            newLocation = LocationViewModel.Locations.First(m => m.Name == "Unassigned Location");
+                            // The vehicle is attached only if the new location has none yet.
+                            if (newLocation.Vehicle == null)
                             {
-                                LocationViewModel.Locations.First().Vehicle = newVehicle;
+                                newLocation.Vehicle = newVehicle;
                             }
-                            newLocation = LocationViewModel.Locations.First();
                             // Saved at once so the new placeholder location and vehicle are
                             // persisted.
                             SaveDatabase();
@@ -745,8 +743,6 @@ namespace Audit.Data.ViewModels
                         newLocation.IsViewed = true;
                         newLocation.IsActive = true;
                         OnUpdateStatus(this, new EventArgs());
-
-                        LocationViewModel.Locations.Add(newLocation);
 
                         EZSimpleDevice measDevice = null;
                         // measDevice ends up as the device of the last new item, and only that
@@ -954,15 +950,12 @@ namespace Audit.Data.ViewModels
                         m => m.Location.Id == location.Id && m.Type == MeasurementType.Force);
                 try
                 {
-                    // The loop stops at the first complete measurement of this location. Only that
-                    // one and its curves are collected per call.
                     foreach (var cm in DataContext.CompleteMeasurements)
                     {
                         if (cm.GetLocation().Id == location.Id)
                         {
                             cd.AddRange(DataContext.CurveData.Where(d => d.CompleteMeasurementId == cm.Id));
                             finalCmList.Add(cm);
-                            break;
                         }
                     }
                 }
@@ -986,7 +979,7 @@ namespace Audit.Data.ViewModels
                 }
                 foreach (ExpVehicle v in LocationViewModel.ExpVehicles.ToList())
                 {
-                    if (LocationViewModel.ExpLocations.Any(l => l.Vehicle == v))
+                    if (!LocationViewModel.ExpLocations.Any(l => l.Vehicle == v))
                     {
                         LocationViewModel.ExpVehicles.Remove(v);
                     }
@@ -1204,20 +1197,17 @@ namespace Audit.Data.ViewModels
                                     file.Write("device,pressure" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ",");
                                 }
                                 file.WriteLine("time(ms)");
-                                for (int i = 0; i < datax.Count; i++)
+                                for (int j = 0; j < datax[0].Count; j++)
                                 {
-                                    for (int j = 0; j < datax[i].Count; j++)
+                                    string data = "";
+                                    for (int k = 0; k < pressureDevices.Count(); k++)
                                     {
-                                        string data = "";
-                                        for (int k = 0; k < pressureDevices.Count(); k++)
-                                        {
-                                            // A row pairs the j-th point of every gauge, so every
-                                            // gauge list is indexed with the same j. The time
-                                            // comes from the first gauge's curve.
-                                            data += datax[k][j].DeviceName + "," + datax[k][j].ActualValue + ",";
-                                        }
-                                        file.WriteLine((data + (datax[0][j].Time)));
+                                        // A row pairs the j-th point of every gauge, so every
+                                        // gauge list is indexed with the same j. The time
+                                        // comes from the first gauge's curve.
+                                        data += datax[k][j].DeviceName + "," + datax[k][j].ActualValue + ",";
                                     }
+                                    file.WriteLine((data + (datax[0][j].Time)));
                                 }
                             }
                         }
@@ -1267,10 +1257,10 @@ namespace Audit.Data.ViewModels
                             char[] letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ".ToCharArray();
                             int a = 0;
                             sh1.Row(1).Style.Font.Bold = true;
-                            for (int i = 0; i < pressureDevices.Count(); i += 2)
+                            for (int i = 0; i < pressureDevices.Count(); i++)
                             {
-                                sh1.Cells[letters[i].ToString() + "1"].Value = "device";
-                                sh1.Cells[letters[i + 1].ToString() + "1"].Value = "pressure(" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ")";
+                                sh1.Cells[letters[a++].ToString() + "1"].Value = "device";
+                                sh1.Cells[letters[a++].ToString() + "1"].Value = "pressure(" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ")";
                             }
                             sh1.Cells[letters[a] + "1"].Value = "time(sec)";
                             for (int j = 0; j < datax[0].Count; j++)
@@ -1324,7 +1314,7 @@ namespace Audit.Data.ViewModels
                                     var datY = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
                                     // Row j pairs the j-th force and speed points of one device,
                                     // both sorted by time. The time is taken from the speed point.
-                                    for (int j = 0; j < datX.Count || j < datY.Count; j++)
+                                    for (int j = 0; j < datX.Count && j < datY.Count; j++)
                                     {
                                         var y = datY[j].GraphValue;
                                         var x = datX[j].GraphValue;
@@ -1392,7 +1382,7 @@ namespace Audit.Data.ViewModels
                                 {
                                     var datX = dataSpeed.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
                                     var datY = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
-                                    for (int j = 0; j < datY.Count || j < datY.Count; j++)
+                                    for (int j = 0; j < datX.Count && j < datY.Count; j++)
                                     {
                                         var y = datY[j].GraphValue;
                                         var x = datX[j].GraphValue;
