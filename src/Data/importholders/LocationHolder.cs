@@ -20,9 +20,6 @@ namespace Audit.Data.importholders
         {
         }
 
-        /// <summary>
-        /// The isviewd and isactive arguments are never read, so both flags always start false.
-        /// </summary>
         public LocationHolder(string id, string name, string isviewd,string isactive, string lowestclosedspeed, string lowestclosedenergy, string door, string kineectedgapenergy, string vehicleid)
         {
             // Any parse failure is swallowed. Fields assigned before the failure keep their values
@@ -32,8 +29,8 @@ namespace Audit.Data.importholders
             {
                 this.ID = new Guid(id);
                 this.Name = name;
-                this.IsViewed = Convert.ToBoolean(false);
-                this.IsActive = Convert.ToBoolean(false);
+                this.IsViewed = Convert.ToBoolean(isviewd);
+                this.IsActive = Convert.ToBoolean(isactive);
                 this.LowestClosedSpeed =  Convert.ToDouble(lowestclosedspeed);
                 this.LowestClosedEnergy = Convert.ToDouble(lowestclosedenergy);
                 this.Door = ConvertDoorLocation(door);

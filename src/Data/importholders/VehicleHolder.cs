@@ -18,9 +18,6 @@ namespace Audit.Data.importholders
         {
         }
 
-        /// <summary>
-        /// The isactive argument is never read, so IsActive always starts false.
-        /// </summary>
         public VehicleHolder(string id, string name, string vin, string description, string isactive, string datecreated, string age)
         {
             // Any parse failure is swallowed. A bad age, for example, leaves Age at 0 while the
@@ -31,7 +28,7 @@ namespace Audit.Data.importholders
                 this.Name = name;
                 this.Vin = vin;
                 this.Description = description;
-                this.IsActive = Convert.ToBoolean(false);
+                this.IsActive = Convert.ToBoolean(isactive);
                 this.DateCreated = datecreated;
                 this.Age = Convert.ToInt32(age);
             }
