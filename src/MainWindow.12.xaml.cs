@@ -484,8 +484,7 @@ namespace Audit
 
 
                                 // If doors remain but none is active, the first becomes active. It
-                                // is also viewed and shown only when c is "active", which the
-                                // view-none button sets.
+                                // is also viewed and shown only when c is "active".
                                 if (mainViewModel.LocationViewModel.Locations.Any())
                                 {
                                     if (!mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive == true))
@@ -542,8 +541,7 @@ namespace Audit
             viewNoneButton.IsEnabled = true;
             locationsGrid.ShowLoadingPanel = false;
 
-            // This value tells door deletion to view the door it newly activates.
-            c = "active";
+            c = "none";
             HideorShowGraphFromMeasurements();
         }
     }

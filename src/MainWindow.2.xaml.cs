@@ -300,7 +300,7 @@ namespace Audit
             ezDevicesListView.Items.Clear();
             mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.CollectionChanged += FilteredMeasurements_CollectionChanged;
 
-            connectionTypeComboBox.SelectedIndex = App.SessionSettings.ConnectionType;
+            connectionTypeComboBox.SelectedIndex = (int)App.SessionSettings.EnabledConnectionTypes;
 
             mainViewModel.CompleteMeasurementsViewModel.PropertyChanged += CompleteMeasurementsViewModel_PropertyChanged;
 

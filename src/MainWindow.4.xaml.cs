@@ -181,11 +181,10 @@ namespace Audit
             ezPressureChart.DataSource = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData;
 
             // event handlers for the graphs
-            if (!App.SessionSettings.ShowActiveDoorOnlyInEnergyGraph) mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergySpeedGraphData.CollectionChanged += CurrentEZEnergySpeedGraphData_CollectionChanged;
-            // This subscription and the one above depend on ShowActiveDoorOnlyInEnergyGraph, while
-            // the speed chart's subscription below depends on ShowActiveDoorOnlyInGraph. While a
-            // setting is on, its collections change without these handlers running.
-            if (!App.SessionSettings.ShowActiveDoorOnlyInEnergyGraph) mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergyForceGraphData.CollectionChanged += CurrentEZEnergyForceGraphData_CollectionChanged;
+            if (!App.SessionSettings.ShowActiveDoorOnlyInEnergySpeedGraph) mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergySpeedGraphData.CollectionChanged += CurrentEZEnergySpeedGraphData_CollectionChanged;
+            // This subscription and the one above depend on their own chart's active-door setting.
+            // While a setting is on, its collections change without these handlers running.
+            if (!App.SessionSettings.ShowActiveDoorOnlyInEnergyForceGraph) mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergyForceGraphData.CollectionChanged += CurrentEZEnergyForceGraphData_CollectionChanged;
 
             showActiveMeasurementsCheckbox.IsChecked = App.SessionSettings.ShowActiveDoorOnlyInGraph;
 
