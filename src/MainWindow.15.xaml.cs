@@ -488,7 +488,7 @@ namespace Audit
             }
 
             UpdateWindowTitle();
-            SetUpBottomRightLicense();
+            UpdateSoftwareLicence();
             SetUiPrivileges();
 
             // Elapsed on a System.Timers.Timer fires on a thread-pool thread, so CheckAlerts runs
@@ -571,7 +571,7 @@ namespace Audit
                 });
             }
 
-            SetUpBottomRightLicense();
+            UpdateSoftwareLicence();
         }
         #endregion
 

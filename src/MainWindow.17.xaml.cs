@@ -891,10 +891,6 @@ namespace Audit
 
         #region Button event handlers
 
-        public void UserSettingsButton_ItemClick(object sender, RoutedEventArgs e)
-        {
-        }
-
         #endregion
         #endregion
     }

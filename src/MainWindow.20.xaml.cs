@@ -46,31 +46,6 @@ namespace Audit
         #region Constructor
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="MainWindow"/> class.
-        /// </summary>
-        public MainWindow()
-        {
-            // Any failure while building the view model or the XAML is logged at Fatal level,
-            // queued as a startup alert, and ends the process with exit code 1.
-            try
-            {
-                mainViewModel = new MainViewModel();
-                InitializeComponent();  // Define Component
-            }
-            catch (Exception ex)
-            {
-                Logger.Log("constructor", LogType.Fatal, ex);
-                AlertQueue.Enqueue(new AlertInfo
-                {
-                    Title = "Startup Error",
-                    Caption = ex.Message,
-                    ButtonOptions = MessageBoxButton.OK
-                });
-                Environment.Exit(1);
-            }
-        }
-
-        /// <summary>
         /// Alert message box container interaction handler
         /// </summary>
         /// <param name="result"></param>

@@ -161,7 +161,7 @@ namespace Audit
                 
                 SetUpBottomLeftDeviceRibbon();
                 
-                SetUpBottomRightLicense();
+                UpdateSoftwareLicence();
 
                 BottomRibbonTimerActivate();
                 
