@@ -280,7 +280,7 @@ namespace Audit
                     // The most recent measurement gives the date, formatted as a short date in the
                     // current culture. Locations without measurements keep their earlier
                     // TimeStamp.
-                    l.TimeStamp = l.Measurements.MaxBy(m => m.TimeStamp).TimeStamp.ToShortDateString();
+                    l.TimeStamp = l.Measurements.MaxBy(m => m.TimeStamp).First().TimeStamp.ToShortDateString();
                 }
 
             }

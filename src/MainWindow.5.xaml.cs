@@ -265,8 +265,8 @@ namespace Audit {
                             // Peak is the largest and vacuum the smallest GraphValue for that
                             // gauge. For example, values 1.2, -0.8 and 3.456 give a peak of 3.456,
                             // titled "3.46" with the unit, and a vacuum of -0.8, titled "-0.80".
-                            var peak = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Where(d => d.DeviceName == pressures[i].DeviceName).MaxBy(d => d.GraphValue).GraphValue;
-                            var vacuum = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Where(d => d.DeviceName == pressures[i].DeviceName).MinBy(d => d.GraphValue).GraphValue;
+                            var peak = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Where(d => d.DeviceName == pressures[i].DeviceName).MaxBy(d => d.GraphValue).First().GraphValue;
+                            var vacuum = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Where(d => d.DeviceName == pressures[i].DeviceName).MinBy(d => d.GraphValue).First().GraphValue;
 
                             peakLines[i].Value = peak;
                             vacuumLines[i].Value = vacuum;

@@ -219,7 +219,7 @@ namespace Audit
                     // This is only reached once the check above has found a not-closed measurement
                     // at this location. The entry flagged lowest-closed is also kept out of the
                     // maximum.
-                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZSpeed).MaxBy(m => m.ActualValue).ActualValue;
+                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZSpeed).MaxBy(m => m.ActualValue).First().ActualValue;
                     var unitAbbrevation = Utility.GetUnitAbbrevation(App.SessionSettings.SpeedUnits);
                     // Gap = lowest closed minus highest not closed. Example: 1.20 - 0.95 = 0.25.
                     // With a tolerance of 0.30 the label reads "0.05 within tolerance".
@@ -284,7 +284,7 @@ namespace Audit
                 if (lowestClosed != null && this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.FirstOrDefault(m => !m.IsClosed && !m.IsAssumedClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZEnergy) != null)
                 {
                     var lowestClosedValue = lowestClosed.ActualValue;
-                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZEnergy).MaxBy(m => m.ActualValue).ActualValue;
+                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZEnergy).MaxBy(m => m.ActualValue).First().ActualValue;
                     var delta = lowestClosedValue - highestNotClosedValue;
                     var message = string.Empty;
                     // The comparison is strict, so a gap equal to EzEnergyGtBase is reported as

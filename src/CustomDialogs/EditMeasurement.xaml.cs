@@ -637,7 +637,7 @@ namespace Audit.CustomDialogs
                 {
                     if (loc.Measurements.Any())
                     {
-                        loc.TimeStamp = loc.Measurements.MaxBy(m => m.TimeStamp).TimeStamp.ToShortDateString();
+                        loc.TimeStamp = loc.Measurements.MaxBy(m => m.TimeStamp).First().TimeStamp.ToShortDateString();
                     }
                 }
 
