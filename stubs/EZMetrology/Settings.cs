@@ -1,1 +1,0 @@
-namespace EZMetrology.Data { public static class Settings { public static string AppFullPath => ""; } }
