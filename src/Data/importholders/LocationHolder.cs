@@ -45,11 +45,11 @@ namespace Audit.Data.importholders
 
         /// <summary>
         /// Only these six exact texts are recognised. Any other text, a different casing or null
-        /// gives UNDEFINED.
+        /// gives None.
         /// </summary>
         private DoorLocation ConvertDoorLocation(string door)
         {
-            DoorLocation location = DoorLocation.UNDEFINED;
+            DoorLocation location = DoorLocation.None;
             if (door == "Left Front Door")
             {
                 location = DoorLocation.LeftFront;

@@ -1,0 +1,50 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using Audit.Data.Models;
+using EZMetrology.EZAnything;
+using EZMetrology.EZAnything.Data;
+using EZMetrology.EZAnything.Data.Models;
+using Xunit;
+
+namespace Audit.Tests
+{
+    public class DeviceConnectionManagerTests
+    {
+        private static EZSimpleDevice Device(DeviceType type)
+        {
+            var device = new EZDevice("1", type, 0, "", null, null, null, null, null, false);
+            return new EZSimpleDevice(ref device);
+        }
+
+        [Fact]
+        public void DevicesAreSortedByType()
+        {
+            var manager = new DeviceConnectionManager();
+            var devices = new ObservableCollection<EZSimpleDevice>
+            {
+                Device(DeviceType.EZSpeed), Device(DeviceType.EZEnergy), Device(DeviceType.EZPressure),
+                Device(DeviceType.EZKinetic), Device(DeviceType.UNDEFINED)
+            };
+
+            manager.SetDeviceList(devices);
+
+            Assert.Same(devices, manager.Devices);
+            Assert.Equal(DeviceType.EZSpeed, manager.GetSpeedCollection().Single().Type);
+            Assert.Equal(DeviceType.EZEnergy, manager.GetEnergyCollection().Single().Type);
+            Assert.Equal(DeviceType.EZPressure, manager.GetPressureList().Single().Type);
+        }
+
+        [Fact]
+        public void EmptyListChangesNothing()
+        {
+            var manager = new DeviceConnectionManager();
+            manager.SetDeviceList(new ObservableCollection<EZSimpleDevice> { Device(DeviceType.EZSpeed) });
+            var before = manager.Devices;
+
+            manager.SetDeviceList(new ObservableCollection<EZSimpleDevice>());
+
+            Assert.Same(before, manager.Devices);
+            Assert.Single(manager.SpeedList);
+        }
+    }
+}
