@@ -528,6 +528,26 @@ namespace Audit
             }
         }
 
+        private void ExecutedDeleteMeasurementCommand(object sender, ExecutedRoutedEventArgs e)
+        {
+            // Like door deletion: refused while any device has an active session; otherwise
+            // OnDeleteMeasurementConfirmed does the work once the user answers.
+            if (!mainViewModel.Connect.Devices.Any(m => m.SessionActive == true))
+            {
+                AlertQueue.Enqueue(new AlertInfo()
+                {
+                    Title = "Attention",
+                    Caption = "Are you sure you want to delete this measurement?",
+                    ButtonOptions = MessageBoxButton.YesNo,
+                    CallBack = OnDeleteMeasurementConfirmed
+                });
+            }
+            else
+            {
+                AlertQueue.Enqueue(new AlertInfo() { Title = "Attention", Caption = "Cannot delete a Measurement while in an active session.", ButtonOptions = MessageBoxButton.OK });
+            }
+        }
+
         // view controls
 
         private async void viewNoneButton_Click(object sender, RoutedEventArgs e)
