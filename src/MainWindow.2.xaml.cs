@@ -1,7 +1,7 @@
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
-using CalvoMex.DRM;
+using EZMetrology.DRM;
 using Audit.Control;
 using Audit.Data;
 using Audit.Data.Events;
@@ -9,11 +9,11 @@ using Audit.Data.ViewModels;
 using Audit.Extensions;
 using Audit.Metrology_Strategies;
 using Audit.Properties;
-using CalvoMex.EZAnything;
-using CalvoMex.EZAnything.Data;
-using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.Graphs;
-using CalvoMex.EZAnything.Views;
+using EZMetrology.EZAnything;
+using EZMetrology.EZAnything.Data;
+using EZMetrology.EZAnything.Data.Models;
+using EZMetrology.EZAnything.Graphs;
+using EZMetrology.EZAnything.Views;
 using MoreLinq;
 using System;
 using System.Collections.ObjectModel;
@@ -53,7 +53,7 @@ namespace Audit
                 {
                     // Pressure devices always get DeviceMode.None and no gap tolerance, whatever
                     // the session settings say.
-                    mainViewModel.Connect.Select(e.Device).SetMode(CalvoMex.EZAnything.Data.DeviceMode.None).SetUnitsOfMeasurement(App.SessionSettings.PressureUnits).ConfigureDevice();
+                    mainViewModel.Connect.Select(e.Device).SetMode(EZMetrology.EZAnything.Data.DeviceMode.None).SetUnitsOfMeasurement(App.SessionSettings.PressureUnits).ConfigureDevice();
                 }
 
 
@@ -63,7 +63,7 @@ namespace Audit
             }
             else if (e.Type == ReadyType.Location)
             {
-                ObservableCollection<CalvoMex.EZAnything.EZSimpleDevice> temp = mainViewModel.Connect.DevicesSelected;
+                ObservableCollection<EZMetrology.EZAnything.EZSimpleDevice> temp = mainViewModel.Connect.DevicesSelected;
                 {
                     // With no active location the device is sent DoorLocation.None for both values
                     // and its Location is left unchanged.

@@ -15,7 +15,7 @@ namespace Audit
     using DevExpress.Xpf.Ribbon;
     using Microsoft.Win32;
     using MoreLinq;
-    using CalvoMex.DRM;
+    using EZMetrology.DRM;
     using Audit.Data;
     using Audit.Data.ViewModels;
     using Audit.Data.Models;

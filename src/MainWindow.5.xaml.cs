@@ -9,10 +9,10 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Filtering;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
-using CalvoMex.DRM;
-using CalvoMex.EZAnything;
-using CalvoMex.EZAnything.Data;
-using CalvoMex.EZAnything.Data.Models;
+using EZMetrology.DRM;
+using EZMetrology.EZAnything;
+using EZMetrology.EZAnything.Data;
+using EZMetrology.EZAnything.Data.Models;
 using MoreLinq;
 using System;
 using System.Collections.Concurrent;
@@ -39,7 +39,7 @@ namespace Audit {
                     // measurement, so the Last() calls below never run on an empty list.
                     List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => {
                         if (m.SessionActive) {
-                            if ((m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeEBW) || (m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX)) {
+                            if ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW) || (m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX)) {
                                 return m.CurSessionMeasurements.Count > 0;
                             }
                         }
@@ -55,12 +55,12 @@ namespace Audit {
                         // Comparing against lastenergymeasurement stops the same complete
                         // measurement being downloaded twice. When the ID matches, the code falls
                         // through to the "already downloaded" alert.
-                        if ((devices.Last().Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastenergymeasurement)) {
+                        if ((devices.Last().Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastenergymeasurement)) {
                             // FirstOrDefault cannot be null here, because devices.Last() is itself
                             // an active TX gauge. The mode checked is that of the first TX gauge
                             // in the sorted order. Only RecordOn, Graph and Monitor allow a
                             // download.
-                            if (((devices.Where(m => ((m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == CalvoMex.EZAnything.Data.DeviceMode.RecordOn) || (devices.Where(m => ((m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == CalvoMex.EZAnything.Data.DeviceMode.Graph)) || (devices.Where(m => ((m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == CalvoMex.EZAnything.Data.DeviceMode.Monitor)) {
+                            if (((devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.RecordOn) || (devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.Graph)) || (devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.Monitor)) {
                                 DownloadData();
                                 HideorShowGraphFromMeasurements();
                                 // The ID is stored only after a successful download, so a refusal
@@ -74,10 +74,10 @@ namespace Audit {
                                     ButtonOptions = MessageBoxButton.OK
                                 });
                             }
-                        } else if ((devices.Last().Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeEBW) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastpressuremeasurement)) {
+                        } else if ((devices.Last().Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastpressuremeasurement)) {
                             // EBW gauges allow a download only in RecordPressure mode. As on the
                             // TX branch, FirstOrDefault finds at least devices.Last().
-                            if ((devices.Where(m => ((m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeEBW) && m.SessionActive)).FirstOrDefault().Mode == CalvoMex.EZAnything.Data.DeviceMode.RecordPressure)) {
+                            if ((devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.RecordPressure)) {
                                 DownloadData();
                                 HideorShowGraphFromMeasurements();
                                 // The EBW and TX gauges each keep their own last ID, so graphing
@@ -115,7 +115,7 @@ namespace Audit {
         }
         
         private async void recordDataButton_ItemClick(object sender, ItemClickEventArgs e) {
-            List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => (m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeEBW || m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX) && m.Status == InitializationStatus.Initialized).ToList();
+            List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW || m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.Status == InitializationStatus.Initialized).ToList();
 
             var activeLocation = mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive);
             if (activeLocation == true) {
@@ -144,7 +144,7 @@ namespace Audit {
                 progressTextblock.Text = "Downloading... Please Wait";
             });
 
-            List<EZSimpleDevice> manDevices = mainViewModel.Connect.Devices.Where(m => (m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeEBW || m.Type == CalvoMex.EZAnything.Data.DeviceType.PressureGaugeTX) && m.Status == InitializationStatus.Initialized).ToList();
+            List<EZSimpleDevice> manDevices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW || m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.Status == InitializationStatus.Initialized).ToList();
             foreach (EZSimpleDevice i in manDevices) {
                 mainViewModel.Connect.Select(i).EndSession();
             }
@@ -350,7 +350,7 @@ namespace Audit {
                     {
                         // A measurement with no loaded device gets one built from its serial and
                         // type alone, so its gauge still takes a slot.
-                        var tempDevice = new CalvoMex.EZAnything.Data.Models.EZDevice(m.EZDevice_Serial, m.EZDevice_Type, 0, "", null, null, null, null, null, false);
+                        var tempDevice = new EZMetrology.EZAnything.Data.Models.EZDevice(m.EZDevice_Serial, m.EZDevice_Type, 0, "", null, null, null, null, null, false);
                         device = new EZSimpleDevice(ref tempDevice);
                     }
 

@@ -1,9 +1,9 @@
 using Audit.Converters;
 using Audit.Data.ViewModels;
 using DevExpress.Xpf.Core;
-using CalvoMex.EZAnything;
-using CalvoMex.EZAnything.Data;
-using CalvoMex.EZAnything.Data.Models;
+using EZMetrology.EZAnything;
+using EZMetrology.EZAnything.Data;
+using EZMetrology.EZAnything.Data.Models;
 using MoreLinq;
 using System;
 using System.Collections.Generic;

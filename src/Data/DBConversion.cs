@@ -2,8 +2,8 @@ namespace Audit.Data
 {
     using Audit.Data.importholders;
     using Audit.Data.ViewModels;
-    using CalvoMex.EZAnything.Data;
-    using CalvoMex.EZAnything.Data.Models;
+    using EZMetrology.EZAnything.Data;
+    using EZMetrology.EZAnything.Data.Models;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -114,7 +114,7 @@ namespace Audit.Data
         {
             foreach (VehicleHolder vh in ImportedVehiclesHolder)
             {
-                CalvoMex.EZAnything.Data.Models.Vehicle Veh = new Vehicle(vh.Name, vh.Vin, vh.Description);
+                EZMetrology.EZAnything.Data.Models.Vehicle Veh = new Vehicle(vh.Name, vh.Vin, vh.Description);
                 Veh.Id = vh.ID;
                 Veh.IsActive = vh.IsActive;
                 Veh.Age = vh.Age;

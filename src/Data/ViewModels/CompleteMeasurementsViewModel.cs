@@ -10,12 +10,12 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
-using CalvoMex.Collections;
+using EZMetrology.Collections;
 using DevExpress.Xpf.Core;
 using System.ComponentModel;
-using CalvoMex.EZAnything;
-using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.Data;
+using EZMetrology.EZAnything;
+using EZMetrology.EZAnything.Data.Models;
+using EZMetrology.EZAnything.Data;
 using MoreLinq;
 
 namespace Audit.Data.ViewModels {

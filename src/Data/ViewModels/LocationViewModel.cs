@@ -8,13 +8,13 @@ using System.Data.Entity;
 using MoreLinq;
 using DevExpress.Xpf.Core;
 
-using CalvoMex.MVVM;
-using CalvoMex.EZAnything.Data;
-using CalvoMex.EZAnything.Data.Models;
+using EZMetrology.MVVM;
+using EZMetrology.EZAnything.Data;
+using EZMetrology.EZAnything.Data.Models;
 using System.Data.Entity.Validation;
 using System.Windows;
 using Audit.CustomDialogs;
-using CalvoMex.EZAnything.Data.Contexts;
+using EZMetrology.EZAnything.Data.Contexts;
 
 namespace Audit.Data.ViewModels
 {
