@@ -25,11 +25,6 @@ namespace Audit
         InfoDmc
     }
 
-    public enum LicenceTypes
-    {
-        AuditDemo
-    }
-
     /// <summary>
     /// The connection type combo box is cast to this enum, so its items follow this order.
     /// </summary>

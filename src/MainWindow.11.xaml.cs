@@ -227,30 +227,30 @@ namespace Audit
         }
 
         /// <summary>
-        /// Scales a raw pressure reading by the session pressure units. PSI and KPA results are not
-        /// rounded, while MPA and KGPCM results are rounded to two decimals. For example, raw 2.5
-        /// gives 250 for KPA and 1.88 for MPA (1.87515…).
+        /// Scales a raw pressure reading (mbar) by the session pressure units. Mbar and Pascal results
+        /// are not rounded, while Mmhg and MmH2O results are rounded to two decimals. For example,
+        /// raw 2.5 gives 250 for Pascal and 1.88 for Mmhg (1.87515…).
         /// </summary>
         private double convert(double rawpressure)
         {
 
             switch (App.SessionSettings.PressureUnits)
             {
-                case UnitsOfMeasurement.PSI:
+                case UnitsOfMeasurement.Mbar:
                     {
                        return rawpressure;
                     }
-                case UnitsOfMeasurement.KPA:
+                case UnitsOfMeasurement.Pascal:
                     {
                         return rawpressure*100;
                     }
-                case UnitsOfMeasurement.MPA:
+                case UnitsOfMeasurement.Mmhg:
                     {
                         // Math.Round without a MidpointRounding argument rounds exact halves to
                         // the even digit.
                         return Math.Round(rawpressure*0.75006157584566,2);
                     }
-                case UnitsOfMeasurement.KGPCM:
+                case UnitsOfMeasurement.MmH2O:
                     {
                         return Math.Round(rawpressure * 10.197162129779,2);
                     }

@@ -81,7 +81,7 @@ namespace Audit
                         // EZEnergy that is "EZ Energy " (10 characters) plus the serial, compared
                         // with the first 14 characters of the field name, so a four-character
                         // serial fills the key exactly.
-                        var m2 = test.Measurements.FirstOrDefault(m => (("EZ " + m.EZDevice_Type.ToString().Substring(2) + " " + m.EZDevice_Serial.ToString()) == e.Column.FieldName.Substring(0, 14)) && (m.Type == MeasurementType.ForceMeasurement) && m.RawValue == (double)e.Value);
+                        var m2 = test.Measurements.FirstOrDefault(m => (("EZ " + m.EZDevice_Type.ToString().Substring(2) + " " + m.EZDevice_Serial.ToString()) == e.Column.FieldName.Substring(0, 14)) && (m.Type == MeasurementType.Energy) && m.RawValue == (double)e.Value);
 
                         if (m2 != null)
                             e.DisplayText = String.Format("{0:n2} {1}", e.Value, "J");
@@ -111,7 +111,7 @@ namespace Audit
 
                     if (test != null)
                     {
-                        var m0 = test.Measurements.FirstOrDefault(m => (("EZ " + m.EZDevice_Type.ToString().Substring(2) + " " + m.EZDevice_Serial.ToString()) == e.Column.FieldName.Substring(0, 14)) && (m.Type == MeasurementType.EntrySpeed) && UnitConverters.ConvertSpeedUnits(m.RawValue, App.SessionSettings.EnergySpeedUnits) ==  (double)e.Value);
+                        var m0 = test.Measurements.FirstOrDefault(m => (("EZ " + m.EZDevice_Type.ToString().Substring(2) + " " + m.EZDevice_Serial.ToString()) == e.Column.FieldName.Substring(0, 14)) && (m.Type == MeasurementType.Speed) && UnitConverters.ConvertSpeedUnits(m.RawValue, App.SessionSettings.EnergySpeedUnits) ==  (double)e.Value);
 
                         if (m0 != null)
                             e.DisplayText = String.Format("{0:n2} {1}", e.Value, Utility.GetUnitAbbrevation(App.SessionSettings.EnergySpeedUnits));
@@ -124,7 +124,7 @@ namespace Audit
 
                     if (test != null)
                     {
-                        var m3 = test.Measurements.FirstOrDefault(m => (("EZ " + m.EZDevice_Type.ToString().Substring(2) + " " + m.EZDevice_Serial.ToString()) == e.Column.FieldName.Substring(0, 14)) && (m.Type == MeasurementType.EntrySpeed) && m.RawValue == (double)e.Value);
+                        var m3 = test.Measurements.FirstOrDefault(m => (("EZ " + m.EZDevice_Type.ToString().Substring(2) + " " + m.EZDevice_Serial.ToString()) == e.Column.FieldName.Substring(0, 14)) && (m.Type == MeasurementType.Angle) && m.RawValue == (double)e.Value);
 
                         if (m3 != null)
                             e.DisplayText = String.Format("{0:n2} {1}", e.Value, "deg");
@@ -279,11 +279,11 @@ namespace Audit
                         case DeviceType.EZEnergy:
 
                             // if this is an energy we need to make sure that the graphtab is visible, since we know what mode we are in at this point hide/show it as needed
-                            if (App.SessionSettings.EZEnergyMode == DeviceMode.Normal)
+                            if (App.SessionSettings.EZEnergyMode == DeviceMode.Energy)
                             {
                                 HideorShowGraphFromMeasurements();
                             }
-                            else if (App.SessionSettings.EZEnergyMode == DeviceMode.Force)
+                            else if (App.SessionSettings.EZEnergyMode == DeviceMode.CoF)
                             {
                                 // In force mode both energy graph tabs are made visible before
                                 // HideorShowGraphFromMeasurements decides the final state.

@@ -360,7 +360,7 @@ namespace Audit
                     // Each Ready device is shown and switched to the active door. With 2000, 6000
                     // and 2000 ms of waits per device, three devices take about 30 s behind the
                     // splash screen.
-                    foreach (var device in mainViewModel.Connect.Devices.Where(m => m.Status == InitializationStatus.Ready))
+                    foreach (var device in mainViewModel.Connect.Devices.Where(m => m.Status == InitializationStatus.Initialized))
                     {
                         // Door and window names map to the same side. Any other name, apart from
                         // "Trunk", leaves None.

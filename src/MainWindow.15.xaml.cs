@@ -293,13 +293,13 @@ namespace Audit
         {
             var result = await mainViewModel.ConnectBarcodeReader();
 
-            if (result == BarcodeScannerResult.Success)
+            if (result == BarcodeScannerResult.Normal)
             {
                 // After a successful connect the button stays checked and disabled.
                 barcodeReaderButton.IsChecked = true;
                 barcodeReaderButton.IsEnabled = false;
             }
-            else if (result == BarcodeScannerResult.FailNoScan)
+            else if (result == BarcodeScannerResult.NotFound)
             {
                 barcodeReaderButton.IsEnabled = true;
                 barcodeReaderButton.IsChecked = false;
@@ -321,7 +321,7 @@ namespace Audit
                     });
                 }
             }
-            else if (result == BarcodeScannerResult.FailError)
+            else if (result == BarcodeScannerResult.CouldNotConnect)
             {
                 barcodeReaderButton.IsEnabled = true;
                 barcodeReaderButton.IsChecked = false;
@@ -509,8 +509,8 @@ namespace Audit
             // For the statuses listed here, features and devices are left unchanged. Only the
             // licence indicator at the end is refreshed.
             if (productStatus != EzKey.EzKeyStatus.Demo && productStatus != EzKey.EzKeyStatus.Account &&
-                productStatus != EzKey.EzKeyStatus.BoundToAnotherComputer && productStatus != EzKey.EzKeyStatus.DaysExpired
-                && productStatus != EzKey.EzKeyStatus.SuiteExpired && productStatus != EzKey.EzKeyStatus.NoAuditKey)
+                productStatus != EzKey.EzKeyStatus.WrongHdIndex && productStatus != EzKey.EzKeyStatus.TimeExpired
+                && productStatus != EzKey.EzKeyStatus.SuiteExpired && productStatus != EzKey.EzKeyStatus.EmptyKey)
             {
                 // If none of features 1, 2 or 3 is in the new set, the list is reduced to Invalid
                 // alone.
@@ -583,17 +583,17 @@ namespace Audit
         {
             switch (defaultUnits)
             {
-                case EZUnits.ftsec:
+                case EZUnits.FeetPerSecond:
                     break;
-                case EZUnits.misec:
+                case EZUnits.MetersPerSecond:
                     break;
-                case EZUnits.fthrs:
+                case EZUnits.InchesPerSecond:
                     break;
-                case EZUnits.mihrs:
+                case EZUnits.MilesPerHour:
                     break;
-                case EZUnits.kmhrs:
+                case EZUnits.KiloknotsPerHour:
                     break;
-                case EZUnits.invalid:
+                case EZUnits.Unknown:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(defaultUnits), defaultUnits, null);

@@ -47,7 +47,7 @@ namespace Audit
             EnableSplashScreen(true);
             await Task.Delay(1000);
 
-            if (App.SessionSettings.SoftwareType == LicenceTypes.AuditDemo)
+            if (App.SessionSettings.SoftwareType == AuditFeature.Invalid)
             {
                 this.listLicTypes.Clear();
                 this.listLicTypes.Add(AuditFeature.BaseAudit);
@@ -498,7 +498,7 @@ namespace Audit
 
             foreach (var device in this.mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.Connected && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
+                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
                 {
                     this.mainViewModel.Connect.Select(device).SetMaxAngle(App.SessionSettings.EzEnergyMaBase);
 
@@ -537,7 +537,7 @@ namespace Audit
 
             foreach (var device in this.mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.Connected && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
+                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
                 {
                     this.mainViewModel.Connect.Select(device).SetAngleforSpeed(App.SessionSettings.EzEnergyMmAngleBase);
                     EnableSplashScreen(true);
@@ -574,7 +574,7 @@ namespace Audit
 
             foreach (var device in this.mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.Connected && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
+                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
                 {
                     this.mainViewModel.Connect.Select(device).SetRadiusofCurvature(App.SessionSettings.EzEnergyRaBase);
                     EnableSplashScreen(true);

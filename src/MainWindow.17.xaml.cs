@@ -73,7 +73,7 @@ namespace Audit
             // focus event has already returned by then.
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Energy)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZEnergy)
                 {
                     // The value is set on the selected device first and sent only afterwards.
                     mainViewModel.Connect.Select(device).SetUpperTolerance(App.SessionSettings.EzEnergyUtBase);
@@ -107,7 +107,7 @@ namespace Audit
             }
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Energy)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZEnergy)
                 {
                     var alertVal = App.SessionSettings.EzEnergyUwBase;
                     // Whole numbers are sent unchanged; fractional values are cut, not rounded, to
@@ -147,7 +147,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Energy)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZEnergy)
                 {
                     mainViewModel.Connect.Select(device).SetLowerWarning(App.SessionSettings.EzEnergyLwBase);
                     EnableSplashScreen(true);
@@ -179,7 +179,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Energy)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZEnergy)
                 {
                     mainViewModel.Connect.Select(device).SetLowerTolerance(App.SessionSettings.EzEnergyLtBase);
                     EnableSplashScreen(true);
@@ -212,7 +212,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Energy)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZEnergy)
                 {
                     mainViewModel.Connect.Select(device).SetGapTolerance(App.SessionSettings.EzEnergyGtBase);
                     EnableSplashScreen(true);
@@ -249,7 +249,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Speed)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZSpeed)
                 {
                     // Truncation happens in the user's display units, and only the truncated value
                     // is converted to base units for the device. Example: 5.678 becomes 5.67, and
@@ -296,7 +296,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Speed)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZSpeed)
                 {
                     var alertVal = App.SessionSettings.ActualEzSpeedUpperWarning;
                     if (alertVal % 1 > 0)
@@ -339,7 +339,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Speed)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZSpeed)
                 {
                     var alertVal = App.SessionSettings.ActualEzSpeedLowerWarning;
                     if (alertVal % 1 > 0)
@@ -386,7 +386,7 @@ namespace Audit
             lowerToleranceSpeedLine.Value = (decimal)App.SessionSettings.ActualEzSpeedLowerTolerance;
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Speed)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZSpeed)
                 {
                     var alertVal = App.SessionSettings.ActualEzSpeedLowerTolerance;
                     if (alertVal % 1 > 0)
@@ -417,7 +417,7 @@ namespace Audit
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.IsInitialized && device.Type == DeviceType.Speed)
+                if (device.Status == InitializationStatus.Initialized && device.Type == DeviceType.EZSpeed)
                 {
                     var alertVal = App.SessionSettings.ActualEzSpeedGapTolerance;
                     if (alertVal % 1 > 0)
@@ -781,20 +781,20 @@ namespace Audit
             temp.ShowBorder = false;
             // A device of any other type keeps a fresh Image with no Source, so its item shows no
             // glyph.
-            if (device.Type == DeviceType.Speed)
+            if (device.Type == DeviceType.EZSpeed)
             {
                 
                 icon = CreateDeviceIcon("Speed", device.ConnectionStatus);
                 
                 
             }
-            if (device.Type == DeviceType.Energy)
+            if (device.Type == DeviceType.EZEnergy)
             {
                 icon = CreateDeviceIcon("Energy", device.ConnectionStatus);
                 
                 
             }
-            if (device.Type == DeviceType.Pressure)
+            if (device.Type == DeviceType.EZPressure)
             {
                 icon = CreateDeviceIcon("Pressure", device.ConnectionStatus);
 

@@ -145,7 +145,7 @@ namespace Audit
             // devices get five base values, and pressure devices get only units and mode.
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices.Where(m => m.Status == InitializationStatus.Initialized))
             {
-                if (device.Type == DeviceType.EzSpeed)
+                if (device.Type == DeviceType.EZSpeed)
                 {
                     double EzSpeedUpperTolerance = App.SessionSettings.ActualEzSpeedUpperTolerance;
                     if (EzSpeedUpperTolerance % 1 > 0)
@@ -191,7 +191,7 @@ namespace Audit
                     EzSpeedGapTolerance = UnitConverters.SpeedUnitsToBase(EzSpeedGapTolerance, App.SessionSettings.SpeedUnits);
                     mainViewModel.Connect.Select(device).SetGapTolerance(EzSpeedGapTolerance);
                 }
-                else if (device.Type == DeviceType.EzEnergy)
+                else if (device.Type == DeviceType.EZEnergy)
                 {
                     // The ...Base settings are passed as they are, with no unit conversion.
                     mainViewModel.Connect.Select(device).SetUpperTolerance(App.SessionSettings.EzEnergyUtBase);
@@ -200,7 +200,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetLowerTolerance(App.SessionSettings.EzEnergyLtBase);
                     mainViewModel.Connect.Select(device).SetGapTolerance(App.SessionSettings.EzEnergyGtBase);
                 }
-                else if (device.Type == DeviceType.EzPressure)
+                else if (device.Type == DeviceType.EZPressure)
                 {
                     mainViewModel.Connect.Select(device).SetUnitsOfMeasurement(App.SessionSettings.PressureUnits);
                     mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZPressureMode);
@@ -217,22 +217,22 @@ namespace Audit
                     // Any other name keeps DoorLocation.None.
                     if ((mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Left Front Door" || (mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Left Front Window")
                     {
-                        doorLocation = DoorLocation.DriverSide_Front;
+                        doorLocation = DoorLocation.LeftFront;
                     }
                     else
                     if ((mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Left Rear Door" || (mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Left Rear Window")
                     {
-                        doorLocation = DoorLocation.DriverSide_Rear;
+                        doorLocation = DoorLocation.LeftRear;
                     }
                     else
                     if ((mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Right Front Door" || (mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Right Front Window")
                     {
-                        doorLocation = DoorLocation.PassengerSide_Front;
+                        doorLocation = DoorLocation.RightFront;
                     }
                     else
                     if ((mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Right Rear Door" || (mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Right Rear Window")
                     {
-                        doorLocation = DoorLocation.PassengerSide_Rear;
+                        doorLocation = DoorLocation.RightRear;
                     }
                     else
                     if ((mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive)).FirstOrDefault().Name == "Trunk")

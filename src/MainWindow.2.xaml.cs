@@ -39,17 +39,17 @@ namespace Audit
                 // Select(e.Device) retargets the chained configuration calls to the device that
                 // just became ready.
                 ObservableCollection<EZSimpleDevice> temp = mainViewModel.Connect.DevicesSelected;
-                if (e.Device.Type == DeviceType.EzEnergy)
+                if (e.Device.Type == DeviceType.EZEnergy)
                 {
                     mainViewModel.Connect.Select(e.Device).SetMode(App.SessionSettings.EZEnergyMode).SetUnitsOfMeasurement(App.SessionSettings.EnergyUnits).SetGapTolerance(App.SessionSettings.EzEnergyGtBase).ConfigureDevice();
                 }
-                else if (e.Device.Type == DeviceType.EzSpeed)
+                else if (e.Device.Type == DeviceType.EZSpeed)
                 {
                     // The units come from the combo box index cast to UnitsOfMeasurement, so the
                     // combo box items must stay in the same order as the enum.
-                    mainViewModel.Connect.Select(e.Device).SetMode(App.SessionSettings.EZSpeedMode).SetUnitsOfMeasurement((UnitsOfMeasurement)ezspeedUnitsCombobox.SelectedIndex).SetGapTolerance(App.SessionSettings.EzSpeedGtBase).ConfigureDevice();
+                    mainViewModel.Connect.Select(e.Device).SetMode(App.SessionSettings.EZSpeedMode).SetUnitsOfMeasurement((UnitsOfMeasurement)ezspeedUnitsCombobox.SelectedIndex).SetGapTolerance(Converters.UnitConverters.SpeedUnitsToBase(App.SessionSettings.ActualEzSpeedGapTolerance, App.SessionSettings.SpeedUnits)).ConfigureDevice();
                 }
-                else if (e.Device.Type == DeviceType.EzPress)
+                else if (e.Device.Type == DeviceType.EZPressure)
                 {
                     // Pressure devices always get DeviceMode.None and no gap tolerance, whatever
                     // the session settings say.
@@ -328,7 +328,7 @@ namespace Audit
             //EZ Devices Setup
             foreach (EZSimpleDevice device in mainViewModel.Connect.DevicesConnected)
             {
-                if (device.Type == DeviceType.EzSpeed)
+                if (device.Type == DeviceType.EZSpeed)
                 {
                     // Startup only sets mode and units. ConfigureDevice is called only from
                     // Connect_Ready.
@@ -336,14 +336,14 @@ namespace Audit
                     mainViewModel.Connect.Select(device).SetUnitsOfMeasurement((UnitsOfMeasurement)ezspeedUnitsCombobox.SelectedIndex);                    
                 }
 
-                else if (device.Type == DeviceType.EzEnergy)
+                else if (device.Type == DeviceType.EZEnergy)
                 {
                     mainViewModel.Connect.Select(device).SetUnitsOfMeasurement(App.SessionSettings.EnergyUnits);
 
                     // The mode follows the energy units. Speed units use the EZSpeed mode setting,
                     // foot-pounds use EzEnergy, newton-meters use EzForce, and joule units use
                     // EzTough. Any other unit leaves the mode unchanged.
-                    if (device.UnitsOfMeasurement == UnitsOfMeasurement.Feet_Per_Second || device.UnitsOfMeasurement == UnitsOfMeasurement.Inches_Per_Second || device.UnitsOfMeasurement == UnitsOfMeasurement.Meters_Per_Second)
+                    if (device.UnitsOfMeasurement == UnitsOfMeasurement.Feet || device.UnitsOfMeasurement == UnitsOfMeasurement.Mm || device.UnitsOfMeasurement == UnitsOfMeasurement.M)
                     {
                         mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZSpeedMode);
                     }
@@ -355,12 +355,12 @@ namespace Audit
                     {
                         mainViewModel.Connect.Select(device).SetMode(DeviceMode.EzForce);
                     }
-                    else if (device.UnitsOfMeasurement == UnitsOfMeasurement.Kilojoules || device.UnitsOfMeasurement == UnitsOfMeasurement.Joules || device.UnitsOfMeasurement == UnitsOfMeasurement.Kilojoules_Per_Meter_Squared)
+                    else if (device.UnitsOfMeasurement == UnitsOfMeasurement.Kilojoules || device.UnitsOfMeasurement == UnitsOfMeasurement.Joule || device.UnitsOfMeasurement == UnitsOfMeasurement.Kilojoules_Per_Meter_Squared)
                     {
                         mainViewModel.Connect.Select(device).SetMode(DeviceMode.EzTough);
                     }
                 }
-                else if (device.Type == DeviceType.EzPress)
+                else if (device.Type == DeviceType.EZPressure)
                 {
                     mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZPressureMode);
                     mainViewModel.Connect.Select(device).SetUnitsOfMeasurement(App.SessionSettings.PressureUnits);

@@ -146,10 +146,10 @@ namespace Audit
                     string templic = "";
                     foreach (var feature in listLicTypes)
                     {
-                        if (feature != AuditFeature.EZAuditBase)
+                        if (feature != AuditFeature.BaseAudit)
                         {
                             // The base feature is left out of the module list. For example,
-                            // features [EZAuditBase, A, B] give " A, B," before the trailing comma
+                            // features [BaseAudit, A, B] give " A, B," before the trailing comma
                             // is trimmed.
                             templic += " " + feature + ",";
                         }

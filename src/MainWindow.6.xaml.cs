@@ -212,14 +212,14 @@ namespace Audit
                 // Gap lines need a lowest-closed measurement at the selected location, plus at
                 // least one measurement there that is neither closed nor assumed closed. Otherwise
                 // all four gap items are hidden.
-                var lowestClosed = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.FirstOrDefault(m => m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZSpeed);
-                if (lowestClosed != null && this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.FirstOrDefault(m => !m.IsClosed && !m.IsAssumedClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZSpeed) != null)
+                var lowestClosed = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.FirstOrDefault(m => m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.Speed);
+                if (lowestClosed != null && this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.FirstOrDefault(m => !m.IsClosed && !m.IsAssumedClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.Speed) != null)
                 {
                     var lowestClosedValue = lowestClosed.ActualValue;
                     // This is only reached once the check above has found a not-closed measurement
                     // at this location. The entry flagged lowest-closed is also kept out of the
                     // maximum.
-                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZSpeed).MaxBy(m => m.ActualValue).First().ActualValue;
+                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.Speed).MaxBy(m => m.ActualValue).First().ActualValue;
                     var unitAbbrevation = Utility.GetUnitAbbrevation(App.SessionSettings.SpeedUnits);
                     // Gap = lowest closed minus highest not closed. Example: 1.20 - 0.95 = 0.25.
                     // With a tolerance of 0.30 the label reads "0.05 within tolerance".
@@ -280,11 +280,11 @@ namespace Audit
             if (this.mainViewModel.LocationViewModel.SelectedLocation != null && App.SessionSettings.EzEnergyGtBase > 0)
             {
                 var activeLocation = this.mainViewModel.LocationViewModel.SelectedLocation;
-                var lowestClosed = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.FirstOrDefault(m => m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZEnergy);
-                if (lowestClosed != null && this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.FirstOrDefault(m => !m.IsClosed && !m.IsAssumedClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZEnergy) != null)
+                var lowestClosed = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.FirstOrDefault(m => m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.Energy);
+                if (lowestClosed != null && this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.FirstOrDefault(m => !m.IsClosed && !m.IsAssumedClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.Energy) != null)
                 {
                     var lowestClosedValue = lowestClosed.ActualValue;
-                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.EZEnergy).MaxBy(m => m.ActualValue).First().ActualValue;
+                    var highestNotClosedValue = this.mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.Where(m => !m.IsClosed && !m.IsAssumedClosed && !m.IsLowestClosed && m.Location.Id == activeLocation.Id && m.Type == MeasurementType.Energy).MaxBy(m => m.ActualValue).First().ActualValue;
                     var delta = lowestClosedValue - highestNotClosedValue;
                     var message = string.Empty;
                     // The comparison is strict, so a gap equal to EzEnergyGtBase is reported as

@@ -18,7 +18,7 @@ namespace Audit
         private async void DoubleClickEzDevice(object sender, MouseButtonEventArgs e)
         {
             // Any of these licence states blocks both connecting and disconnecting.
-            if (productStatus == EzKey.EzKeyStatus.error || productStatus == EzKey.EzKeyStatus.hasp_too_many_sessions || productStatus == EzKey.EzKeyStatus.license_full || productStatus == EzKey.EzKeyStatus.expired|| productStatus == EzKey.EzKeyStatus.announce_sunset || productStatus == EzKey.EzKeyStatus.announce_maintenance)
+            if (productStatus == EzKey.EzKeyStatus.error || productStatus == EzKey.EzKeyStatus.TooManyInstances || productStatus == EzKey.EzKeyStatus.TooManyInstances || productStatus == EzKey.EzKeyStatus.TimeExpired|| productStatus == EzKey.EzKeyStatus.announce_sunset || productStatus == EzKey.EzKeyStatus.announce_maintenance)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -98,7 +98,7 @@ namespace Audit
 
             // Both the status text and the Status enum must say Connected; a device that is still
             // initializing falls through to the connect path.
-            if (device.ConnectionStatus == "Connected" && device.Status == InitializationStatus.Connected) // Disconnect
+            if (device.ConnectionStatus == "Connected" && device.Status == InitializationStatus.Initialized) // Disconnect
             {
                 // SessionActive is cleared before the check below, so this device no longer counts
                 // as an active energy or pressure session.
@@ -106,7 +106,7 @@ namespace Audit
                 SetStatusSessionButton();
                 SetStatusChangeLocationsButton();
 
-                if (!mainViewModel.Connect.Devices.Any(m => (m.Type == DeviceType.EzEnergy || m.Type == DeviceType.EzPressure) && m.SessionActive == true))
+                if (!mainViewModel.Connect.Devices.Any(m => (m.Type == DeviceType.EZEnergy || m.Type == DeviceType.EZPressure) && m.SessionActive == true))
                 {
                     Application.Current.Dispatcher.Invoke(() => downloadDataButton.IsEnabled = false);
                 }
@@ -124,7 +124,7 @@ namespace Audit
             }
 
             // Connect
-            if (numConnectedDevices < 1 || listLicTypes.Contains(AuditFeature.kMultiDevice))
+            if (numConnectedDevices < 1 || listLicTypes.Contains(AuditFeature.MultiDevices))
             {
                 Console.WriteLine("initialize");
                 device.Status = InitializationStatus.Initializing;
@@ -141,7 +141,7 @@ namespace Audit
                 }
             }
             // if connection is successful, these things need to occur
-            if (device.Status == InitializationStatus.Connected)
+            if (device.Status == InitializationStatus.Initialized)
             {
                 // Counted only on a successful connection; the disconnect path decrements it, and
                 // the licence gate above reads it.
@@ -150,7 +150,7 @@ namespace Audit
                 {
                     switch (device.Type)
                     {
-                        case DeviceType.EzEnergy:
+                        case DeviceType.EZEnergy:
                             // The grid is removed before being inserted because a WPF element can
                             // be in Children only once. Inserting at index 1 puts the settings of
                             // the most recently connected type in that slot. An exception here is
@@ -158,11 +158,11 @@ namespace Audit
                             mainSettingsGrid.Children.Remove(ezenergySettingsGrid);
                             mainSettingsGrid.Children.Insert(1, ezenergySettingsGrid);
                             break;
-                        case DeviceType.EzSpeed:
+                        case DeviceType.EZSpeed:
                             mainSettingsGrid.Children.Remove(ezspeedSettingsGrid);
                             mainSettingsGrid.Children.Insert(1, ezspeedSettingsGrid);
                             break;
-                        case DeviceType.EzPressure:
+                        case DeviceType.EZPressure:
                             mainSettingsGrid.Children.Remove(ezpressureSettingsGrid);
                             mainSettingsGrid.Children.Insert(1, ezpressureSettingsGrid);
                             break;
@@ -174,7 +174,7 @@ namespace Audit
                 }
                 Console.WriteLine("configure device");
                 // configure the device once the connection is successful
-                if (device.Type == DeviceType.EzSpeed)
+                if (device.Type == DeviceType.EZSpeed)
                 {
                     // if the increment is an issue, round it to the nearest 100th
                     double upperTol = App.SessionSettings.ActualEzSpeedUpperTolerance;
@@ -220,7 +220,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).ConfigureDevice();
                 }
 
-                if (device.Type == DeviceType.EzEnergy)
+                if (device.Type == DeviceType.EZEnergy)
                 {
                     // double editors need to see values in correct units
                     mainViewModel.Connect.Select(device).SetUpperTolerance(App.SessionSettings.EzEnergyUtBase);
@@ -239,7 +239,7 @@ namespace Audit
                     mainViewModel.Connect.Select(device).ConfigureDevice();
                     await Task.Delay(2000);
                 }
-                if (device.Type == DeviceType.EzPressure)
+                if (device.Type == DeviceType.EZPressure)
                 {
                     mainViewModel.Connect.Select(device).SetUnitsOfMeasurement(App.SessionSettings.PressureUnits);
                     mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZPressureMode);
@@ -261,7 +261,7 @@ namespace Audit
 
             // Download needs both an active energy or pressure session and the data storage
             // licence.
-            if (mainViewModel.Connect.Devices.Any(m => (m.Type == DeviceType.EzEnergy || m.Type == DeviceType.EzPressure) && m.SessionActive == true) && listLicTypes.Contains(AuditFeature.kDataStorage))
+            if (mainViewModel.Connect.Devices.Any(m => (m.Type == DeviceType.EZEnergy || m.Type == DeviceType.EZPressure) && m.SessionActive == true) && listLicTypes.Contains(AuditFeature.kDataStorage))
             {
                 Application.Current.Dispatcher.Invoke(() => downloadDataButton.IsEnabled = true);
             }
@@ -286,7 +286,7 @@ namespace Audit
         private void ToggleRecordState()
         {
 
-            if (mainViewModel.Connect.Devices.Any(m => m.Status == InitializationStatus.Connected && (m.Type == DeviceType.EzEnergy || m.Type == DeviceType.EzPressure)) && listLicTypes.Contains(AuditFeature.kDataStorage))
+            if (mainViewModel.Connect.Devices.Any(m => m.Status == InitializationStatus.Initialized && (m.Type == DeviceType.EZEnergy || m.Type == DeviceType.EZPressure)) && listLicTypes.Contains(AuditFeature.kDataStorage))
             {
 
                 if (!mainViewModel.Connect.Devices.Any(m => m.SessionActive))
@@ -318,7 +318,7 @@ namespace Audit
             // gap tolerance speed
             ezspeedGapToleranceEditor.Value = (decimal)App.SessionSettings.ActualEzSpeedGapTolerance;
             // round displayed speed values
-            if (App.SessionSettings.SpeedUnits == UnitsOfMeasurement.FeetPerSecond || App.SessionSettings.SpeedUnits == UnitsOfMeasurement.MetricPerSecond)
+            if (App.SessionSettings.SpeedUnits == UnitsOfMeasurement.Feet || App.SessionSettings.SpeedUnits == UnitsOfMeasurement.M)
             {
                 // For ft/s and m/s the text is rounded to two places; the chart lines below still
                 // read the unrounded Value.
@@ -505,14 +505,14 @@ namespace Audit
             roundoff = (roundoff * 100) / 100;
             switch (App.SessionSettings.SpeedUnits)
             {
-                case UnitsOfMeasurement.InPerSecond:
+                case UnitsOfMeasurement.Mm:
                     // The n2 format rounds the shown value to two decimals.
                     e.DisplayText = string.Format("{0:n2} {1}", roundoff, " mm/s");
                     break;
-                case UnitsOfMeasurement.MetricPerSecond:
+                case UnitsOfMeasurement.M:
                     e.DisplayText = string.Format("{0:n2} {1}", roundoff, " m/s");
                     break;
-                case UnitsOfMeasurement.FeetPerSecond:
+                case UnitsOfMeasurement.Feet:
                     e.DisplayText = string.Format("{0:n2} {1}", Math.Round(roundoff, 2), " ft/s");
                     break;
             }
@@ -626,10 +626,10 @@ namespace Audit
         /// </summary>
         private async void ezpressureModeCombobox_SelectedIndexChanged(object sender, RoutedEventArgs e)
         {
-            foreach (var device in mainViewModel.Connect.Devices.Where(m => m.Type == DeviceType.EzPressure))
+            foreach (var device in mainViewModel.Connect.Devices.Where(m => m.Type == DeviceType.EZPressure))
             {
                 mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZPressureMode);
-                if (device.Status == InitializationStatus.Connected)
+                if (device.Status == InitializationStatus.Initialized)
                 {
                     EnableSplashScreen(true);
                     mainViewModel.Connect.Select(device).ConfigureDevice();

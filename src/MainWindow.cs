@@ -53,32 +53,23 @@ namespace Audit
 			ezspeedUnitsCombobox.SelectedIndex = (int)App.SessionSettings.SpeedUnits;
 			ezenergySpeedUnitsCombobox.SelectedItem = App.SessionSettings.EnergySpeedUnits;
 			ezenergyForceUnitsCombobox.SelectedItem = App.SessionSettings.EnergyForceUnits;
-			// Units not listed here leave the current selection unchanged.
-			switch (App.SessionSettings.EnergyUnits)
+			// Modes not listed here leave the current selection unchanged.
+			switch (App.SessionSettings.EZEnergyMode)
 			{
-				case UnitsOfMeasurement.Kpa_sq:
+				case DeviceMode.Displacement:
 					ezenergyModeCombobox.SelectedIndex = 0;
 					break;
-				case UnitsOfMeasurement.N_m:
+				case DeviceMode.Thickness:
 					ezenergyModeCombobox.SelectedIndex = 1;
 					break;
-				case UnitsOfMeasurement.Kgf_m:
+				case DeviceMode.Speed:
 					ezenergyModeCombobox.SelectedIndex = 2;
 					break;
-				case UnitsOfMeasurement.Lbf_ft:
+				case DeviceMode.Energy:
 					ezenergyModeCombobox.SelectedIndex = 3;
 					break;
-				case UnitsOfMeasurement.Mps:
+				case DeviceMode.CoF:
 					ezenergyModeCombobox.SelectedIndex = 4;
-					break;
-				case UnitsOfMeasurement.Kmph:
-					ezenergyModeCombobox.SelectedIndex = 5;
-					break;
-				case UnitsOfMeasurement.Mph:
-					ezenergyModeCombobox.SelectedIndex = 6;
-					break;
-				case UnitsOfMeasurement.Atm_sq:
-					ezenergyModeCombobox.SelectedIndex = 7;
 					break;
 				default:
 					break;
@@ -88,28 +79,28 @@ namespace Audit
 			// selection.
 			switch (App.SessionSettings.EnergyForceUnits)
 			{
-				case UnitsOfMeasurement.N_m:
+				case UnitsOfMeasurement.Newton:
 					ezenergyForceUnitsCombobox.SelectedIndex = 0;
 					break;
-				case UnitsOfMeasurement.Kgf_m:
+				case UnitsOfMeasurement.LbForce:
 					ezenergyForceUnitsCombobox.SelectedIndex = 1;
 					break;
-				case UnitsOfMeasurement.Lbf_ft:
+				case UnitsOfMeasurement.KgForce:
 					ezenergyForceUnitsCombobox.SelectedIndex = 2;
 					break;
 			}
 			switch (App.SessionSettings.EnergySpeedUnits)
 			{
-				case UnitsOfMeasurement.Mps:
+				case UnitsOfMeasurement.Mm:
 					ezenergySpeedUnitsCombobox.SelectedIndex = 0;
 					break;
-				case UnitsOfMeasurement.Kmph:
+				case UnitsOfMeasurement.M:
 					ezenergySpeedUnitsCombobox.SelectedIndex = 1;
 					break;
-				case UnitsOfMeasurement.Mph:
+				case UnitsOfMeasurement.Feet:
 					ezenergySpeedUnitsCombobox.SelectedIndex = 2;
 					break;
-				case UnitsOfMeasurement.Psi:
+				case UnitsOfMeasurement.Deg:
 					ezenergySpeedUnitsCombobox.SelectedIndex = 3;
 					break;
 				default:
@@ -119,23 +110,23 @@ namespace Audit
 			ezenergyRadiusEditor.Value = (decimal)App.SessionSettings.EzEnergyRaBase;
 			ezenergyMaxAngleEditor.Value = (decimal)App.SessionSettings.EzEnergyMaBase;
 			ezEnergyMultimodeEditor.Value = (decimal)App.SessionSettings.EzEnergyMmAngleBase;
-			// Break mode overrides whatever index the EnergyUnits switch chose, always setting 4.
-			if (App.SessionSettings.EZEnergyMode == DeviceMode.Break)
+			// CoF mode always sets 4.
+			if (App.SessionSettings.EZEnergyMode == DeviceMode.CoF)
 			{
 				ezenergyModeCombobox.SelectedIndex = 4;
 			}
 			switch (App.SessionSettings.PressureUnits)
 			{
-				case UnitsOfMeasurement.Kpa:
+				case UnitsOfMeasurement.Mbar:
 					ezpressureUnitsCombobox.SelectedIndex = 0;
 					break;
-				case UnitsOfMeasurement.Mbar:
+				case UnitsOfMeasurement.Pascal:
 					ezpressureUnitsCombobox.SelectedIndex = 1;
 					break;
-				case UnitsOfMeasurement.Unitless:
+				case UnitsOfMeasurement.Mmhg:
 					ezpressureUnitsCombobox.SelectedIndex = 2;
 					break;
-				case UnitsOfMeasurement.Atm:
+				case UnitsOfMeasurement.MmH2O:
 					ezpressureUnitsCombobox.SelectedIndex = 3;
 					break;
 				default:
@@ -311,7 +302,7 @@ namespace Audit
 				toggleSessionButton.Content = (toggleSessionButton.IsChecked.GetValueOrDefault(false) ? "End Session" : "Start Session");
 				await Task.Delay(500);
 				EnableSplashScreen(false);
-				if (listLicTypes.Contains(AuditFeature.Download))
+				if (listLicTypes.Contains(AuditFeature.Download_Data))
 				{
 					// This scans Devices, not just DevicesConnected. Download is enabled if any EZ
 					// or EzsPX device has an active session.
@@ -320,7 +311,7 @@ namespace Audit
 						while (enumerator.MoveNext())
 						{
 							EZSimpleDevice d = enumerator.Current;
-							if (d.Type == DeviceType.EZ || d.Type == DeviceType.EzsPX)
+							if (d.Type == DeviceType.EZEnergy || d.Type == DeviceType.EZPressure)
 							{
 								Application.Current.Dispatcher.Invoke(() => downloadDataButton.IsEnabled = true);
 							}
@@ -328,7 +319,7 @@ namespace Audit
 					}
 					// Download is disabled when no EZ or EzsPX device has an active session, for
 					// example after ending a session.
-					if (!mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.Type == DeviceType.EZ || m.Type == DeviceType.EzsPX).Any((EZSimpleDevice m) => m.SessionActive))
+					if (!mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.Type == DeviceType.EZEnergy || m.Type == DeviceType.EZPressure).Any((EZSimpleDevice m) => m.SessionActive))
 					{
 						Application.Current.Dispatcher.Invoke(() => downloadDataButton.IsEnabled = false);
 					}
@@ -378,11 +369,11 @@ namespace Audit
 		{
 			// The location is named by the menu item's text. The rest runs only when creating or
 			// activating it succeeds.
-			if (await mainViewModel.LocationViewModel.CreateOrActivateLocation(e.Item.Content.ToString(), "", "") == Result.Success)
+			if (await mainViewModel.LocationViewModel.CreateOrActivateLocation(e.Item.Content.ToString(), "", "") == Result.Ok)
 			{
 				UpdateDoorMenuIcon();
 				// This covers only devices whose initialization succeeded.
-				foreach (EZSimpleDevice d in mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.Status == InitializationStatus.Success))
+				foreach (EZSimpleDevice d in mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.Status == InitializationStatus.Initialized))
 				{
 					DoorLocation door = default(DoorLocation);
 					// A door and its window map to the same DoorLocation. A name not matched here

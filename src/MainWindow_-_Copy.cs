@@ -379,7 +379,7 @@ namespace Audit
                 // "Connecting" nor "Connected", or the status is neither Connected nor
                 // Discovering. It checks every 2 s.
                 while ((device.ConnectionStatus == "Connecting" || device.ConnectionStatus == "Connected") &&
-                        (device.Status == InitializationStatus.Connected || device.Status == InitializationStatus.Discovering))
+                        (device.Status == InitializationStatus.Initialized || device.Status == InitializationStatus.Discovering))
                 {
                     await Task.Delay(2000);
                 }

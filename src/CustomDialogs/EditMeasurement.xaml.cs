@@ -331,7 +331,7 @@ namespace Audit.CustomDialogs
                 sp.Children.Add(lbl6);
             }
 
-            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Velocity))
+            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Speed))
             {
                 m = Utility.GetUnitAbbrevation(item2.Unit);
 
@@ -558,7 +558,7 @@ namespace Audit.CustomDialogs
             Vehicle v = ViewModel.LocationViewModel.Vehicles.Where(x => x.Name == newvehiclename).FirstOrDefault();
 
             //This creates a new door if it doesn't already exist
-            if (ViewModel.LocationViewModel.CreateLocation(v.Name, newvehiclelocation) == Result.Success)
+            if (ViewModel.LocationViewModel.CreateLocation(v.Name, newvehiclelocation) == Result.Ok)
             {
                 Location NewLocation = null;
 

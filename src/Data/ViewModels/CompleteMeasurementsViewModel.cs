@@ -249,7 +249,7 @@ namespace Audit.Data.ViewModels {
                     CurrentEnergyGraphData =
                         new BulkObservableCollection<Measurement>(
                             Measurements.Local.Where(
-                                m => m.Location.IsActive && m.Location.IsViewed && m.Type == MeasurementType.Kinetic_mass)
+                                m => m.Location.IsActive && m.Location.IsViewed && m.Type == MeasurementType.Energy)
                             );
 
                 } catch {
@@ -258,7 +258,7 @@ namespace Audit.Data.ViewModels {
             } else {
                 CurrentEnergyGraphData =
                         new BulkObservableCollection<Measurement>(
-                            Measurements.Local.Where(m => m.Location.IsViewed && m.Type == MeasurementType.Kinetic_mass)
+                            Measurements.Local.Where(m => m.Location.IsViewed && m.Type == MeasurementType.Energy)
                             );
             }
         }
@@ -367,7 +367,7 @@ namespace Audit.Data.ViewModels {
                             // Readings without a location get a placeholder so the IsActive filter
                             // below does not throw. Only this branch does this.
                             if (m.Location == null) {
-                                m.Location = new Location("Unassigned Location", new Vehicle("Unassigned Vehicle", "", ""), DoorLocation.NotAssigned);
+                                m.Location = new Location("Unassigned Location", new Vehicle("Unassigned Vehicle", "", ""), DoorLocation.None);
                             }
                         }
 
@@ -402,14 +402,14 @@ namespace Audit.Data.ViewModels {
                 }
             }
 
-            if (measurements.Any(m => m.Type == MeasurementType.Kinetic_mass)) {
+            if (measurements.Any(m => m.Type == MeasurementType.Energy)) {
 
                 if (App.SessionSettings.ShowActiveDoorOnlyInEnergyGraph) {
                     // A reading without a location throws inside the deferred filter, and the
                     // catch then adds nothing from this batch.
                     try {
                         var addedMeasurements = measurements.Where(
-                        m => m.Type == MeasurementType.Kinetic_mass && m.Location.IsViewed);
+                        m => m.Type == MeasurementType.Energy && m.Location.IsViewed);
                         Application.Current.Dispatcher.Invoke(() => {
                             CurrentEnergyGraphData.AddRange(
                                 addedMeasurements
@@ -421,7 +421,7 @@ namespace Audit.Data.ViewModels {
                     }
                 } else {
                     var addedMeasurements = measurements.Where(
-                        m => m.Type == MeasurementType.Kinetic_mass);
+                        m => m.Type == MeasurementType.Energy);
                     Application.Current.Dispatcher.Invoke(() => {
                         CurrentEnergyGraphData.AddRange(
                             addedMeasurements
@@ -929,7 +929,7 @@ namespace Audit.Data.ViewModels {
 
             // These lists are ordered by Time, which in CurrentAngleGraphData holds the angle. The
             // averages therefore run along the angle axis.
-            var torquelist = CurrentAngleGraphData.Where(c => c.Type == CurveType.Torque).OrderBy(c => c.Time).ToList();
+            var torquelist = CurrentAngleGraphData.Where(c => c.Type == CurveType.Force).OrderBy(c => c.Time).ToList();
             var speedlist = CurrentAngleGraphData.Where(c => c.Type == CurveType.Speed).OrderBy(c => c.Time).ToList();
     
 
@@ -1000,7 +1000,7 @@ namespace Audit.Data.ViewModels {
             CurrentForceAverageGraphData.Clear();
             CurrentSpeedAverageGraphData.Clear();
 
-            var torquelist = CurrentForceAndSpeedGraphData.Where(c => c.Type == CurveType.Torque).OrderBy(c => c.Time).ToList();
+            var torquelist = CurrentForceAndSpeedGraphData.Where(c => c.Type == CurveType.Force).OrderBy(c => c.Time).ToList();
             var speedlist = CurrentForceAndSpeedGraphData.Where(c => c.Type == CurveType.Speed).OrderBy(c => c.Time).ToList();
             // This uses the same doubled-centre moving average as CalcEnergyAngleAverageCurve,
             // over points sorted by time.
@@ -1076,14 +1076,14 @@ namespace Audit.Data.ViewModels {
                     if (cm.GetNumberOfPressureMeasurements() > 0 && cm.ShowCurve == true) {
                         // This replaces the list instance, so holders of the old reference keep
                         // the cleared list.
-                        CurrentEZPressureGraphData = cm.CurveData.Where(d => d.Type == CurveType.ForElcam).ToList();
+                        CurrentEZPressureGraphData = cm.CurveData.Where(d => d.Type == CurveType.Pressure).ToList();
                     }
 
 
                     // Any energy, force, speed or angle reading loads the EZEnergy speed and force
                     // curves and recalculates their moving averages.
                     if (cm.GetNumberOfEnergyMeasurements() > 0 || cm.Measurements.Any(m => m.Type == MeasurementType.Force) || cm.Measurements.Any(m => m.Type == MeasurementType.Speed) || cm.Measurements.Any(m => m.Type == MeasurementType.Angle)) {
-                        CurrentForceAndSpeedGraphData = cm.CurveData.Where(d => d.Type == CurveType.SpeedForEzEnergy || d.Type == CurveType.ForceForEzEnergy).ToList();
+                        CurrentForceAndSpeedGraphData = cm.CurveData.Where(d => d.Type == CurveType.Speed || d.Type == CurveType.Force).ToList();
                         CalcEnergyAverageCurve();
                     }
 
@@ -1108,7 +1108,7 @@ namespace Audit.Data.ViewModels {
                     // This block runs on the UI thread. Invoke is synchronous, so AngleList and
                     // addemup are filled before the loops below read them.
                     Application.Current.Dispatcher.Invoke(() => {
-                        foreach (CurveData ele in cm.CurveData.Where(x => x.Type == CurveType.SpeedForEzEnergy).OrderBy(m => m.Time)) {
+                        foreach (CurveData ele in cm.CurveData.Where(x => x.Type == CurveType.Speed).OrderBy(m => m.Time)) {
 
                             double currentelevalue = ele.RawValue;
                             addemup += currentelevalue;
@@ -1127,8 +1127,8 @@ namespace Audit.Data.ViewModels {
                             AngleList.Add(new CurveData(ele.Id, theta, ele.Time, ele.DeviceName, ele.Type));
                         }
                     });
-                    List<CurveData> SpeedData = cm.CurveData.Where(x => x.Type == CurveType.SpeedForEzEnergy).ToList();
-                    List<CurveData> ForceData = cm.CurveData.Where(x => x.Type == CurveType.ForceForEzEnergy).ToList();
+                    List<CurveData> SpeedData = cm.CurveData.Where(x => x.Type == CurveType.Speed).ToList();
+                    List<CurveData> ForceData = cm.CurveData.Where(x => x.Type == CurveType.Force).ToList();
                     SpeedData = SpeedData.OrderBy(cd => cd.Time).ToList();
                     ForceData = ForceData.OrderBy(cd => cd.Time).ToList();
                     AngleList = AngleList.OrderBy(cd => cd.Time).ToList();

@@ -42,7 +42,7 @@ namespace Audit.Data.ViewModels
 		{
         }
 		
-		public ExpLocation(string newName, ExpVehicle expVehicle, DoorLocation doorLocation = DoorLocation.LeftFrontDoor) : base(newName, expVehicle, doorLocation)
+		public ExpLocation(string newName, ExpVehicle expVehicle, DoorLocation doorLocation = DoorLocation.LeftFront) : base(newName, expVehicle, doorLocation)
 		{
 			ExpVehicle = expVehicle;
         }
@@ -555,19 +555,19 @@ namespace Audit.Data.ViewModels
 
                 if (locationname == "Left Front Door")
                 {
-                    dl = DoorLocation.LeftFrontDoor;
+                    dl = DoorLocation.LeftFront;
                 }
                 else if (locationname == "Left Rear Door")
                 {
-                    dl = DoorLocation.LeftRearDoor;
+                    dl = DoorLocation.LeftRear;
                 }
                 else if (locationname == "Right Front Door")
                 {
-                    dl = DoorLocation.RightFrontDoor;
+                    dl = DoorLocation.RightFront;
                 }
                 else if (locationname == "Right Rear Door")
                 {
-                    dl = DoorLocation.RightRearDoor;
+                    dl = DoorLocation.RightRear;
                 }
                 else if (locationname == "Hood")
                 {
@@ -632,19 +632,19 @@ namespace Audit.Data.ViewModels
 
 							if (locationName == "Left Front Door")
 							{
-								dl = DoorLocation.LeftFrontDoor;
+								dl = DoorLocation.LeftFront;
 							}
 							else if (locationName == "Left Rear Door")
 							{
-								dl = DoorLocation.LeftRearDoor;
+								dl = DoorLocation.LeftRear;
 							}
 							else if (locationName == "Right Front Door")
 							{
-								dl = DoorLocation.RightFrontDoor;
+								dl = DoorLocation.RightFront;
 							}
 							else if (locationName == "Right Rear Door")
 							{
-								dl = DoorLocation.RightRearDoor;
+								dl = DoorLocation.RightRear;
 							}
 							else if (locationName == "Hood")
 							{

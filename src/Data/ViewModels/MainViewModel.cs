@@ -252,12 +252,12 @@ namespace Audit.Data.ViewModels
         public async Task DownloadData()
         {
             Console.WriteLine("in downloaddata");
-            List<EZSimpleDevice> newDevice = Connect.Devices.Where(d=>( d.Type == DeviceType.Force || d.Type == DeviceType.Pressure) && (d.SessionActive || d.Mode == DeviceMode.ManualSetup)).ToList();
+            List<EZSimpleDevice> newDevice = Connect.Devices.Where(d=>( d.Type == DeviceType.EZEnergy || d.Type == DeviceType.EZPressure) && (d.SessionActive || d.Mode == DeviceMode.ManualSetup)).ToList();
             CompleteMeasurement targetCm = CompleteMeasurementsViewModel.CompleteMeasurements.LastOrDefault();
             // Progress steps: each force gauge yields two curves (force, then gyro) and each
             // pressure gauge one. For example, 2 force and 1 pressure gauges give 2*2+1 = 5, and
             // the bar maximum is 6.
-            var val2 = ((newDevice.Where(m => m.Type == DeviceType.Force).Count()) * 2) + (newDevice.Where(m => m.Type == DeviceType.Pressure).Count());
+            var val2 = ((newDevice.Where(m => m.Type == DeviceType.EZEnergy).Count()) * 2) + (newDevice.Where(m => m.Type == DeviceType.EZPressure).Count());
             SetupProgess(val2 + 1);
             // With no force or pressure gauge, val2 is 0 and only a warning is shown. Existing
             // curves stay untouched in that case.
@@ -286,12 +286,12 @@ namespace Audit.Data.ViewModels
                     //go through measurement data and call download data
                     if (CurrentDevicesToDownloadManual.Count == 0)
                     {
-                        foreach (var device in newDevice.Where(d => d.Type == DeviceType.Force || d.Type == DeviceType.Pressure))
+                        foreach (var device in newDevice.Where(d => d.Type == DeviceType.EZEnergy || d.Type == DeviceType.EZPressure))
                         {
                             {
 
 
-                                if (device.Type == DeviceType.Force)
+                                if (device.Type == DeviceType.EZEnergy)
                                 {
                                     // Only gauges whose latest session reading is above zero are
                                     // downloaded. Last() throws if a gauge has no session
@@ -305,7 +305,7 @@ namespace Audit.Data.ViewModels
 
                                         // Polls once a second until data arrives, the user stops
                                         // the download, or the gauge leaves the Connected state.
-                                        while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Connected)
+                                        while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Initialized)
                                         {
                                             await Task.Delay(1000);
                                         }
@@ -335,7 +335,7 @@ namespace Audit.Data.ViewModels
                                         // progress maximum.
                                         Connect.Select(device).DownloadGyroData();
 
-                                        while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Connected)
+                                        while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Initialized)
                                         {
                                             await Task.Delay(1000);
                                         }
@@ -352,14 +352,14 @@ namespace Audit.Data.ViewModels
                                         curvevalue.Clear();
                                     }
                                 }
-                                if (device.Type == DeviceType.Pressure)
+                                if (device.Type == DeviceType.EZPressure)
                                 {
                                     if (device.CurSessionMeasurements.Last().ActualValue > 0)
                                     {
                                         stopdownload = false;
                                         Connect.Select(device).DownloadPressureData();
 
-                                        while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Connected)
+                                        while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Initialized)
                                         {
                                             await Task.Delay(1000);
                                         }
@@ -862,10 +862,10 @@ namespace Audit.Data.ViewModels
                 var deletedCurveData = DataContext.CurveData.Where(m => m.CompleteMeasurementId == cm.Id);
                 var deletedSpeeds =
                     cm.Measurements.Where(
-                        m => m.Type == MeasurementType.Velocity);
+                        m => m.Type == MeasurementType.Speed);
                 var deletedEnergy =
                     cm.Measurements.Where(
-                    m => m.Type == MeasurementType.Force);
+                    m => m.Type == MeasurementType.Energy);
                 var deletedEnergySpeeds =
                                 cm.Measurements.Where(
                                 m => m.Type == MeasurementType.EnergySpeed);
@@ -902,10 +902,10 @@ namespace Audit.Data.ViewModels
                 var deletedCurveData = DataContext.CurveData.Where(m => m.CompleteMeasurementId == cm.Id);
                 var deletedSpeeds =
                     cm.Measurements.Where(
-                        m => m.Type == MeasurementType.Velocity);
+                        m => m.Type == MeasurementType.Speed);
                 var deletedEnergy =
                     cm.Measurements.Where(
-                    m => m.Type == MeasurementType.Force);
+                    m => m.Type == MeasurementType.Energy);
                 var deletedEnergySpeeds =
                                 cm.Measurements.Where(
                                 m => m.Type == MeasurementType.EnergySpeed);
@@ -944,10 +944,10 @@ namespace Audit.Data.ViewModels
                 List<CurveData> cd = new List<CurveData>();
                 var deletedSpeeds =
                         CompleteMeasurementsViewModel.Measurements.Where(
-                        m => m.Location.Id == location.Id && m.Type == MeasurementType.Velocity);
+                        m => m.Location.Id == location.Id && m.Type == MeasurementType.Speed);
                 var deletedEnergys =
                         CompleteMeasurementsViewModel.Measurements.Where(
-                        m => m.Location.Id == location.Id && m.Type == MeasurementType.Force);
+                        m => m.Location.Id == location.Id && m.Type == MeasurementType.Energy);
                 try
                 {
                     foreach (var cm in DataContext.CompleteMeasurements)
@@ -1166,7 +1166,7 @@ namespace Audit.Data.ViewModels
                 if (cm != null)
                 {
                     // Get all the distinct pressure devices in this CM
-                    var measurements = cm.Measurements.Where(_ => _.EZDevice_Type == DeviceType.Pressure).ToList();
+                    var measurements = cm.Measurements.Where(_ => _.EZDevice_Type == DeviceType.EZPressure).ToList();
                     List<string> pressureDevices = measurements.Select(u => u.EZDevice_Serial).Distinct().ToList();
                     List<List<CurveData>> datax = new List<List<CurveData>>();
                     for (int j = 0; j < pressureDevices.Count(); j++)
