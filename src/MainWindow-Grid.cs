@@ -1,12 +1,9 @@
 using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.Printing;
 using DevExpress.XtraPrinting;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
-using EZMetrology.EZAnything.Printing;
-using EZMetrology.Views;
 using MoreLinq;
 using System;
 using System.Collections.Generic;

@@ -7,9 +7,7 @@ using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
 using Audit.Data.ViewModels;
 using Audit.Data;
-using Audit.Dialogs;
 using DevExpress.Xpf.Core;
-using DevExpress.Xpf.Core.Native;
 using DevExpress.Xpf.Grid;
 using Audit.Converters;
 

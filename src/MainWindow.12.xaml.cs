@@ -14,26 +14,19 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 
 using EZMetrology.EZAnything;
+using EZMetrology;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
 using Audit.Data.Models;
 using Audit.Data.ViewModels;
-using Audit.Data.Reports;
-using Audit.IO;
-using Audit.Comparers;
 using Audit.Converters;
 
 using Microsoft.Win32;
 
-using DevExpress.Xpf.Printing;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.ViewData;
-using DevExpress.Mvvm;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.LookUp;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Ribbon;
-using DevExpress.Xpf.Editors.Helpers;
 using DevExpress.Xpf.Charts;
 using System.ComponentModel;
 

@@ -1,26 +1,19 @@
 using Audit.Data;
 using Audit.Data.Events;
-using Audit.Data.Interfaces;
 using Audit.Data.Models;
 using Audit.Data.ViewModels;
-using Audit.Events;
-using Audit.Security;
 using DevExpress.Data;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Core;
-using DevExpress.Xpf.Core.Serialization;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Printing;
 using DevExpress.Xpf.Ribbon;
-using EasyMvvm;
 using EZMetrology;
 using EZMetrology.DRM;
 using EZMetrology.EZAnything;
 using EZMetrology.EZAnything.Data;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using MoreLinq;
 using System;
 using System.Collections.Generic;
@@ -36,7 +29,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Wpf = System.Windows;
 using XtraPrinting = DevExpress.XtraPrinting;
-using Audit.Data.Enums;
 using Audit.Converters;
 
 namespace Audit

@@ -1,11 +1,8 @@
 namespace Audit
 {
-    using DevExpress.Mvvm.Native;
     using DevExpress.Xpf.Bars;
     using DevExpress.Xpf.Charts;
     using DevExpress.Xpf.Core;
-    using DevExpress.Xpf.Core.Commands;
-    using DevExpress.Xpf.Core.Native;
     using DevExpress.Xpf.Editors;
     using DevExpress.Xpf.Grid;
     using DevExpress.Xpf.Ribbon;

@@ -7,8 +7,8 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using DevExpress.Xpf.Core;
 
-using EZMetrology.EZAnything.Calculations;
 using EZMetrology.EZAnything.Data;
+using EZMetrology;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Threading.Tasks;
@@ -17,30 +17,18 @@ using EZMetrology.UI.Windows;
 
 using Timer = System.Timers.Timer;
 using Icon = System.Drawing.Icon;
-using EZMetrology.Data.USB;
-using DevExpress.Xpf.Core.Native;
-using EZMetrology.Utils;
 using MoreLinq;
 using DevExpress.Xpf.Charts;
 using DevExpress.XtraPrinting;
-using Audit.Controls;
 using EZMetrology.EZAnything;
-using DevExpress.Xpf.Printing;
 using DevExpress.XtraReports.UI;
-using Audit.Controls.ReportSubReport;
 using DevExpress.Xpf.Grid;
-using EZMetrology.UI.Controls;
 using System.Data;
 using DevExpress.Xpf.Docking.Base;
 using System.Windows.Media;
 using System.Threading;
-using Audit.Controls.ReportSubReport.EnergyEzd;
-using Audit.Controls.ReportSubReport.EnergyServo;
-using QuickCheck.HALComm;
 using System.ComponentModel;
 using DevExpress.Xpf.Bars;
-using QuickCheck.Adapters;
-using Audit.Controls.ReportSubReport.PressureTemp;
 using Audit.Data;
 
 namespace Audit

@@ -7,7 +7,6 @@ using DevExpress.Xpf.Docking.Base;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
 using DevExpress.Xpf.Bars;
-using CalvoMex;
 using EZMetrology.DRM;
 using EZMetrology.EZAnything;
 using EZMetrology.EZAnything.Data;

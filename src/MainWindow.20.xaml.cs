@@ -16,6 +16,7 @@ namespace Audit
     using Microsoft.Win32;
     using MoreLinq;
     using EZMetrology.DRM;
+    using EZMetrology;
     using Audit.Data;
     using Audit.Data.ViewModels;
     using Audit.Data.Models;

@@ -7,25 +7,18 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Ribbon;
 using EZMetrology.EZAnything;
-using EZMetrology.EZAnything.Adapters;
-using DevExpress.Xpf.Core.WizardFramework;
 using System.Windows.Media.Animation;
 using System.Windows.Markup;
 using System.Xaml;
 using Audit.Data.ViewModels;
-using DevExpress.Utils.Extensions;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Docking.Base;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.TreeList;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
-using MahApps.Metro.Controls.Dialogs;
-using EZMetrology.EZAnything.Utilities;
 using System.Data.OleDb;
 using DevExpress.Data;
-using Audit.Data.Reports;
 using System.Windows.Forms;
 
 

@@ -4,16 +4,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Audit.Data.Helpers;
-using Audit.Data.Services;
 using Audit.Data.ViewModels;
 using DevExpress.Xpf.Core;
 using EZMetrology.Collections;
-using EZMetrology.EZAnything.Constants;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
-using EZMetrology.EZAnything.Data.Services;
-using MahApps.Metro.Controls.Dialogs;
 using MoreLinq;
 using EZMetrology.DRM;
 

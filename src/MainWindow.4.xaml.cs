@@ -6,13 +6,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
-using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Xpf.Charts;
-using DevExpress.Xpf.Editors.Validation;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.WindowsUI;
 using DevExpress.XtraPrinting;
 using EZMetrology.EZAnything;
+using EZMetrology;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
 

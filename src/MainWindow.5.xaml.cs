@@ -1,15 +1,12 @@
-using DevExpress.Data.Filtering;
-using DevExpress.Mvvm.UI.Native;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Core;
-using DevExpress.Xpf.Core.ConditionalFormatting;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Filtering;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
 using EZMetrology.DRM;
+using EZMetrology;
 using EZMetrology.EZAnything;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;

@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.UI;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Docking;
@@ -12,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using EZMetrology.EZAnything.Data;
+using EZMetrology;
 using EZMetrology.EZAnything.Data.Models;
 using Audit.Data.ViewModels;
 using System.Collections.Specialized;

@@ -1,12 +1,5 @@
 namespace Audit
 {
-    using DevExpress.Data.Linq;
-    using DevExpress.Data.Printing;
-    using DevExpress.Data.Printing.Native;
-    using DevExpress.Mvvm;
-    using DevExpress.Mvvm.DataAnnotations;
-    using DevExpress.Mvvm.Native;
-    using DevExpress.Printing;
     using DevExpress.Xpf.Ribbon;
     using Color = System.Windows.Media.Color;
     using ColorConverter = System.Windows.Media.ColorConverter;
@@ -24,17 +17,14 @@ namespace Audit
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using System.Windows.Threading;
-    using DailyLog = Models.DailyLog;
-    using EZMetrology.DRM.EzKey;
     using Audit.Data;
-    using CalvoMex;
     using EZMetrology.EZAnything.Data;
+    using EZMetrology;
     using EZMetrology.EZAnything;
-    using EZMetrology.MVVM;
     using MahApps.Metro.Controls;
     using System.Windows.Markup;
     using EZMetrology.DRM;
-    using EZMetrology.Utilities;
+    using static EZMetrology.DRM.EzKey;
     using System.IO.Ports;
     using System.Windows.Forms;
     using Path = System.IO.Path;
@@ -46,8 +36,6 @@ namespace Audit
     using System.Threading;
     using Audit.Data.ViewModels;
     using DevExpress.Xpf.Charts;
-    using Audit.Data.Views;
-    using Audit.SoftwareReset;
     using DevExpress.Utils;
     using DevExpress.Xpf.Editors;
     using ComboBoxEdit = DevExpress.Xpf.Editors.ComboBoxEdit;

@@ -2,6 +2,7 @@ using Audit.Converters;
 using Audit.Data.ViewModels;
 using DevExpress.Xpf.Core;
 using EZMetrology.EZAnything;
+using EZMetrology;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
 using MoreLinq;

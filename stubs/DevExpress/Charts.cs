@@ -109,7 +109,7 @@ namespace DevExpress.Xpf.Charts
 
     public class ConstantLine
     {
-        public double Value { get; set; }
+        public object Value { get; set; }
         public bool Visible { get; set; } = true;
         public ContentControl Title { get; } = new ContentControl();
     }

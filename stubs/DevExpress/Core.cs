@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Xpf.Core: DXWindow and the tab control are the WPF types they extend
 // (plain stand-in); DXMessageBox hands on to WPF's MessageBox and ThemeManager records the theme
-// chosen for an element (working replacements); and DevExpress.Mvvm's ViewModelBase (property change).
+// chosen for an element (working replacements).
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -63,15 +63,5 @@ namespace DevExpress.Xpf.Core
         public static void SetThemeName(DependencyObject element, string themeName) => element.SetValue(ThemeNameProperty, themeName);
 
         public static void SetTheme(DependencyObject element, Theme theme) => SetThemeName(element, theme?.Name);
-    }
-}
-
-namespace DevExpress.Mvvm
-{
-    public abstract class ViewModelBase : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }

@@ -11,6 +11,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
 using EZMetrology.Collections;
+using EZMetrology;
 using DevExpress.Xpf.Core;
 using System.ComponentModel;
 using EZMetrology.EZAnything;

@@ -8,13 +8,11 @@ using System.Data.Entity;
 using MoreLinq;
 using DevExpress.Xpf.Core;
 
-using EZMetrology.MVVM;
 using EZMetrology.EZAnything.Data;
 using EZMetrology.EZAnything.Data.Models;
 using System.Data.Entity.Validation;
 using System.Windows;
 using Audit.CustomDialogs;
-using EZMetrology.EZAnything.Data.Contexts;
 
 namespace Audit.Data.ViewModels
 {
