@@ -1,7 +1,6 @@
 // Stand-in for DevExpress.Xpf.Core: DXWindow and the tab control are the WPF types they extend
 // (plain stand-in); DXMessageBox hands on to WPF's MessageBox and ThemeManager records the theme
 // chosen for an element (working replacements).
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 

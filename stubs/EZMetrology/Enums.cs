@@ -1,6 +1,6 @@
 // Stand-in for the device maker's libraries (working replacement): the enums the program names,
-// one member per meaning. Spellings the callers use otherwise are listed for mending in
-// notes/ezm-mends.md. UnitsOfMeasurement starts with the speed units in the order of the speed
+// one member per meaning (the callers that spelled a value otherwise read these members).
+// UnitsOfMeasurement starts with the speed units in the order of the speed
 // combo box, whose index the code casts to the enum.
 namespace EZMetrology.EZAnything.Data
 {
