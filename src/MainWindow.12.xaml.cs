@@ -516,7 +516,7 @@ namespace Audit
             }
             else
             {
-                AlertQueue.Enqueue(new AlertInfo() { Title = "Cannot delete a Door while in an active session.", Caption = "Attention", ButtonOptions = MessageBoxButton.OK });
+                AlertQueue.Enqueue(new AlertInfo() { Title = "Attention", Caption = "Cannot delete a Door while in an active session.", ButtonOptions = MessageBoxButton.OK });
             }
         }
 
