@@ -1,4 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Media.Animation;
+using Audit.Converters;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Core;
@@ -7,6 +15,8 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
+using EZMetrology.EZAnything.Data;
+using MoreLinq;
 
 namespace Audit
 {
@@ -84,6 +94,7 @@ namespace Audit
         internal BarButtonItem deselectAllVehiclesButton = new BarButtonItem();
         internal BarButtonItem invertselectedvehicles = new BarButtonItem();
         internal BarSubItem ManageVehicles = new BarSubItem();
+        internal BarButtonItem BtnEditSelectedVehicles = new BarButtonItem();
         internal BarButtonItem BtnExportSelectedVehicles = new BarButtonItem();
         internal BarButtonItem BtnArchiveSelectedVehicles = new BarButtonItem();
         internal BarButtonItem BtnDeleteSelectedVehicles = new BarButtonItem();
@@ -110,6 +121,8 @@ namespace Audit
 
         internal RibbonPage pgSettings = new RibbonPage();
         internal BarButtonItem softwareButton = new BarButtonItem();
+        internal BarButtonItem UserSettingsButton = new BarButtonItem();
+        internal BarButtonItem aboutButton = new BarButtonItem();
 
         /// <summary>
         /// dockManager handles both DockItemHidden and DockItemClosed, so a panel that leaves the
@@ -341,12 +354,12 @@ namespace Audit
         /// <summary>
         /// Every control is built by its field initializer, and those run before any constructor
         /// body, so every subscription below finds a live object. Calling this a second time would
-        /// subscribe every handler twice, add a second header to each settings grid and replace
-        /// every chart legend.
+        /// fail in ComposeWindow, whose resources and children are already in place.
         /// </summary>
         private void InitializeComponent()
         {
             mainWindow = this;
+            ComposeWindow();
             mainWindow.Closing += DXRibbonWindow_Closing;
             mainWindow.KeyUp += mainWindow_KeyUp;
             mainWindow.Loaded += mainWindow_Loaded;
@@ -397,6 +410,7 @@ namespace Audit
             BtnArchiveSelectedVehicles.ItemClick += ArchiveSelectedVehicles_Click;
             BtnDeleteSelectedVehicles.ItemClick += DeleteSelectedVehicles_Click;
             BtnImportVehicles.ItemClick += ImportDatabaseFile_Click;
+            BtnEditSelectedVehicles.ItemClick += btnEditSelectedVehicles_Click;
             btnSelectAllMeasurements.ItemClick += selectAllMeasurements_Click;
             btnSelectNoMeasurements.ItemClick += selectNoMeasurements_Click;
             btnInvertSelected.ItemClick += invertSelectedMeasurements_Click;
@@ -417,14 +431,19 @@ namespace Audit
 
             // Settings page
             softwareButton.ItemClick += softwareButton_ItemClick;
+            UserSettingsButton.ItemClick += UserSettingsButton_ItemClick;
+            aboutButton.ItemClick += aboutButton_ItemClick;
 
             // Docking
             dockManager.ShowingMenu += GridContextMenuShowing;
             dockManager.DockItemHidden += Trythishandler;
             dockManager.DockItemClosed += dockManager_DockItemClosed;
 
+            // Device list
+            ezDevicesListView.MouseDoubleClick += DoubleClickEzDevice;
+
             // General device settings
-            AddSettingsHeader(generalGrid);
+            AddSettingsHeader(generalGrid, "General");
             connectionTypeComboBox.GotFocus += DeviceSettingsItems_GotFocus;
             connectionTypeComboBox.PopupClosed += ComboBoxEdit_PopupClosed;
             connectionTypeComboBox.EditValueChanged += ezpressureUnitsCombobox_EditValueChanged;
@@ -432,7 +451,7 @@ namespace Audit
             hideSettingsCheckbox.EditValueChanged += hideSettingsCheckbox_EditValueChanged;
 
             // Speed settings
-            AddSettingsHeader(ezspeedSettingsGrid);
+            AddSettingsHeader(ezspeedSettingsGrid, "EZ Speed");
             ezspeedUpperToleranceEditor.GotFocus += DeviceSettingsItems_GotFocus;
             ezspeedUpperToleranceEditor.LostFocus += ezspeedUpperToleranceEditor_LostFocus;
             ezspeedUpperToleranceEditor.Spin += EditArrows_click;
@@ -470,14 +489,14 @@ namespace Audit
             ezspeedUnitsCombobox.EditValueChanged += ezspeedUnitsCombobox_EditValueChanged;
 
             // Pressure settings
-            AddSettingsHeader(ezpressureSettingsGrid);
+            AddSettingsHeader(ezpressureSettingsGrid, "EZ Pressure");
             ezpressureUnitsCombobox.GotFocus += DeviceSettingsItems_GotFocus;
             ezpressureUnitsCombobox.PopupClosed += ComboBoxEdit_PopupClosed;
             ezpressureUnitsCombobox.KeyDown += ComboBoxEdit_KeyDown;
             ezpressureUnitsCombobox.EditValueChanged += ezpressureUnitsCombobox_EditValueChanged;
 
             // Energy settings
-            AddSettingsHeader(ezenergySettingsGrid);
+            AddSettingsHeader(ezenergySettingsGrid, "EZ Energy");
             ezenergyUpperToleranceEditor.GotFocus += DeviceSettingsItems_GotFocus;
             ezenergyUpperToleranceEditor.LostFocus += ezenergyUpperToleranceEditor_LostFocus;
             ezenergyUpperToleranceEditor.KeyDown += SpinEditTextBox_KeyDown;
@@ -530,6 +549,7 @@ namespace Audit
             ezenergyModeCombobox.PopupClosed += ComboBoxEdit_PopupClosed;
             ezenergyModeCombobox.KeyDown += ComboBoxEdit_KeyDown;
             ezenergyModeCombobox.EditValueChanged += ezenergyModeCombobox_EditValueChanged;
+            ezenergyModeCombobox.SelectedIndexChanged += ezenergyModeCombobox_SelectedIndexChanged;
 
             ezenergyForceUnitsCombobox.GotFocus += DeviceSettingsItems_GotFocus;
             ezenergyForceUnitsCombobox.KeyDown += ComboBoxEdit_KeyDown;
@@ -596,17 +616,330 @@ namespace Audit
         }
 
         /// <summary>
-        /// Each call adds one new, empty header TextBlock as the grid's last child, so a grid gets
-        /// one header per call. With no Grid.Row or Grid.Column set, it sits in row 0, column 0 and
-        /// shares that cell with any other child placed there.
+        /// Puts the named controls together as MainWindow.xaml would: each is registered under its
+        /// field's name in the window's name scope, and the resources, content, ribbon, dock panels,
+        /// settings grids, charts, grids and status bar are filled in. It runs before any handler
+        /// is subscribed, so choosing the time curve here reaches no handler.
         /// </summary>
-        private void AddSettingsHeader(Grid settingsGrid)
+        private void ComposeWindow()
         {
-            var header = new TextBlock();
+            NameScope.SetNameScope(this, new NameScope());
+            foreach (var field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (field.GetValue(this) is IFrameworkInputElement element)
+                {
+                    element.Name = field.Name;
+                    RegisterName(field.Name, element);
+                }
+            }
+
+            // Resources: the status text fades out after five seconds; the time cell shows the row's
+            // time stamp.
+            var hide = new DoubleAnimation(1, 0, TimeSpan.FromSeconds(1)) { BeginTime = TimeSpan.FromSeconds(5) };
+            Storyboard.SetTargetProperty(hide, new PropertyPath(OpacityProperty));
+            Resources.Add("sbHideAnimation", new Storyboard { Children = { hide } });
+            var timeStamp = new FrameworkElementFactory(typeof(TextBlock));
+            timeStamp.SetBinding(TextBlock.TextProperty, new Binding("TimeStamp"));
+            Resources.Add("DateTimeCellTemplate", new DataTemplate { VisualTree = timeStamp });
+
+            void Add<T>(ICollection<T> to, params T[] items) => items.ForEach(to.Add);
+            TControl Items<TControl>(TControl control, params object[] items) where TControl : ItemsControl
+            {
+                items.ForEach(item => control.Items.Add(item));
+                return control;
+            }
+            TPanel Fill<TPanel>(TPanel panel, params UIElement[] children) where TPanel : Panel
+            {
+                children.ForEach(child => panel.Children.Add(child));
+                return panel;
+            }
+            StackPanel Bar(params UIElement[] children) => Fill(new StackPanel { Orientation = Orientation.Horizontal }, children);
+            TControl With<TControl>(TControl control, object content) where TControl : ContentControl
+            {
+                control.Content = content;
+                return control;
+            }
+            Grid Rows(Grid grid, int starRow, params UIElement[] rows)
+            {
+                for (int i = 0; i < rows.Length; i++)
+                {
+                    grid.RowDefinitions.Add(new RowDefinition { Height = i == starRow ? new GridLength(1, GridUnitType.Star) : GridLength.Auto });
+                    Grid.SetRow(rows[i], i);
+                    grid.Children.Add(rows[i]);
+                }
+                return grid;
+            }
+            // Row 0 of a settings grid is left to the header that AddSettingsHeader adds.
+            void Settings(Grid grid, params (string Label, UIElement Editor)[] rows)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                grid.RowDefinitions.Add(new RowDefinition());
+                foreach (var (label, editor) in rows)
+                {
+                    var text = new TextBlock { Text = label };
+                    Grid.SetRow(text, grid.RowDefinitions.Count);
+                    Grid.SetRow(editor, grid.RowDefinitions.Count);
+                    Grid.SetColumn(editor, 1);
+                    grid.RowDefinitions.Add(new RowDefinition());
+                    Fill(grid, text, editor);
+                }
+            }
+            TItem Text<TItem>(TItem item, string content) where TItem : BarItem
+            {
+                item.Content = content;
+                return item;
+            }
+            BarSubItem Menu(BarSubItem menu, string content, params BarItem[] items)
+            {
+                Add(menu.Items, items);
+                return Text(menu, content);
+            }
+            RibbonPageGroup Group(RibbonPageGroup group, string caption, params BarItem[] items)
+            {
+                group.Caption = caption;
+                Add(group.Items, items);
+                return group;
+            }
+            RibbonPage Page(RibbonPage page, string caption, params RibbonPageGroup[] groups)
+            {
+                page.Caption = caption;
+                Add(page.Groups, groups);
+                return page;
+            }
+            LayoutPanel Pane(LayoutPanel panel, string caption, object content)
+            {
+                panel.Caption = caption;
+                return With(panel, content);
+            }
+            DXTabItem Tab(DXTabItem tab, string header, object content)
+            {
+                tab.Header = header;
+                return With(tab, content);
+            }
+            TSeries Named<TSeries>(TSeries series, string name) where TSeries : Series
+            {
+                series.DisplayName = name;
+                return series;
+            }
+            ConstantLine Line(ConstantLine line, string title)
+            {
+                line.Title.Content = title;
+                return line;
+            }
+            // Every points chart holds its four series in this order, under the names SetupChart
+            // looks up.
+            XYDiagram2D Points(AxisTitle title, PointSeries2D[] series, Strip strip = null, params ConstantLine[] lines)
+            {
+                var diagram = new XYDiagram2D { AxisY = { Title = title } };
+                var names = new[] { "Assumed Closed", "Closed", "Lowest Closed", "Unclosed" };
+                for (int i = 0; i < series.Length; i++)
+                {
+                    diagram.Series.Add(Named(series[i], names[i]));
+                }
+                if (strip != null)
+                {
+                    diagram.AxisY.Strips.Add(strip);
+                }
+                Add(diagram.AxisY.ConstantLines, lines);
+                return diagram;
+            }
+
+            // Ribbon
+            Add(mainRibbonControl.Pages,
+                Page(pgDevices, "Devices",
+                    Group(searchRibbonGroup, "Search", Text(searchForDevicesButton, "Search"), Text(addWifiDeviceButton, "Add Wi-Fi Device"), Text(removeselected, "Remove Device")),
+                    Group(connectionRibbonGroup, "Connection", Text(connectAllDevicesButton, "Connect All"), Text(barcodeReaderButton, "Barcode Reader"))),
+                Page(deviceRibbonPage, "Vehicle",
+                    Group(new RibbonPageGroup(), "Vehicle", Text(createVehicleButton, "New Vehicle"),
+                        Menu(doorLocationMenu, "Door Location", Text(leftFrontButton, "Left Front Door"), Text(leftRearButton, "Left Rear Door"),
+                            Text(rightFrontButton, "Right Front Door"), Text(rightRearButton, "Right Rear Door"), Text(hoodButton, "Hood"), Text(trunkButton, "Trunk"),
+                            Text(leftFrontWindowButton, "Left Front Window"), Text(leftRearWindowButton, "Left Rear Window"),
+                            Text(rightFrontWindowButton, "Right Front Window"), Text(rightRearButtonWindow, "Right Rear Window")),
+                        Text(toggleSessionButton, "Start Session"), Text(downloadDataButton, "Download Data"), Text(recordDataButton, "Record Data"))),
+                Page(pgReporting, "Reporting",
+                    Group(new RibbonPageGroup(), "Export",
+                        Menu(exportVehiclesButton, "Export Vehicles", Text(exportVehiclesCsvButton, "CSV"), Text(exportVehiclesExcelButton, "Excel")),
+                        Menu(exportMeasurementsButton, "Export Measurements", Text(exportMeasurementsCsvButton, "CSV"), Text(exportMeasurementsExcelButton, "Excel")),
+                        Menu(exportCurrentGraphButton, "Export Graph", Text(exportCurrentGraphPngButton, "Image"), Text(exportCurrnetGraphCopyButton, "Copy"),
+                            Text(exportCurrnetGraphCsvButton, "CSV"), Text(exportCurrnetGraphExcelButton, "Excel")))),
+                Page(pgDatabase, "Database",
+                    Group(new RibbonPageGroup(), "Vehicles",
+                        Menu(VehicleSelection, "Select Vehicles", Text(selectAllVehiclesButton, "All"), Text(deselectAllVehiclesButton, "None"), Text(invertselectedvehicles, "Invert")),
+                        Menu(ManageVehicles, "Manage Vehicles", Text(BtnEditSelectedVehicles, "Manage Locations"), Text(BtnExportSelectedVehicles, "Export"),
+                            Text(BtnArchiveSelectedVehicles, "Archive"), Text(BtnDeleteSelectedVehicles, "Delete"), Text(BtnImportVehicles, "Import"))),
+                    Group(new RibbonPageGroup(), "Measurements",
+                        Menu(MeasurementSelection, "Select Measurements", Text(btnSelectAllMeasurements, "All"), Text(btnSelectNoMeasurements, "None"), Text(btnInvertSelected, "Invert")),
+                        Menu(managemeasurmentsbtn, "Manage Measurements", Text(BtnEditSelectedMeasurements, "Reassign"), Text(BtnDeleteSelectedMeasurements, "Delete")))),
+                Page(pgView, "View",
+                    Group(new RibbonPageGroup(), "Panels", Text(ToggleDevicesViewButton, "Devices"), Text(ToggleVehiclesViewButton, "Vehicles"),
+                        Text(ToggleMeasurementsViewButton, "Measurements"), Text(ToggleGraphsViewButton, "Graphs"), Text(ToggleActiveVehicleViewButton, "Active Vehicle"),
+                        Text(setDefaultLayoutButton, "Default Layout")),
+                    Group(new RibbonPageGroup(), "Measurements", Text(ToggleshowActiveOnlyButton, "Active Door"), Text(viewNoneButton, "None"), Text(viewAllButton, "All"),
+                        Text(ToggleAutoUpdateMeasurementsButton, "Auto Update"))),
+                Page(pgSettings, "Settings",
+                    Group(new RibbonPageGroup(), "Settings", Text(softwareButton, "Software"), Text(UserSettingsButton, "Theme"), Text(aboutButton, "About"))));
+
+            // Devices panel: the settings grids, with combo box items in the order of the enums
+            // their indexes are cast to, and the device list, with the connection progress above it
+            // and the message below
+            Items(connectionTypeComboBox, ConnectionTypes.Bluetooth, ConnectionTypes.Wifi);
+            Items(ezspeedUnitsCombobox, UnitsOfMeasurement.Mm, UnitsOfMeasurement.M, UnitsOfMeasurement.Feet);
+            Items(ezpressureUnitsCombobox, UnitsOfMeasurement.Mbar, UnitsOfMeasurement.Pascal, UnitsOfMeasurement.Mmhg, UnitsOfMeasurement.MmH2O);
+            Items(ezenergyModeCombobox, DeviceMode.Displacement, DeviceMode.Thickness, DeviceMode.Speed, DeviceMode.Energy, DeviceMode.CoF);
+            Items(ezenergyForceUnitsCombobox, UnitsOfMeasurement.Newton, UnitsOfMeasurement.LbForce, UnitsOfMeasurement.KgForce);
+            Items(ezenergySpeedUnitsCombobox, UnitsOfMeasurement.Mm, UnitsOfMeasurement.M, UnitsOfMeasurement.Feet, UnitsOfMeasurement.Deg);
+            Settings(generalGrid, ("Connection", connectionTypeComboBox), ("Hide settings", hideSettingsCheckbox));
+            Settings(ezspeedSettingsGrid, ("Upper tolerance", ezspeedUpperToleranceEditor), ("Upper warning", ezspeedUpperWarningToleranceEditor),
+                ("Lower warning", ezspeedLowerWarningToleranceEditor), ("Lower tolerance", ezspeedLowerToleranceEditor), ("Gap tolerance", ezspeedGapToleranceEditor),
+                ("Units", ezspeedUnitsCombobox));
+            Settings(ezpressureSettingsGrid, ("Units", ezpressureUnitsCombobox));
+            Settings(ezenergySettingsGrid, ("Upper tolerance", ezenergyUpperToleranceEditor), ("Upper warning", ezenergyUpperWarningToleranceEditor),
+                ("Lower warning", ezenergyLowerWarningToleranceEditor), ("Lower tolerance", ezenergyLowerToleranceEditor), ("Max angle", ezenergyMaxAngleEditor),
+                ("Gap tolerance", ezenergyGapToleranceEditor), ("Radius", ezenergyRadiusEditor), ("Multimode angle", ezEnergyMultimodeEditor), ("Mode", ezenergyModeCombobox),
+                ("Force units", ezenergyForceUnitsCombobox), ("Speed units", ezenergySpeedUnitsCombobox));
+            connectionProgressBar.IsIndeterminate = true;
+            connectionProgressBar.Height = 35;
+            connectionProgressBar.VerticalAlignment = VerticalAlignment.Top;
+            connectionMessageTextBlock.VerticalAlignment = VerticalAlignment.Bottom;
+            connectionProgressBar.Visibility = connectionMessageTextBlock.Visibility = Visibility.Collapsed;
+            ezDevicesListView.Margin = new Thickness(0, 0, 0, 35);
+            ezDevicesListView.View = new GridView
+            {
+                Columns =
+                {
+                    new GridViewColumn { Header = "Device", DisplayMemberBinding = new Binding("Name") },
+                    new GridViewColumn { Header = "Status", DisplayMemberBinding = new Binding("ConnectionStatus") }
+                }
+            };
+            Items(devicesTabControl,
+                Tab(devicesOverviewTab, "Devices", Fill(new Grid(), connectionProgressBar, connectionMessageTextBlock, ezDevicesListView)),
+                Tab(devicesSettingsTab, "Settings", new ScrollViewer { Content = Fill(mainSettingsGrid, generalGrid, ezspeedSettingsGrid, ezpressureSettingsGrid, ezenergySettingsGrid) }));
+
+            // Charts
+            ezSpeedChart.Diagram = Points(speedTitle, new[] { assumedclosedpointseries, closepointseries, lowestclosedpointseries, unclosedpointseries },
+                ezEnergyGapToleranceStrip, Line(upperToleranceSpeedLine, "Upper Tolerance"), Line(upperWarningSpeedLine, "Upper Warning"),
+                Line(lowerWarningSpeedLine, "Lower Warning"), Line(lowerToleranceSpeedLine, "Lower Tolerance"), ezEnergyCurrentGapLine, ezEnergyHighestNotClosedLine, ezEnergylowestClosedLine);
+            ezenergyEnergyChart.Diagram = Points(null, new[] { energyAssumedClosedSeries, energyClosedSeries, energyLowestClosedSeries, energyUnclosedSeries },
+                energyGapToleranceStrip, Line(upperToleranceEnergyLine, "Upper Tolerance"), Line(upperWarningEnergyLine, "Upper Warning"),
+                Line(lowerWarningEnergyLine, "Lower Warning"), Line(lowerTolerenceEnergyLine, "Lower Tolerance"), Line(maxAngleEnergyLine, "Max Angle"),
+                energyCurrentGapLine, energyHighestNotClosedLine, energyLowestClosedLine);
+            ezEnergySpeedChart.Diagram = Points(ezenergySpeedTitle, new[] { ESassumedclosedpointseries, ESclosepointseries, ESlowestclosedpointseries, ESunclosedpointseries });
+            ezEnergyForceChart.Diagram = Points(ezenergyForceTitle, new[] { EFassumedclosedpointseries, EFclosepointseries, EFlowestclosedpointseries, EFunclosedpointseries });
+            // The four pressure series take their gauges' names when a curve is shown.
+            pressureDiagram.AxisY.Title = pressureTitle;
+            Add(pressureDiagram.AxisY.ConstantLines, pressurePeak1Line, pressureVacuum1Line, pressurePeak2Line, pressureVacuum2Line,
+                pressurePeak3Line, pressureVacuum3Line, pressurePeak4Line, pressureVacuum4Line);
+            Add(pressureDiagram.Series, pressureSeries1, pressureSeries2, pressureSeries3, pressureSeries4);
+            ezPressureChart.Diagram = pressureDiagram;
+            forceTitle.Content = "Force";
+            speedAxis.Title = energySpeedTitle;
+            energyForceDiagram.SecondaryAxesY.Add(speedAxis);
+            energyForceDiagram.AxisX.Title = bottomtitle;
+            energyForceDiagram.AxisX.CrosshairAxisLabelOptions = crosshairEnergyCurve;
+            energyForceDiagram.AxisY.Title = forceTitle;
+            Add(energyForceDiagram.Series, Named(energyForceSeries, "Force"), Named(energySpeedSeries, "Speed"),
+                Named(averagedForceSeries, "Average Force"), Named(averageSpeedSeries, "Average Speed"));
+            ezenergyEnergyForceChart.Diagram = energyForceDiagram;
+
+            // Graphs panel: the tabs in the order the export handlers number them
+            foreach (var axisOption in new[] { ezSpeedAxisOptionComboBox, ezenergyEnergyAxisOptionComboBox, ezEnergySpeedAxisOptionComboBox, ezEnergyForceAxisOptionComboBox })
+            {
+                Items(axisOption, "Vehicle", "Location");
+            }
+            Items(cmbcurvetime, With(Time, "Time"), With(Angle, "Angle")).SelectedIndex = 0;
+            pressureSeries1TextBlock.Text = "Series colors";
+            Items(graphTabControl,
+                Tab(defaulttab, "Graphs", Fill(defaulttabgrid, new TextBlock { Text = "No data to graph" })),
+                Tab(speedPointsGraphTab, "Speed", Rows(speedPointsGraphGrid, 1,
+                    Bar(ezSpeedAxisOptionComboBox, With(showToleranceLinesCheckbox, "Tolerance lines"), With(showActiveMeasurementsCheckbox, "Active door only")), ezSpeedChart)),
+                Tab(pressureCurveGraphTab, "Pressure Curve", Rows(new Grid(), 1,
+                    Bar(pressureSeries1TextBlock, pressureSeries1ColorPicker, pressureSeries2ColorPicker, pressureSeries3ColorPicker, pressureSeries4ColorPicker,
+                        With(togglePressureLinesCheckbox, "Peak and vacuum lines"), With(ResetDefaulZoom, "Reset zoom")), ezPressureChart)),
+                Tab(energyPointsGraphTab, "Energy", Rows(new Grid(), 1,
+                    Bar(ezenergyEnergyAxisOptionComboBox, With(showEnergyToleranceLinesCheckbox, "Tolerance lines"), With(showEnergyActiveMeasurementsCheckbox, "Active door only")),
+                    ezenergyEnergyChart)),
+                Tab(energyCurveGraphTab, "Energy Curve", Rows(new Grid(), 1,
+                    Bar(new TextBlock { Text = "Moving average" }, averageForceSpeedEditor, With(btnresetforcecurvezoom, "Reset zoom"), With(lblcurvetime, "Curve by"), cmbcurvetime),
+                    ezenergyEnergyForceChart)),
+                Tab(energyspeedgraphtab, "Energy Speed", Rows(energySpeedPointsGraphGrid, 1,
+                    Bar(ezEnergySpeedAxisOptionComboBox, With(showESActiveMeasurementsCheckbox, "Active door only")), ezEnergySpeedChart)),
+                Tab(energyforcegraphtab, "Energy Force", Rows(energyForcePointsGraphGrid, 1,
+                    Bar(ezEnergyForceAxisOptionComboBox, With(showEFActiveMeasurementsCheckbox, "Active door only")), ezEnergyForceChart)));
+
+            // Measurement and location grids. The delete columns have no header, so the column
+            // visibility passes, which skip headerless columns, never hide them.
+            measurementGrid.View = measurementTableView;
+            colDelete.Name = "colDelete";
+            colDelete.EditSettings = new ButtonEditSettings { Buttons = { deleteMeasurementButton } };
+            colDelete.AllowPrinting = false;
+            measurementGrid.Columns.Add(colDelete);
+            var active = new FrameworkElementFactory(typeof(RadioButton));
+            active.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IsActive") { Mode = BindingMode.OneWay });
+            // Selecting follows the click, so a row drawn with IsActive already set does not run it.
+            active.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(ActiveVehicle_Selected));
+            active.AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(ActiveVehicle_Unselected));
+            var viewedIcon = new FrameworkElementFactory(typeof(Image));
+            viewedIcon.SetBinding(Image.SourceProperty, new Binding("IsViewed") { Converter = new BoolToIconConverter() });
+            var viewed = new FrameworkElementFactory(typeof(Button));
+            viewed.AppendChild(viewedIcon);
+            viewed.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(IsViewed_Clicked));
+            deleteButton.Buttons.Add(deleteLocationButton);
+            locationsGrid.View = locationTableView;
+            Add(locationsGrid.Columns,
+                new GridColumn { FieldName = "IsSelected", Header = "Selected" },
+                new GridColumn { FieldName = "IsActive", Header = "Active", CellTemplate = new DataTemplate { VisualTree = active } },
+                new GridColumn { FieldName = "IsViewed", Header = "Viewed", CellTemplate = new DataTemplate { VisualTree = viewed } },
+                new GridColumn { FieldName = "Vehicle.Name", Header = "Vehicle" },
+                new GridColumn { FieldName = "Name", Header = "Door" },
+                new GridColumn { FieldName = "TimeStamp", Header = "Date" },
+                new GridColumn { FieldName = "LowestClosedSpeedCopy", Header = "Lowest Closed Speed" },
+                new GridColumn { FieldName = "SpeedGapValueCopy", Header = "Speed Gap" },
+                new GridColumn { FieldName = "LowestClosedEnergyCopy", Header = "Lowest Closed Energy" },
+                new GridColumn { FieldName = "EnergyGapValueCopy", Header = "Energy Gap" },
+                new GridColumn { EditSettings = deleteButton, AllowPrinting = false });
+
+            // Dock panels
+            ActiveDoorVehicle.Text = "No Active Vehicle";
+            ActiveDoorLocation.Text = "No Active Door";
+            dockManager.LayoutRoot = Items(DockLayout,
+                Pane(ezDevicesDock, "Devices", devicesTabControl),
+                Pane(graphDock, "Graphs", graphTabControl),
+                Pane(ActiveVehicleDock, "Active Vehicle", Fill(new StackPanel(), ActiveDoorImage, ActiveDoorVehicle, ActiveDoorLocation, lblUserMessage)),
+                Pane(measurementsDock, "Measurements", measurementGrid),
+                Pane(vehiclesDock, "Vehicles", locationsGrid));
+
+            // Status bar: the message, then the three progress displays; the code shows the
+            // first two while it works.
+            progressControl.Orientation = Orientation.Horizontal;
+            progressControl.Visibility = progressBarGrid.Visibility = Visibility.Collapsed;
+            progressBarGrid.Width = manualBarGrid.Width = 200;
+            Items(StatusBarControl, statusBarText, Fill(progressControl, progressRing, progressTextblock),
+                Fill(progressBarGrid, downloadProgressBar, progressBarTextBlock), Fill(manualBarGrid, manualProgressBar, manualBarTextBlock));
+
+            // Content: the loading overlay over the audit grid (ribbon, docks, status bars)
+            LoadingGrid.Visibility = Visibility.Hidden;
+            loadingtxtandbtn.Visibility = LoadingTxt.Visibility = Visibility.Collapsed;
+            loadingtxtandbtn.VerticalAlignment = LoadingTxt.VerticalAlignment = VerticalAlignment.Center;
+            Fill(LoadingGrid, Fill(loadingtxtandbtn, lbltxtandbtn, With(btnCancelImport, "Cancel Import")), Fill(LoadingTxt, lbljusttxt));
+            Content = Fill(new Grid(), Rows(RealAuditGrid, 1, mainRibbonControl, dockManager, StatusBarControl, RibbonControl), LoadingGrid);
+        }
+
+        /// <summary>
+        /// Each call adds one new header TextBlock, in a Border as the grid's last child, so a grid
+        /// gets one header per call. The Border sits in row 0 across both columns, the row that
+        /// ComposeWindow keeps free for it.
+        /// </summary>
+        private void AddSettingsHeader(Grid settingsGrid, string text)
+        {
+            var header = new TextBlock { Text = text };
             // Mouse-up on any of the four settings headers goes to this one handler, so anything
-            // specific to a grid has to come from the sender.
+            // specific to a grid has to come from the sender. It toggles the grid's rows only for
+            // a header held in a Border whose parent is the grid.
             header.MouseUp += RowDefinition_MouseUp;
-            settingsGrid.Children.Add(header);
+            var border = new Border { Child = header };
+            Grid.SetColumnSpan(border, 2);
+            settingsGrid.Children.Add(border);
         }
 
         /// <summary>

@@ -74,11 +74,13 @@ namespace DevExpress.Xpf.Ribbon
 
     public class RibbonPage : FrameworkContentElement
     {
+        public string Caption { get; set; }
         public ObservableCollection<RibbonPageGroup> Groups { get; } = new ObservableCollection<RibbonPageGroup>();
     }
 
     public class RibbonPageGroup : FrameworkContentElement
     {
+        public string Caption { get; set; }
         public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
     }
 
