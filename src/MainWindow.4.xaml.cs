@@ -199,7 +199,7 @@ namespace Audit
 
             showEnergyToleranceLinesCheckbox.IsChecked = App.SessionSettings.ShowEzenergyToleranceLines;
 
-            showEnergyActiveMeasurementsCheckbox.IsChecked = App.SessionSettings.ShowActiveDoorOnlyInEnergySpeedGraph;
+            showEnergyActiveMeasurementsCheckbox.IsChecked = App.SessionSettings.ShowActiveDoorOnlyInEnergyGraph;
             // The energy chart subscribes only while active-door-only is off for the energy graph.
             if (!App.SessionSettings.ShowActiveDoorOnlyInEnergyGraph) mainViewModel.CompleteMeasurementsViewModel.CurrentEnergyGraphData.CollectionChanged += CurrentEnergyGraphData_CollectionChanged;
 

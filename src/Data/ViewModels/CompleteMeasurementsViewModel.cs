@@ -433,7 +433,7 @@ namespace Audit.Data.ViewModels {
             }
 
             if (measurements.Any(m => m.EZDevice_Type == DeviceType.EZEnergy && m.Type == MeasurementType.Speed)) {
-                if (App.SessionSettings.ShowActiveDevicesOnly) {
+                if (App.SessionSettings.ShowActiveDoorOnlyInEnergySpeedGraph) {
 
                     IEnumerable<Measurement> addedMeasurements = measurements.Where(
                         m => m.Type == MeasurementType.Speed && m.Location.IsViewed && m.EZDevice_Type == DeviceType.EZEnergy);
@@ -467,7 +467,7 @@ namespace Audit.Data.ViewModels {
             }
 
             if (measurements.Any(m => m.EZDevice_Type == DeviceType.EZEnergy && m.Type == MeasurementType.Force)) {
-                if (App.SessionSettings.ShowActiveDevicesOnly) {
+                if (App.SessionSettings.ShowActiveDoorOnlyInEnergyForceGraph) {
 
                     IEnumerable<Measurement> addedMeasurements = measurements.Where(
                         m => m.Type == MeasurementType.Force && m.Location.IsViewed &&

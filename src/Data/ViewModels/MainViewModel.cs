@@ -868,7 +868,7 @@ namespace Audit.Data.ViewModels
                                 m => m.Type == MeasurementType.EnergySpeed);
                 var deletedEnergyForce =
                                 cm.Measurements.Where(
-                                m => m.Type == MeasurementType.EnergyForce);
+                                m => m.Type == MeasurementType.Force);
 
                 Application.Current.Dispatcher.Invoke(delegate
                 {
@@ -908,7 +908,7 @@ namespace Audit.Data.ViewModels
                                 m => m.Type == MeasurementType.EnergySpeed);
                 var deletedEnergyForce =
                                 cm.Measurements.Where(
-                                m => m.Type == MeasurementType.EnergyForce);
+                                m => m.Type == MeasurementType.Force);
 
                 Application.Current.Dispatcher.Invoke(delegate
                 {
