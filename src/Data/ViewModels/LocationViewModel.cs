@@ -710,6 +710,7 @@ namespace Audit.Data.ViewModels
                                 System.Windows.Threading.DispatcherPriority.Normal,
                                 new Action(() =>
                                 {
+                                    OnNotifyUserAddedVinTwice(this, new EventArgs());
                                 }));
                             return Result.Ok;
                         }
