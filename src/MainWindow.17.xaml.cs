@@ -107,7 +107,7 @@ namespace Audit
                     }
                     mainViewModel.Connect.Select(device).SetUpperWarning(alertVal);
                     EnableSplashScreen(true);
-                    mainViewModel.Connect.Select(device).SendUpperTolerance();
+                    mainViewModel.Connect.Select(device).SendTolerances(false);
                     await Task.Delay(500);
                     EnableSplashScreen(false);
                     Console.WriteLine(device.Name);
