@@ -157,7 +157,7 @@ namespace Audit
             foreach (var device in listDevices.DistinctBy(m => m.Name))
             {
                 // This guard only catches a column whose FieldName is the bare device Name, which
-                // only the Speedometer case creates. For EZMeterIII and AEXMeter the field names
+                // only the EZSpeed case creates. For EZEnergy and EZPressure the field names
                 // carry a suffix, so their own inner checks are what stop duplicates on a repeat
                 // call.
                 if (measurementGrid.Columns.FirstOrDefault(c => c.FieldName == device.Name) == null)
@@ -166,7 +166,7 @@ namespace Audit
                     // adds nothing beyond the general columns.
                     switch (device.Type)
                     {
-                        case EZMetrology.EZAnything.Data.DeviceType.EZMeterIII:
+                        case EZMetrology.EZAnything.Data.DeviceType.EZEnergy:
                             {
                                 // All four result columns are added together, and only when none
                                 // of them exists yet. If only some of them are present, none are
@@ -280,9 +280,9 @@ namespace Audit
                                     }
 
                                     // Curve is a single shared column, not one per device. It is
-                                    // added after the first EZMeterIII's result columns, so its
+                                    // added after the first EZEnergy's result columns, so its
                                     // position depends on which device comes first. If no
-                                    // EZMeterIII is among the devices, this column never appears.
+                                    // EZEnergy is among the devices, this column never appears.
                                     if (measurementGrid.Columns.FirstOrDefault(c => c.FieldName == "HasCurveData") == null)
                                     {
                                         // This column is excluded from printing, like the View
@@ -298,7 +298,7 @@ namespace Audit
                                                                                    VisibleIndex = measurementGrid.Columns.Count });
 					                }
 
-                                    // View is shared by the EZMeterIII and AEXMeter branches.
+                                    // View is shared by the EZEnergy and EZPressure branches.
                                     // Whichever device is processed first adds it. It stays
                                     // editable so its cell can be used, while grouping and sorting
                                     // on it are disabled.
@@ -318,7 +318,7 @@ namespace Audit
                 				}
                             }
                             break;
-                        case EZMetrology.EZAnything.Data.DeviceType.AEXMeter:
+                        case EZMetrology.EZAnything.Data.DeviceType.EZPressure:
                             {
                                 // Only Peak is checked. Vacuum and Time Difference are added in
                                 // the same block, so the three are assumed to be present or absent
@@ -350,8 +350,8 @@ namespace Audit
                                                                                VisibleIndex = measurementGrid.Columns.Count });
 				                }
 
-                                // This check stops a second View column when an EZMeterIII or an
-                                // earlier AEXMeter has already added one.
+                                // This check stops a second View column when an EZEnergy or an
+                                // earlier EZPressure has already added one.
                                 if (measurementGrid.Columns.FirstOrDefault(c => c.FieldName == "ShowCurve") == null)
                                 {
                                     measurementGrid.Columns.Add(new GridColumn { AllowPrinting = false,
@@ -368,7 +368,7 @@ namespace Audit
 
                             }
                             break;
-                        case EZMetrology.EZAnything.Data.DeviceType.Speedometer:
+                        case EZMetrology.EZAnything.Data.DeviceType.EZSpeed:
                             {
                                 // The FieldName is the bare device Name, with no suffix. This is
                                 // the column the outer check against device.Name detects, so a

@@ -46,8 +46,8 @@ namespace Audit
                     if (e.Column.FieldName.Contains("EZ Pressure") && e.Column.FieldName.Contains("Peak") && c != null)
                     {
                         // The label is "EZ ", the device type name without its first two
-                        // characters, a space, then the serial. For example, EZPulse with serial
-                        // 123 gives "EZ Pulse 123". If several measurements match, the first in
+                        // characters, a space, then the serial. For example, EZEnergy with serial
+                        // 123 gives "EZ Energy 123". If several measurements match, the first in
                         // list order is used.
                         m = c.Measurements.Where(m1 => ($"EZ {m1.EZDevice_Type.ToString().Substring(2)} {m1.EZDevice_Serial.ToString()}" == name) && m1.Type == MeasurementType.Pressure).FirstOrDefault();
                         
@@ -85,13 +85,13 @@ namespace Audit
                             // The serial is the Tag from index 10 on. A Tag shorter than that
                             // throws ArgumentOutOfRangeException, which this catch does not
                             // handle, so the outer catch blanks the cell.
-                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)))
+                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)))
                             {
-                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
+                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
                             }
                             string dataserial = $"EZ{name.Substring(3)}";
                             // The serial match is accepted only when "EZ" plus the Tag from index
-                            // 3 equals the EZPulse device's type and serial joined by a space.
+                            // 3 equals the EZEnergy device's type and serial joined by a space.
                             if (EZ == dataserial)
                             {
                                 m = c.Measurements.Where(m1 => m1.EZDevice_Serial == name.Substring(10) && m1.Type == MeasurementType.Energy).FirstOrDefault();
@@ -116,9 +116,9 @@ namespace Audit
                         catch (NullReferenceException)
                         {
                             string EZ = "";
-                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)))
+                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)))
                             {
-                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
+                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
                             }
                             string dataserial = $"EZ{name.Substring(3)}";
                             if (EZ == dataserial)
@@ -144,9 +144,9 @@ namespace Audit
                         catch (NullReferenceException)
                         {
                             string EZ = "";
-                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)))
+                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)))
                             {
-                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
+                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
                             }
                             string dataserial = $"EZ{name.Substring(3)}";
                             if (EZ == dataserial)
@@ -173,9 +173,9 @@ namespace Audit
                         catch (NullReferenceException)
                         {
                             string EZ = "";
-                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)))
+                            if (c.Measurements.Any(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)))
                             {
-                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZPulse && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
+                                EZ = $"{c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Type.ToString()} {c.Measurements.Where(m1 => m1.EZDevice_Type == DeviceType.EZEnergy && m1.EZDevice_Serial == name.Substring(10)).FirstOrDefault().EZDevice_Serial.ToString()}";
                             }
                             string dataserial = $"EZ{name.Substring(3)}";
                             if (EZ == dataserial)

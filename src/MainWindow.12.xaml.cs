@@ -288,7 +288,7 @@ namespace Audit
                                 HideorShowGraphFromMeasurements();
                             }
                             break;
-                        case DeviceType.EZPneuTest:
+                        case DeviceType.EZPressure:
                             HideorShowGraphFromMeasurements();
                             break;
                         default:

@@ -472,8 +472,8 @@ namespace Audit
 
         /// <summary>
         /// Clamps the max angle to 0..99.99 on both the setting and the editor, then sends it to
-        /// each connected EZPulse device. Devices are updated one at a time, each followed by a 500
-        /// ms wait under the splash. With no connected EZPulse, only the clamp and the chart line
+        /// each connected EZEnergy device. Devices are updated one at a time, each followed by a 500
+        /// ms wait under the splash. With no connected EZEnergy, only the clamp and the chart line
         /// change.
         /// </summary>
         private async void ezenergyMaxAngleEditor_LostFocus(object sender, RoutedEventArgs e)
@@ -495,7 +495,7 @@ namespace Audit
 
             foreach (var device in this.mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
+                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy)
                 {
                     this.mainViewModel.Connect.Select(device).SetMaxAngle(App.SessionSettings.EzEnergyMaBase);
 
@@ -513,7 +513,7 @@ namespace Audit
 
         /// <summary>
         /// The multimode angle setting is clamped to 0..99.99 and then sent to each connected
-        /// EZPulse device, one at a time with a 500 ms wait each.
+        /// EZEnergy device, one at a time with a 500 ms wait each.
         /// </summary>
         private async void ezenergyMultimodeEditor_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -534,7 +534,7 @@ namespace Audit
 
             foreach (var device in this.mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
+                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy)
                 {
                     this.mainViewModel.Connect.Select(device).SetAngleforSpeed(App.SessionSettings.EzEnergyMmAngleBase);
                     EnableSplashScreen(true);
@@ -550,7 +550,7 @@ namespace Audit
 
         /// <summary>
         /// The radius is clamped to 0..9.999. For example, 12.5 becomes 9.999 and -0.2 becomes 0.
-        /// The result is then sent to each connected EZPulse device.
+        /// The result is then sent to each connected EZEnergy device.
         /// </summary>
         private async void ezenergyRadiusEditor_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -571,7 +571,7 @@ namespace Audit
 
             foreach (var device in this.mainViewModel.Connect.Devices)
             {
-                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZPulse)
+                if (device.Status == InitializationStatus.Initialized && device.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy)
                 {
                     this.mainViewModel.Connect.Select(device).SetRadiusofCurvature(App.SessionSettings.EzEnergyRaBase);
                     EnableSplashScreen(true);

@@ -247,14 +247,14 @@ namespace Audit
                                     if (singlemeasurement.Measurements.Any() && singlemeasurement.Measurements.Last() != null)
                                     {
                                         // The last entry's type, and for speed its device type,
-                                        // decide the tab. A speed reading from EZSpeedGauge goes
+                                        // decide the tab. A speed reading from EZSpeed goes
                                         // to the speed points tab. A speed reading from
-                                        // EZRingGauge goes to the energy-vs-speed tab. Force goes
+                                        // EZEnergy goes to the energy-vs-speed tab. Force goes
                                         // to energy-vs-force, and energy goes to energy points.
                                         // These tabs are selected whether or not they are
                                         // currently visible. A collapsed choice is corrected by
                                         // the check at the end.
-                                        if (singlemeasurement.Measurements.Last().Type == MeasurementType.Speed && singlemeasurement.Measurements.Last().EZDevice_Type == DeviceType.EZSpeedGauge)
+                                        if (singlemeasurement.Measurements.Last().Type == MeasurementType.Speed && singlemeasurement.Measurements.Last().EZDevice_Type == DeviceType.EZSpeed)
                                         {
                                             graphTabControl.SelectedItem = speedPointsGraphTab;
                                         }
@@ -263,7 +263,7 @@ namespace Audit
                                             graphTabControl.SelectedItem = energyPointsGraphTab;
                                         }
                                         else if (singlemeasurement.Measurements.Last().Type == MeasurementType.Speed &&
-                                        singlemeasurement.Measurements.Last().EZDevice_Type == DeviceType.EZRingGauge)
+                                        singlemeasurement.Measurements.Last().EZDevice_Type == DeviceType.EZEnergy)
                                         {
                                             graphTabControl.SelectedItem = energyspeedgraphtab;
                                         }

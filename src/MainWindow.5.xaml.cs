@@ -36,7 +36,7 @@ namespace Audit {
                     // measurement, so the Last() calls below never run on an empty list.
                     List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => {
                         if (m.SessionActive) {
-                            if ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW) || (m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX)) {
+                            if ((m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure) || (m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy)) {
                                 return m.CurSessionMeasurements.Count > 0;
                             }
                         }
@@ -52,12 +52,12 @@ namespace Audit {
                         // Comparing against lastenergymeasurement stops the same complete
                         // measurement being downloaded twice. When the ID matches, the code falls
                         // through to the "already downloaded" alert.
-                        if ((devices.Last().Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastenergymeasurement)) {
+                        if ((devices.Last().Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastenergymeasurement)) {
                             // FirstOrDefault cannot be null here, because devices.Last() is itself
-                            // an active TX gauge. The mode checked is that of the first TX gauge
+                            // an active EZEnergy gauge. The mode checked is that of the first EZEnergy gauge
                             // in the sorted order. Only RecordOn, Graph and Monitor allow a
                             // download.
-                            if (((devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.RecordOn) || (devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.Graph)) || (devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.Monitor)) {
+                            if (((devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.RecordOn) || (devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.Graph)) || (devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.Monitor)) {
                                 DownloadData();
                                 HideorShowGraphFromMeasurements();
                                 // The ID is stored only after a successful download, so a refusal
@@ -71,13 +71,13 @@ namespace Audit {
                                     ButtonOptions = MessageBoxButton.OK
                                 });
                             }
-                        } else if ((devices.Last().Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastpressuremeasurement)) {
-                            // EBW gauges allow a download only in RecordPressure mode. As on the
-                            // TX branch, FirstOrDefault finds at least devices.Last().
-                            if ((devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.RecordPressure)) {
+                        } else if ((devices.Last().Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure) && (devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId != lastpressuremeasurement)) {
+                            // EZPressure gauges allow a download only in RecordPressure mode. As on the
+                            // EZEnergy branch, FirstOrDefault finds at least devices.Last().
+                            if ((devices.Where(m => ((m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure) && m.SessionActive)).FirstOrDefault().Mode == EZMetrology.EZAnything.Data.DeviceMode.RecordPressure)) {
                                 DownloadData();
                                 HideorShowGraphFromMeasurements();
-                                // The EBW and TX gauges each keep their own last ID, so graphing
+                                // The EZPressure and EZEnergy gauges each keep their own last ID, so graphing
                                 // one kind does not block the other.
                                 lastpressuremeasurement = devices.Last().CurSessionMeasurements.Last().CompleteMeasurementId;
                             } else {
@@ -112,7 +112,7 @@ namespace Audit {
         }
         
         private async void recordDataButton_ItemClick(object sender, ItemClickEventArgs e) {
-            List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW || m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.Status == InitializationStatus.Initialized).ToList();
+            List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure || m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.Status == InitializationStatus.Initialized).ToList();
 
             var activeLocation = mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive);
             if (activeLocation == true) {
@@ -141,7 +141,7 @@ namespace Audit {
                 progressTextblock.Text = "Downloading... Please Wait";
             });
 
-            List<EZSimpleDevice> manDevices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeEBW || m.Type == EZMetrology.EZAnything.Data.DeviceType.PressureGaugeTX) && m.Status == InitializationStatus.Initialized).ToList();
+            List<EZSimpleDevice> manDevices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure || m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.Status == InitializationStatus.Initialized).ToList();
             foreach (EZSimpleDevice i in manDevices) {
                 mainViewModel.Connect.Select(i).EndSession();
             }
@@ -330,7 +330,7 @@ namespace Audit {
         }
 
         /// <summary>
-        /// Only EBW gauges get a series. They are deduplicated by serial number and assigned to
+        /// Only EZPressure gauges get a series. They are deduplicated by serial number and assigned to
         /// series 0–3 in order of first appearance. The chart must hold at least four series.
         /// </summary>
         public void SetPressureSeriesNames(CompleteMeasurement cm)
@@ -340,7 +340,7 @@ namespace Audit {
             // ToList takes a copy, so the loop walks a fixed list of measurements.
             foreach (Measurement m in cm.Measurements.ToList())
             {
-                if (m.EZDevice_Type == DeviceType.PressureGaugeEBW)
+                if (m.EZDevice_Type == DeviceType.EZPressure)
                 {
                     var device = m.Device;
                     if (device == null)

@@ -121,7 +121,7 @@ namespace Audit
                     // is disabled. Download is enabled unless that device is in CrashTest mode.
                     foreach (var device in mainViewModel.Connect.Devices.Where(m => m.SessionActive))
                     {
-                        if (device.Type == DeviceType.PressureMeter || device.Type == DeviceType.EnergyMonitor)
+                        if (device.Type == DeviceType.EZPressure || device.Type == DeviceType.EZEnergy)
                         {
 
                             if (device.Mode != DeviceMode.CrashTest)
@@ -139,7 +139,7 @@ namespace Audit
 
                     // If no pressure meter or energy monitor has an active session, download is
                     // disabled, even if a device in the loop above enabled it.
-                    if (!mainViewModel.Connect.Devices.Where(m => m.Type == DeviceType.PressureMeter || m.Type == DeviceType.EnergyMonitor).Any(m => m.SessionActive))
+                    if (!mainViewModel.Connect.Devices.Where(m => m.Type == DeviceType.EZPressure || m.Type == DeviceType.EZEnergy).Any(m => m.SessionActive))
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                             downloadDataButton.IsEnabled = false
@@ -151,7 +151,7 @@ namespace Audit
                     // needs at least one initialized pressure meter or energy monitor.
                     if (!mainViewModel.Connect.Devices.Any(m => m.SessionActive))
                     {
-                        if (mainViewModel.Connect.Devices.Where(m => m.Status == InitializationStatus.Initialized).Any(m => m.Type == DeviceType.PressureMeter || m.Type == DeviceType.EnergyMonitor))
+                        if (mainViewModel.Connect.Devices.Where(m => m.Status == InitializationStatus.Initialized).Any(m => m.Type == DeviceType.EZPressure || m.Type == DeviceType.EZEnergy))
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                                 recordDataButton.IsEnabled = true
@@ -171,7 +171,7 @@ namespace Audit
             {
                 // Recording is disabled once no initialized pressure meter or energy monitor is
                 // left.
-                if (!mainViewModel.Connect.Devices.Any(m => m.Status == InitializationStatus.Initialized && (m.Type == DeviceType.PressureMeter || m.Type == DeviceType.EnergyMonitor)))
+                if (!mainViewModel.Connect.Devices.Any(m => m.Status == InitializationStatus.Initialized && (m.Type == DeviceType.EZPressure || m.Type == DeviceType.EZEnergy)))
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                         recordDataButton.IsEnabled = false
@@ -269,9 +269,9 @@ namespace Audit
         {
             if (App.SessionSettings.ShowActiveDevicesOnly)
             {
-                ezspeedSettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.SpeedMonitor && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
-                ezpressureSettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.PressureMeter && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
-                ezenergySettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.EnergyMonitor && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
+                ezspeedSettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.EZSpeed && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
+                ezpressureSettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.EZPressure && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
+                ezenergySettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.EZEnergy && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
             }
             else
             {
@@ -386,7 +386,7 @@ namespace Audit
 
                 // Only devices that reached Initialized get tolerances, mode and units. A device
                 // that failed still gets the active location assigned below.
-                if (device.Type == DeviceType.SpeedMonitor && device.Status == InitializationStatus.Initialized)
+                if (device.Type == DeviceType.EZSpeed && device.Status == InitializationStatus.Initialized)
                 {
 
                     double num = App.SessionSettings.ActualEzSpeedUpperTolerance;
@@ -437,7 +437,7 @@ namespace Audit
 
                     await Task.Delay(2000);
                 }
-                else if (device.Type == DeviceType.EnergyMonitor && device.Status == InitializationStatus.Initialized)
+                else if (device.Type == DeviceType.EZEnergy && device.Status == InitializationStatus.Initialized)
                 {
 
                     // Energy values are sent without any unit conversion, unlike the speed values
@@ -480,7 +480,7 @@ namespace Audit
 
                     await Task.Delay(2000);
                 }
-                else if (device.Type == DeviceType.PressureMeter && device.Status == InitializationStatus.Initialized)
+                else if (device.Type == DeviceType.EZPressure && device.Status == InitializationStatus.Initialized)
                 {
                     mainViewModel.Connect.Select(device).SetUnitsOfMeasurement(App.SessionSettings.PressureUnits);
                     mainViewModel.Connect.Select(device).SetMode(App.SessionSettings.EZPressureMode);

@@ -280,9 +280,9 @@ namespace Audit.CustomDialogs
 
             string m = "";
 
-            // Force, torque and angle rows come only from MachManager readings. Velocity is shown
+            // Force, torque and angle rows come only from EZEnergy readings. Velocity is shown
             // for any device type.
-            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Force && x.EZDevice_Type == DeviceType.MachManager))
+            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Force && x.EZDevice_Type == DeviceType.EZEnergy))
             {
                 m = Utility.GetUnitAbbrevation(item2.ForceUnit);
 
@@ -298,7 +298,7 @@ namespace Audit.CustomDialogs
                 sp.Children.Add(lbl4);
             }
 
-            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Torque && x.EZDevice_Type == DeviceType.MachManager))
+            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Torque && x.EZDevice_Type == DeviceType.EZEnergy))
             {
                 // Torque is always labelled with the Newton abbreviation, whatever unit the
                 // reading holds.
@@ -316,7 +316,7 @@ namespace Audit.CustomDialogs
                 sp.Children.Add(lbl5);
             }
 
-            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Angle && x.EZDevice_Type == DeviceType.MachManager))
+            foreach (Measurement item2 in item.Measurements.Where(x => x.Type == MeasurementType.Angle && x.EZDevice_Type == DeviceType.EZEnergy))
             {
                 m = Utility.GetUnitAbbrevation(item2.Unit);
 
@@ -348,9 +348,9 @@ namespace Audit.CustomDialogs
                 sp.Children.Add(lbl7);
             }
 
-            // MTool readings of any type are converted and labelled with the session's pressure
+            // EZPressure readings of any type are converted and labelled with the session's pressure
             // unit.
-            foreach (Measurement item2 in item.Measurements.Where(x => x.EZDevice_Type == DeviceType.MTool))
+            foreach (Measurement item2 in item.Measurements.Where(x => x.EZDevice_Type == DeviceType.EZPressure))
             {
                 m = Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits);
 

@@ -6,9 +6,7 @@ namespace EZMetrology.EZAnything.Data
 {
     public enum DeviceType
     {
-        UNDEFINED, EZSpeed, EZEnergy, EZPressure, EZKinetic, EZPulse, EZTorque, EZDuoEnergy, EZPneuTest, EZRingGauge,
-        EZSpeedGauge, EZMeterIII, AEXMeter, Speedometer, SpeedMonitor, EnergyMonitor, PressureMeter, PressureGaugeEBW,
-        PressureGaugeTX, MachManager, MTool
+        UNDEFINED, EZSpeed, EZEnergy, EZPressure, EZKinetic, EZDuoEnergy
     }
 
     public enum DeviceMode

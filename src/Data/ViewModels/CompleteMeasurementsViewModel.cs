@@ -360,7 +360,7 @@ namespace Audit.Data.ViewModels {
         }
 
         public void AddMeasurementsToGraphs(List<Measurement> measurements) {
-            if (measurements.Any(m => m.EZDevice_Type == DeviceType.EZTorque)) {
+            if (measurements.Any(m => m.EZDevice_Type == DeviceType.EZSpeed)) {
                 if (measurements.Any(m => m.Type == MeasurementType.Speed)) {
                     if (App.SessionSettings.ShowActiveDoorOnlyInGraph) {
 
@@ -375,7 +375,7 @@ namespace Audit.Data.ViewModels {
                         // Where is lazy: the filter runs again inside the dispatcher call, after
                         // the units are set.
                         IEnumerable<Measurement> addedDeasurements = measurements.Where(
-                            m => m.Type == MeasurementType.Speed && m.Location.IsActive && m.EZDevice_Type == DeviceType.EZTorque);
+                            m => m.Type == MeasurementType.Speed && m.Location.IsActive && m.EZDevice_Type == DeviceType.EZSpeed);
                         foreach(Measurement m in addedDeasurements) {
                             m.Unit = App.SessionSettings.SpeedUnits;
                         }
@@ -389,7 +389,7 @@ namespace Audit.Data.ViewModels {
                         );
                     } else {
                         IEnumerable<Measurement> addedDeasurements = measurements.Where(
-                            m => m.Type == MeasurementType.Speed && m.EZDevice_Type == DeviceType.EZTorque);
+                            m => m.Type == MeasurementType.Speed && m.EZDevice_Type == DeviceType.EZSpeed);
                         foreach (Measurement m in addedDeasurements) {
                             m.Unit = App.SessionSettings.SpeedUnits;
                         }
