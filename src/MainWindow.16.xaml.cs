@@ -360,10 +360,9 @@ namespace Audit
 
         private void hideSettingsCheckbox_EditValueChanged(object sender, DevExpress.Xpf.Editors.EditValueChangedEventArgs e)
         {
-            this.ToggleSettingsVisibility();
-
             // A null checkbox state is stored as false.
             App.SessionSettings.HideDeviceSettings = this.hideSettingsCheckbox.IsChecked.GetValueOrDefault(false);
+            this.ToggleSettingsVisibility();
         }
 
         /// <summary>

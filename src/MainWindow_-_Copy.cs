@@ -262,12 +262,12 @@ namespace Audit
         }
 
         /// <summary>
-        /// With ShowActiveDevicesOnly set, each settings grid is shown only while an active device
+        /// With HideDeviceSettings set, each settings grid is shown only while an active device
         /// of its type exists. Otherwise all three are shown.
         /// </summary>
         private void ToggleSettingsVisibility()
         {
-            if (App.SessionSettings.ShowActiveDevicesOnly)
+            if (App.SessionSettings.HideDeviceSettings)
             {
                 ezspeedSettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.EZSpeed && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
                 ezpressureSettingsGrid.Visibility = mainViewModel.Connect.Devices.Any(d => d.Type == DeviceType.EZPressure && d.IsActive) ? Visibility.Visible : Visibility.Collapsed;
