@@ -2,7 +2,8 @@ namespace Audit
 {
     /// <summary>
     /// Licence features. The product checker gives them as numbers, cast to this enum in member
-    /// order; Invalid (0) stands for no usable licence.
+    /// order; Invalid (0) stands for no usable licence. AuditDemo, the demo licence type, follows
+    /// the numbered features.
     /// </summary>
     public enum AuditFeature
     {
@@ -22,7 +23,8 @@ namespace Audit
         kDataStorage,
         RecordData,
         RecordSession,
-        InfoDmc
+        InfoDmc,
+        AuditDemo
     }
 
     /// <summary>

@@ -44,7 +44,7 @@ namespace Audit
             EnableSplashScreen(true);
             await Task.Delay(1000);
 
-            if (App.SessionSettings.SoftwareType == AuditFeature.Invalid)
+            if (App.SessionSettings.SoftwareType == AuditFeature.AuditDemo)
             {
                 this.listLicTypes.Clear();
                 this.listLicTypes.Add(AuditFeature.BaseAudit);

@@ -848,6 +848,9 @@ namespace Audit
                 Items(axisOption, "Vehicle", "Location");
             }
             Items(cmbcurvetime, With(Time, "Time"), With(Angle, "Angle")).SelectedIndex = 0;
+            // The tolerance lines start shown, so their boxes start ticked: a saved "off" then raises
+            // Unchecked.
+            showToleranceLinesCheckbox.IsChecked = showEnergyToleranceLinesCheckbox.IsChecked = true;
             pressureSeries1TextBlock.Text = "Series colors";
             Items(graphTabControl,
                 Tab(defaulttab, "Graphs", Fill(defaulttabgrid, new TextBlock { Text = "No data to graph" })),

@@ -184,6 +184,11 @@ namespace Audit
             // While a setting is on, its collections change without these handlers running.
             if (!App.SessionSettings.ShowActiveDoorOnlyInEnergyForceGraph) mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergyForceGraphData.CollectionChanged += CurrentEZEnergyForceGraphData_CollectionChanged;
 
+            showESActiveMeasurementsCheckbox.IsChecked = App.SessionSettings.ShowActiveDoorOnlyInEnergySpeedGraph;
+            ezEnergySpeedAxisOptionComboBox.SelectedIndex = App.SessionSettings.EZEnergySpeedAxisOption;
+            showEFActiveMeasurementsCheckbox.IsChecked = App.SessionSettings.ShowActiveDoorOnlyInEnergyForceGraph;
+            ezEnergyForceAxisOptionComboBox.SelectedIndex = App.SessionSettings.EZEnergyForceAxisOption;
+
             showActiveMeasurementsCheckbox.IsChecked = App.SessionSettings.ShowActiveDoorOnlyInGraph;
 
             ezSpeedAxisOptionComboBox.SelectedIndex =

@@ -129,6 +129,7 @@ namespace Audit
 				default:
 					break;
 			}
+			hideSettingsCheckbox.IsChecked = App.SessionSettings.HideDeviceSettings;
 		}
 
 		private void SetToggleButtonsCheckState()

@@ -72,7 +72,7 @@ namespace Audit.Data.ViewModels
         #region Constructors
 
         /// <summary>
-        /// Creates an empty data.mdf if none exists. When the database is new and DBArchive holds
+        /// Opens data.mdf; when none exists, Entity Framework creates it. When the database is new and DBArchive holds
         /// files, the newest archive is converted and a restart is offered. Any failure is logged
         /// and shown, and the process exits with code 1.
         /// </summary>
@@ -85,9 +85,6 @@ namespace Audit.Data.ViewModels
                 if (!System.IO.File.Exists(System.IO.Path.Combine(EZMetrology.Data.Settings.AppFullPath, "data.mdf")))
                 {
                     newDatabase = true;
-                    // File.Create returns an open stream. It is closed so the context can open the
-                    // file.
-                    System.IO.File.Create(System.IO.Path.Combine(EZMetrology.Data.Settings.AppFullPath, "data.mdf")).Close();
                 }
                 DataContext = new AuditDataContext(Path.Combine(EZMetrology.Data.Settings.AppFullPath, "data.mdf"));
 
