@@ -278,7 +278,7 @@ namespace Audit
                             }
                             else if (App.SessionSettings.EZEnergyMode == DeviceMode.CoF)
                             {
-                                // In force mode both energy graph tabs are made visible before
+                                // In CoF mode both energy graph tabs are made visible before
                                 // HideorShowGraphFromMeasurements decides the final state.
                                 energyspeedgraphtab.Visibility = Visibility.Visible;
                                 energyforcegraphtab.Visibility = Visibility.Visible;

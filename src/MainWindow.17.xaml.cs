@@ -402,6 +402,7 @@ namespace Audit
                 ezspeedGapToleranceEditor.Value = 0;
                 App.SessionSettings.ActualEzSpeedGapTolerance = 0;
             }
+            UpdateSpeedChartLines();
 
             foreach (EZSimpleDevice device in mainViewModel.Connect.Devices)
             {

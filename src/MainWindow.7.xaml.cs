@@ -18,7 +18,7 @@ namespace Audit
         private async void DoubleClickEzDevice(object sender, MouseButtonEventArgs e)
         {
             // Any of these licence states blocks both connecting and disconnecting.
-            if (productStatus == EzKey.EzKeyStatus.error || productStatus == EzKey.EzKeyStatus.TooManyInstances || productStatus == EzKey.EzKeyStatus.TooManyInstances || productStatus == EzKey.EzKeyStatus.TimeExpired|| productStatus == EzKey.EzKeyStatus.announce_sunset || productStatus == EzKey.EzKeyStatus.announce_maintenance)
+            if (productStatus == EzKey.EzKeyStatus.error || productStatus == EzKey.EzKeyStatus.TooManyInstances || productStatus == EzKey.EzKeyStatus.TimeExpired|| productStatus == EzKey.EzKeyStatus.announce_sunset || productStatus == EzKey.EzKeyStatus.announce_maintenance)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -35,6 +35,11 @@ namespace Audit
                 // disable the UI if the click was possibly valid (didnt come from the first click of an unselected device)
                 ToggleDeviceControls(false, device.ConnectionStatus == "Connected" ? "Disconnecting Device... Please wait" : "Connecting Device... Please wait");
                 ezDevicesListView.IsEnabled = false;
+            }
+            if (device == null)
+            {
+                toggleSessionButton.IsEnabled = true;
+                return;
             }
             // if there are any devices the user may need to provide IP information for wifi
             if (mainViewModel.Connect.Devices.Any())
@@ -59,6 +64,7 @@ namespace Audit
                             Caption = "No value entered.",
                             ButtonOptions = MessageBoxButton.OK
                         });
+                        ToggleDeviceControls(true, "");
                         ezDevicesListView.IsEnabled = true;
                         toggleSessionButton.IsEnabled = true;
                         CheckActiveDoorLocation();
@@ -66,10 +72,6 @@ namespace Audit
                     }
                 }
 
-                if (device == null)
-                {
-                    return;
-                }
                 // The IP is asked for only when Wi-Fi is chosen, the device has no IP and it is
                 // disconnected.
                 if (String.IsNullOrEmpty(device.IpAddress) && connectionType == ConnectionTypes.Wifi && device.ConnectionStatus == "Disconnected")
@@ -90,13 +92,15 @@ namespace Audit
                             Caption = "No value entered.",
                             ButtonOptions = MessageBoxButton.OK
                         });
+                        ToggleDeviceControls(true, "");
                         ezDevicesListView.IsEnabled = true;
+                        toggleSessionButton.IsEnabled = true;
                         return;
                     }
                 }
             }
 
-            // Both the status text and the Status enum must say Connected; a device that is still
+            // Both the status text and the Status enum must say Initialized; a device that is still
             // initializing falls through to the connect path.
             if (device.ConnectionStatus == "Connected" && device.Status == InitializationStatus.Initialized) // Disconnect
             {

@@ -302,8 +302,8 @@ namespace Audit
 				EnableSplashScreen(false);
 				if (listLicTypes.Contains(AuditFeature.Download_Data))
 				{
-					// This scans Devices, not just DevicesConnected. Download is enabled if any EZ
-					// or EzsPX device has an active session.
+					// This scans Devices, not just DevicesConnected. Download is enabled if any
+					// EZEnergy or EZPressure device has an active session.
 					using (IEnumerator<EZSimpleDevice> enumerator = mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.SessionActive).GetEnumerator())
 					{
 						while (enumerator.MoveNext())
@@ -315,7 +315,7 @@ namespace Audit
 							}
 						}
 					}
-					// Download is disabled when no EZ or EzsPX device has an active session, for
+					// Download is disabled when no EZEnergy or EZPressure device has an active session, for
 					// example after ending a session.
 					if (!mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.Type == DeviceType.EZEnergy || m.Type == DeviceType.EZPressure).Any((EZSimpleDevice m) => m.SessionActive))
 					{

@@ -376,10 +376,10 @@ namespace Audit
                 await Task.Delay(2000);
 
                 // This loop has no time limit. It ends only once the connection text is neither
-                // "Connecting" nor "Connected", or the status is neither Connected nor
+                // "Connecting" nor "Connected", or the status is neither Initializing nor
                 // Discovering. It checks every 2 s.
                 while ((device.ConnectionStatus == "Connecting" || device.ConnectionStatus == "Connected") &&
-                        (device.Status == InitializationStatus.Initialized || device.Status == InitializationStatus.Discovering))
+                        (device.Status == InitializationStatus.Initializing || device.Status == InitializationStatus.Discovering))
                 {
                     await Task.Delay(2000);
                 }

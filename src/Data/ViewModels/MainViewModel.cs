@@ -298,7 +298,7 @@ namespace Audit.Data.ViewModels
                                         Connect.Select(device).DownloadForceData();
 
                                         // Polls once a second until data arrives, the user stops
-                                        // the download, or the gauge leaves the Connected state.
+                                        // the download, or the gauge leaves the Initialized state.
                                         while (!isdownloaded && !stopdownload && device.Status == InitializationStatus.Initialized)
                                         {
                                             await Task.Delay(1000);
