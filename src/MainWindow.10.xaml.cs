@@ -308,8 +308,8 @@ namespace Audit
             foreach (var item in mainViewModel.LocationViewModel.Locations)
             {
        
-                // Matched by exact name, and only when no measurements are left in it.
-                if (item.Name == "Unassigned Vehicle" && item.Measurements.Count <= 0)
+                // Matched by its vehicle's exact name, and only when no measurements are left in it.
+                if (item.Vehicle.Name == "Unassigned Vehicle" && item.Measurements.Count <= 0)
                 {
                
                     v = true;
@@ -319,7 +319,7 @@ namespace Audit
             if (v)
             {
                 // Only the first location with this name is removed.
-                mainViewModel.LocationViewModel.Locations.Remove(mainViewModel.LocationViewModel.Locations.Where(x => x.Name == "Unassigned Vehicle").FirstOrDefault());
+                mainViewModel.LocationViewModel.Locations.Remove(mainViewModel.LocationViewModel.Locations.Where(x => x.Vehicle.Name == "Unassigned Vehicle").FirstOrDefault());
             }
 
 

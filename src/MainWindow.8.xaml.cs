@@ -117,10 +117,12 @@ namespace Audit
             //Convert location values
             foreach (var loc in mainViewModel.LocationViewModel.Locations)
             {
-                // Only the Copy properties are written. LowestClosedSpeed and SpeedGapValue are
-                // read but never changed here.
+                // Only the Copy properties are written. The values they show are read but never
+                // changed here; the energy ones stay bare numbers that the grid gives "J".
                 loc.LowestClosedSpeedCopy = FormatLocationsMeasurements(loc.LowestClosedSpeed,App.SessionSettings.SpeedUnits);
                 loc.SpeedGapValueCopy = FormatLocationsMeasurements(loc.SpeedGapValue, App.SessionSettings.SpeedUnits);
+                loc.LowestClosedEnergyCopy = loc.LowestClosedEnergy.ToString();
+                loc.EnergyGapValueCopy = loc.EnergyGapValue.ToString();
             }
             locationsGrid.RefreshData();
             SetToleranceValues();

@@ -26,12 +26,6 @@ namespace Audit
             {
                 // With no selected location, nothing is updated or refreshed for this event.
                 if (mainViewModel.LocationViewModel.SelectedLocation == null) { return; }
-                if (mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive == true))
-                {
-                    // Only the first active location is updated. If none is active, this step is
-                    // skipped but the refresh still runs.
-                    mainViewModel.LocationViewModel.Locations.FirstOrDefault(m => m.IsActive == true).UpdateLowestClosed();
-                }
                 // Invoke at Send priority blocks the raising thread until the save call, charts
                 // and grids have been handled. It runs ahead of other queued dispatcher work.
                 Application.Current.Dispatcher.Invoke(() =>
@@ -44,6 +38,19 @@ namespace Audit
                         {
                             m.IsClosed = true;
                         }
+                    }
+                    // Lowest closed chooses among closed readings, so it runs once the newest are
+                    // marked.
+                    if (mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive == true))
+                    {
+                        // Only the first active location is updated. If none is active, this step is
+                        // skipped but the refresh still runs.
+                        var loc = mainViewModel.LocationViewModel.Locations.FirstOrDefault(m => m.IsActive == true);
+                        loc.UpdateLowestClosed();
+                        loc.LowestClosedSpeedCopy = FormatLocationsMeasurements(loc.LowestClosedSpeed, App.SessionSettings.SpeedUnits);
+                        loc.SpeedGapValueCopy = FormatLocationsMeasurements(loc.SpeedGapValue, App.SessionSettings.SpeedUnits);
+                        loc.LowestClosedEnergyCopy = loc.LowestClosedEnergy.ToString();
+                        loc.EnergyGapValueCopy = loc.EnergyGapValue.ToString();
                     }
                     // Not awaited, so the chart and grid refresh below runs without waiting for
                     // the save to finish.

@@ -704,6 +704,7 @@ namespace Audit.Data.ViewModels
                             temptemploc.IsActive = true;
                             temploc.IsViewed = true;
                             temploc.IsActive = true;
+                            temploc.Vehicle.IsActive = true;
                             addedVehicleTwice = false;
 
                             Application.Current.Dispatcher.BeginInvoke(

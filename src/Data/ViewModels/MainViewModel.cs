@@ -973,7 +973,7 @@ namespace Audit.Data.ViewModels
                 }
                 foreach (ExpVehicle v in LocationViewModel.ExpVehicles.ToList())
                 {
-                    if (!LocationViewModel.ExpLocations.Any(l => l.Vehicle == v))
+                    if (!LocationViewModel.ExpLocations.Any(l => l.Vehicle.Name == v.Name && l.Vehicle.Vin == v.Vin))
                     {
                         LocationViewModel.ExpVehicles.Remove(v);
                     }
