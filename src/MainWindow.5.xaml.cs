@@ -135,7 +135,7 @@ namespace Audit {
         /// This ends the session on every initialized gauge, then graphs the newest filtered
         /// measurement. Its curve is hidden first and shown again only when curve data exists.
         /// </summary>
-        public void CountdownClosed(object sender, EventArgs e) {
+        public async void CountdownClosed(object sender, EventArgs e) {
             Application.Current.Dispatcher.Invoke(() => {
                 progressControl.Visibility = Visibility.Visible;
                 progressTextblock.Text = "Downloading... Please Wait";
@@ -143,13 +143,15 @@ namespace Audit {
 
             List<EZSimpleDevice> manDevices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure || m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.Status == InitializationStatus.Initialized).ToList();
             foreach (EZSimpleDevice i in manDevices) {
+                i.SessionActive = false;
                 mainViewModel.Connect.Select(i).EndSession();
             }
             if (mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Count > 0) {
                 mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Last().ShowCurve = false;
                 if (mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Last().HasCurveData == true) {
                     mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Last().ShowCurve = true;
-                    mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Last().Id);
+                    // Awaited, so UpdateCharts below is given the lists GraphCurves puts in place.
+                    await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Last().Id);
                 }
             }
 

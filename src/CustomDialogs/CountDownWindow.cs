@@ -1,15 +1,20 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Audit.Data.ViewModels;
+using EZMetrology.EZAnything.Data;
+using EZMetrology.EZAnything;
 
 namespace Audit
 {
     /// <summary>
-    /// The manual recording countdown. It puts the view model in manual mode and counts down the
-    /// longer of the pressure and energy recording times, one second a tick, then closes; the
-    /// main window's Closed handler ends the gauges' session and graphs the result.
+    /// The manual recording countdown. It puts the view model in manual mode, starts the session
+    /// on the initialized pressure and energy gauges and queues them for the manual download, and
+    /// counts down the longer of the pressure and energy recording times, one second a tick. At
+    /// zero it downloads their curves, then closes; the main window's Closed handler ends the
+    /// gauges' session and graphs the result.
     /// </summary>
     public class CountDownWindow : Window
     {
@@ -29,20 +34,34 @@ namespace Audit
             panel.Children.Add(new TextBlock { Text = "Recording, seconds left:" });
             panel.Children.Add(count);
             Content = panel;
-            timer.Tick += (s, e) =>
+            timer.Tick += async (s, e) =>
             {
                 count.Text = (--secondsLeft).ToString();
                 if (secondsLeft <= 0)
                 {
+                    timer.Stop();
+                    await mainViewModel.FireDownloadData();
                     Close();
                 }
             };
             Loaded += (s, e) =>
             {
                 mainViewModel.ManualMode = true;
+                foreach (EZSimpleDevice d in mainViewModel.Connect.Devices.Where(m => (m.Type == DeviceType.EZPressure || m.Type == DeviceType.EZEnergy) && m.Status == InitializationStatus.Initialized))
+                {
+                    d.SessionActive = true;
+                    mainViewModel.Connect.Select(d).StartSession();
+                    mainViewModel.CurrentDevicesToDownloadManual.Add(d);
+                }
                 timer.Start();
             };
-            Closed += (s, e) => timer.Stop();
+            // The queue is emptied however the countdown ends, so a later download takes the
+            // session path.
+            Closed += (s, e) =>
+            {
+                timer.Stop();
+                mainViewModel.CurrentDevicesToDownloadManual.Clear();
+            };
         }
 
         /// <summary>
