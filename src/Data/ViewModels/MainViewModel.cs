@@ -26,6 +26,7 @@ using EZMetrology.EZAnything.Data.Models;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
 using EZMetrology.Data;
+using Audit.Converters;
 
 namespace Audit.Data.ViewModels
 {
@@ -1202,7 +1203,7 @@ namespace Audit.Data.ViewModels
                                         // A row pairs the j-th point of every gauge, so every
                                         // gauge list is indexed with the same j. The time
                                         // comes from the first gauge's curve.
-                                        data += datax[k][j].DeviceName + "," + datax[k][j].ActualValue + ",";
+                                        data += datax[k][j].DeviceName + "," + UnitConverters.ConvertPressureUnits(datax[k][j].RawValue) + ",";
                                     }
                                     file.WriteLine((data + (datax[0][j].Time)));
                                 }
@@ -1268,7 +1269,7 @@ namespace Audit.Data.ViewModels
                                     // Data starts on row 2, below the bold header row.
                                     sh1.Cells[letters[a].ToString() + (j + 2)].Value = datax[i][j].DeviceName;
                                     a++;
-                                    sh1.Cells[letters[a].ToString() + (j + 2)].Value = datax[i][j].ActualValue;
+                                    sh1.Cells[letters[a].ToString() + (j + 2)].Value = UnitConverters.ConvertPressureUnits(datax[i][j].RawValue);
                                     a++;
                                 }
                                 sh1.Cells[letters[a].ToString() + (j + 2)].Value = datax[0][j].Time;
@@ -1313,8 +1314,8 @@ namespace Audit.Data.ViewModels
                                     // both sorted by time. The time is taken from the speed point.
                                     for (int j = 0; j < datX.Count && j < datY.Count; j++)
                                     {
-                                        var y = datY[j].GraphValue;
-                                        var x = datX[j].GraphValue;
+                                        var y = UnitConverters.ConvertForceUnits(datY[j].RawValue, App.SessionSettings.EnergyForceUnits);
+                                        var x = UnitConverters.ConvertSpeedUnits(datX[j].RawValue, App.SessionSettings.EnergySpeedUnits);
                                         var t = datX[j].Time;
                                         file.WriteLine("{0},{1},{2},{3}", device, y, x, t);
                                     }
@@ -1381,8 +1382,8 @@ namespace Audit.Data.ViewModels
                                     var datY = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
                                     for (int j = 0; j < datX.Count && j < datY.Count; j++)
                                     {
-                                        var y = datY[j].GraphValue;
-                                        var x = datX[j].GraphValue;
+                                        var y = UnitConverters.ConvertForceUnits(datY[j].RawValue, App.SessionSettings.EnergyForceUnits);
+                                        var x = UnitConverters.ConvertSpeedUnits(datX[j].RawValue, App.SessionSettings.EnergySpeedUnits);
                                         var t = datX[j].Time;
                                         sh1.Cells["a" + k].Value = device;
                                         sh1.Cells["b" + k].Value = y;
