@@ -58,18 +58,12 @@ namespace Audit.Data
                     {
                         var holder = new MeasurementHolder(f[0], f[1], f[2], f[3], f[4], f[5], f[6], f[7], f[8], f[9], f[10], f[11], f[12], f[13], f[14], f[15], f[16]);
                         holder.Eval = ByName(f[5], holder.Eval);
-                        holder.Type = ByName(f[6], holder.Type);
                         holder.EZDeviceType = ByName(f[11], holder.EZDeviceType);
                         return holder;
                     }).ToList();
                     if (!Step(mainViewModel, "Reading curve data"))
                         return;
-                    curveData = ReadRows(zip, "CurveData.csv").Select(f =>
-                    {
-                        var holder = new CurveDataHolder(f[0], f[1], f[2], f[3], f[4], f[5]);
-                        holder.Type = ByName(f[5], holder.Type);
-                        return holder;
-                    }).ToList();
+                    curveData = ReadRows(zip, "CurveData.csv").Select(f => new CurveDataHolder(f[0], f[1], f[2], f[3], f[4], f[5])).ToList();
                 }
                 if (!Step(mainViewModel, "Saving imported data"))
                     return;

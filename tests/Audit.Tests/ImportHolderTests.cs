@@ -35,8 +35,9 @@ namespace Audit.Tests
             var m = new MeasurementHolder();
             Assert.Equal(DeviceType.UNDEFINED, m.ConvertToDeviceType("Speedometer"));
             Assert.Equal(MeasurementType.Force, m.ConvertToMesType("Nothing"));
+            Assert.Equal(MeasurementType.Pressure, m.ConvertToMesType(MeasurementType.Pressure.ToString()));
             Assert.Equal(LedState.UNDEFINED, m.ConvertToLedState(null));
-            Assert.Equal(CurveType.Gyro, new CurveDataHolder(Id, Other, "1", "2", "d", "Gyro").Type);
+            Assert.Equal(CurveType.Speed, new CurveDataHolder(Id, Other, "1", "2", "d", CurveType.Speed.ToString()).Type);
             Assert.Equal(CurveType.Force, new CurveDataHolder().ConvertToType("Other"));
         }
 

@@ -31,22 +31,12 @@ namespace Audit.Data.importholders
         }
         
         /// <summary>
-        /// Matching is exact and case-sensitive. Any other name, including null, falls back to
-        /// Force.
+        /// Reads an enum name (or number), as DBConversion and the archive export write it. Matching is
+        /// case-sensitive. Any other name, including null, falls back to Force.
         /// </summary>
         public CurveType ConvertToType(string type)
         {
-            switch (type)
-            {
-                case "Force":
-                    return CurveType.Force;
-                case "Pressure":
-                    return CurveType.Pressure;
-                case "Gyro":
-                    return CurveType.Gyro;
-           
-            }
-            return CurveType.Force;
+            return Enum.TryParse(type, out CurveType curveType) ? curveType : CurveType.Force;
         }
 
     }

@@ -87,32 +87,20 @@ namespace Audit.Data.importholders
         }
 
         /// <summary>
-        /// Some imported names differ from the enum names: "PeakPressure" maps to Pressure and
-        /// "TimeDifference" maps to Time. An unknown name falls back to Force, so it cannot be told
-        /// apart from a real Force entry.
+        /// An enum name (or number), as DBConversion and the archive export write it, is read first. Two other
+        /// names are known: "PeakPressure" maps to Pressure and "TimeDifference" maps to Time. An
+        /// unknown name falls back to Force, so it cannot be told apart from a real Force entry.
         /// </summary>
         public MeasurementType ConvertToMesType(string type)
         {
+            if (Enum.TryParse(type, out MeasurementType mesType))
+                return mesType;
             switch (type)
             {
-                case "Speed":
-                    return MeasurementType.Speed;
-                case "Force":
-                    return MeasurementType.Force;
-                case "Energy":
-                    return MeasurementType.Energy;
                 case "PeakPressure":
                     return MeasurementType.Pressure;
-                case "Vacuum":
-                    return MeasurementType.Vacuum;
                 case "TimeDifference":
                     return MeasurementType.Time;
-                case "EnergySpeed":
-                    return MeasurementType.EnergySpeed;
-                case "KineticEnergy":
-                    return MeasurementType.KineticEnergy;
-                case "Angle":
-                    return MeasurementType.Angle;
             }
             return MeasurementType.Force;
         }
