@@ -735,7 +735,8 @@ namespace Audit
                 var names = new[] { "Assumed Closed", "Closed", "Lowest Closed", "Unclosed" };
                 for (int i = 0; i < series.Length; i++)
                 {
-                    diagram.Series.Add(Named(series[i], names[i]));
+                    series[i].ValueDataMember = "ActualValue";
+                diagram.Series.Add(Named(series[i], names[i]));
                 }
                 if (strip != null)
                 {
@@ -841,6 +842,13 @@ namespace Audit
             Add(energyForceDiagram.Series, Named(energyForceSeries, "Force"), Named(energySpeedSeries, "Speed"),
                 Named(averagedForceSeries, "Average Force"), Named(averageSpeedSeries, "Average Speed"));
             ezenergyEnergyForceChart.Diagram = energyForceDiagram;
+            // The curve series plot the GraphValue that UpdateCharts computes against Time, which
+            // holds the angle in an angle curve.
+            foreach (var curve in new[] { pressureSeries1, pressureSeries2, pressureSeries3, pressureSeries4, energyForceSeries, energySpeedSeries, averagedForceSeries, averageSpeedSeries })
+            {
+                curve.ArgumentDataMember = "Time";
+                curve.ValueDataMember = "GraphValue";
+            }
 
             // Graphs panel: the tabs in the order the export handlers number them
             foreach (var axisOption in new[] { ezSpeedAxisOptionComboBox, ezenergyEnergyAxisOptionComboBox, ezEnergySpeedAxisOptionComboBox, ezEnergyForceAxisOptionComboBox })

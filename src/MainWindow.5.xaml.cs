@@ -305,22 +305,26 @@ namespace Audit {
 
         private void pressureSeries1ColorPicker_ColorChanged(object sender, RoutedEventArgs e)
         {
-            // Color.ToString() stores the colour as an "#AARRGGBB" string.
+            // Color.ToString() stores the colour as an "#AARRGGBB" string; the series is drawn in it.
             App.SessionSettings.PressureSeries1Color = pressureSeries1ColorPicker.Color.ToString();
+            pressureSeries1.Brush = new SolidColorBrush(pressureSeries1ColorPicker.Color);
         }
 
         private void pressureSeries2ColorPicker_ColorChanged(object sender, RoutedEventArgs e) {
             App.SessionSettings.PressureSeries2Color = pressureSeries2ColorPicker.Color.ToString();
+            pressureSeries2.Brush = new SolidColorBrush(pressureSeries2ColorPicker.Color);
         }
 
         private void pressureSeries3ColorPicker_ColorChanged(object sender, RoutedEventArgs e)
         {
             App.SessionSettings.PressureSeries3Color = pressureSeries3ColorPicker.Color.ToString();
+            pressureSeries3.Brush = new SolidColorBrush(pressureSeries3ColorPicker.Color);
         }
 
         private void pressureSeries4ColorPicker_ColorChanged(object sender, RoutedEventArgs e)
         {
             App.SessionSettings.PressureSeries4Color = pressureSeries4ColorPicker.Color.ToString();
+            pressureSeries4.Brush = new SolidColorBrush(pressureSeries4ColorPicker.Color);
         }
 
         private void togglePressureLinesCheckbox_Checked(object sender, RoutedEventArgs e) {

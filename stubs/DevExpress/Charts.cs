@@ -5,6 +5,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Controls;
+using System.Windows.Media;
 using DevExpress.XtraPrinting;
 
 namespace DevExpress.Xpf.Charts
@@ -79,6 +80,8 @@ namespace DevExpress.Xpf.Charts
         public string DisplayName { get; set; }
         public object DataSource { get; set; }
         public string ArgumentDataMember { get; set; }
+        public string ValueDataMember { get; set; }
+        public Brush Brush { get; set; }
         public string CrosshairLabelPattern { get; set; }
         public bool Visible { get; set; } = true;
         public bool ShowInLegend { get; set; } = true;

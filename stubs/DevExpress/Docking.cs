@@ -24,7 +24,18 @@ namespace DevExpress.Xpf.Docking
     {
         public object Caption { get; set; }
         public string ActualCaption => Caption?.ToString();
-        public bool IsClosed { get; internal set; }
+        private bool isClosed;
+
+        /// <summary>A closed panel is not shown; docking it again shows it.</summary>
+        public bool IsClosed
+        {
+            get => isClosed;
+            internal set
+            {
+                isClosed = value;
+                Visibility = value ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+            }
+        }
         public ObservableCollection<PlaceHolder> SerializableDockSituation { get; } = new ObservableCollection<PlaceHolder>();
     }
 

@@ -96,8 +96,9 @@ namespace EZMetrology.EZAnything.Data.Models
         public virtual List<Measurement> Measurements { get; set; } = new List<Measurement>();
 
         // For speed and for energy readings at this location: flags the lowest closed reading,
-        // keeps its value, and the gap from it down to the highest reading that is neither closed
-        // nor assumed closed (0 when either is missing), as MainWindow.6 draws them.
+        // keeps its value as the device sent it (the window converts it), and the gap from it
+        // down to the highest reading that is neither closed nor assumed closed (0 when either is
+        // missing), as MainWindow.6 draws them.
         public void UpdateLowestClosed()
         {
             LowestClosedSpeed = UpdateLowestClosed(MeasurementType.Speed, out var speedGap);
@@ -110,16 +111,16 @@ namespace EZMetrology.EZAnything.Data.Models
         {
             var readings = Measurements.Where(m => m.Type == type).ToList();
             readings.ForEach(m => m.IsLowestClosed = false);
-            var lowestClosed = readings.Where(m => m.IsClosed).OrderBy(m => m.ActualValue).FirstOrDefault();
-            var highestNotClosed = readings.Where(m => !m.IsClosed && !m.IsAssumedClosed).OrderByDescending(m => m.ActualValue).FirstOrDefault();
+            var lowestClosed = readings.Where(m => m.IsClosed).OrderBy(m => m.RawValue).FirstOrDefault();
+            var highestNotClosed = readings.Where(m => !m.IsClosed && !m.IsAssumedClosed).OrderByDescending(m => m.RawValue).FirstOrDefault();
             if (lowestClosed == null)
             {
                 gap = 0;
                 return 0;
             }
             lowestClosed.IsLowestClosed = true;
-            gap = highestNotClosed == null ? 0 : lowestClosed.ActualValue - highestNotClosed.ActualValue;
-            return lowestClosed.ActualValue;
+            gap = highestNotClosed == null ? 0 : lowestClosed.RawValue - highestNotClosed.RawValue;
+            return lowestClosed.RawValue;
         }
     }
 
@@ -152,9 +153,9 @@ namespace EZMetrology.EZAnything.Data.Models
         public double Encoder2 { get; set; }
         public double Encoder3 { get; set; }
 
-        // The reading as the device reports it: the program converts units itself
-        // (UnitConverters), and src/ shows no other scale for these values.
-        public double ActualValue => RawValue;
+        // The reading in Unit: the devices send speeds in mm/s, so m/s and ft/s are converted and
+        // every other unit is given as reported.
+        public double ActualValue => Unit == UnitsOfMeasurement.M ? RawValue / 1000 : Unit == UnitsOfMeasurement.Feet ? RawValue / 304.8 : RawValue;
         public double LowestClosedValue => RawLowestClosedValue;
     }
 
