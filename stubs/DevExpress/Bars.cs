@@ -15,11 +15,6 @@ namespace DevExpress.Xpf.Bars
     public class ItemClickEventArgs : RoutedEventArgs
     {
         public BarItem Item { get; }
-
-        public ItemClickEventArgs(BarItem item)
-        {
-            Item = item;
-        }
     }
 
     public class BarItem : FrameworkContentElement
@@ -93,10 +88,5 @@ namespace DevExpress.Xpf.Ribbon
     public class RibbonPopupMenuShowingEventArgs : EventArgs
     {
         public PopupMenu Menu { get; }
-
-        public RibbonPopupMenuShowingEventArgs(PopupMenu menu)
-        {
-            Menu = menu;
-        }
     }
 }

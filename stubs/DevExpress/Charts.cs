@@ -57,20 +57,18 @@ namespace DevExpress.Xpf.Charts
         public string Pattern { get; set; }
     }
 
-    /// <summary>An axis range: automatic, or the limits set.</summary>
+    /// <summary>An axis range: the limits set.</summary>
     public class Range
     {
-        public bool Auto { get; private set; } = true;
         public double Min { get; private set; }
         public double Max { get; private set; }
 
-        public void SetAuto() => Auto = true;
+        public void SetAuto() { }
 
         public void SetMinMaxValues(double min, double max)
         {
             Min = min;
             Max = max;
-            Auto = false;
         }
     }
 
@@ -93,17 +91,8 @@ namespace DevExpress.Xpf.Charts
 
     public class DataFilter
     {
-        public string ColumnName { get; }
-        public string DataType { get; }
-        public DataFilterCondition Condition { get; }
-        public object Value { get; }
-
         public DataFilter(string columnName, string dataType, DataFilterCondition condition, object value)
         {
-            ColumnName = columnName;
-            DataType = dataType;
-            Condition = condition;
-            Value = value;
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Xpf.Core: DXWindow and the tab control are the WPF types they extend
-// (plain stand-in); DXMessageBox hands on to WPF's MessageBox and ThemeManager records the theme
-// chosen for an element (working replacements).
+// and ThemeManager applies no theme, as only a renderer could (plain stand-ins); DXMessageBox
+// hands on to WPF's MessageBox (working replacement).
 using System.Windows;
 using System.Windows.Controls;
 
@@ -27,15 +27,8 @@ namespace DevExpress.Xpf.Core
 
     public class Theme
     {
-        public string Name { get; }
-        public string FullName { get; }
-        public string Category { get; }
-
         public Theme(string name, string fullName = null, string category = null)
         {
-            Name = name;
-            FullName = fullName;
-            Category = category;
         }
 
         public static Theme DeepBlue { get; } = new Theme("DeepBlue");
@@ -54,13 +47,10 @@ namespace DevExpress.Xpf.Core
         public static Theme VS2010 { get; } = new Theme("VS2010");
     }
 
-    /// <summary>Records the name of the theme chosen for an element in the attached ThemeName property.</summary>
     public static class ThemeManager
     {
-        public static readonly DependencyProperty ThemeNameProperty = DependencyProperty.RegisterAttached("ThemeName", typeof(string), typeof(ThemeManager));
+        public static void SetThemeName(DependencyObject element, string themeName) { }
 
-        public static void SetThemeName(DependencyObject element, string themeName) => element.SetValue(ThemeNameProperty, themeName);
-
-        public static void SetTheme(DependencyObject element, Theme theme) => SetThemeName(element, theme?.Name);
+        public static void SetTheme(DependencyObject element, Theme theme) { }
     }
 }

@@ -111,11 +111,6 @@ namespace DevExpress.Xpf.Docking.Base
     public class ShowingMenuEventArgs : EventArgs
     {
         public PopupMenu Menu { get; }
-
-        public ShowingMenuEventArgs(PopupMenu menu)
-        {
-            Menu = menu;
-        }
     }
 }
 
@@ -124,13 +119,8 @@ namespace DevExpress.Xpf.Docking.Internal
     /// <summary>Where a panel sat: its group and its parent there.</summary>
     public class PlaceHolder
     {
-        public DevExpress.Xpf.Docking.LayoutGroup Group { get; }
-        public DependencyObject Parent { get; }
-
         public PlaceHolder(DevExpress.Xpf.Docking.LayoutGroup group, DependencyObject parent)
         {
-            Group = group;
-            Parent = parent;
         }
     }
 }

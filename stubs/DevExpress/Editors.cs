@@ -12,12 +12,10 @@ namespace DevExpress.Xpf.Editors
 {
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
-        public object OldValue { get; }
         public object NewValue { get; }
 
-        public EditValueChangedEventArgs(object oldValue, object newValue)
+        public EditValueChangedEventArgs(object newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
     }
@@ -47,7 +45,7 @@ namespace DevExpress.Xpf.Editors
                 decimal old = this.value;
                 this.value = value;
                 if (old != value)
-                    EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(old, value));
+                    EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(value));
                 var args = new CustomDisplayTextEventArgs { EditValue = value, DisplayText = value.ToString() };
                 CustomDisplayText?.Invoke(this, args);
                 Text = args.DisplayText;
@@ -75,7 +73,7 @@ namespace DevExpress.Xpf.Editors
         {
             base.OnSelectionChanged(e);
             SelectedIndexChanged?.Invoke(this, new RoutedEventArgs());
-            EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null, SelectedItem));
+            EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(SelectedItem));
         }
 
         protected override void OnDropDownClosed(EventArgs e)
@@ -93,7 +91,7 @@ namespace DevExpress.Xpf.Editors
         {
             base.OnPropertyChanged(e);
             if (e.Property == IsCheckedProperty)
-                EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(e.OldValue, e.NewValue));
+                EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(e.NewValue));
         }
     }
 

@@ -15,22 +15,16 @@ namespace DevExpress.XtraPrinting
 
     public class XlsxExportOptions
     {
-        public TextExportMode TextExportMode { get; }
-
         /// <summary>The callers do not show what the flag means; it is not used.</summary>
         public XlsxExportOptions(TextExportMode textExportMode, bool flag)
         {
-            TextExportMode = textExportMode;
         }
     }
 
     public class ImageExportOptions
     {
-        public ImageFormat Format { get; }
-
         public ImageExportOptions(ImageFormat format)
         {
-            Format = format;
         }
     }
 }
@@ -46,11 +40,8 @@ namespace DevExpress.XtraReports.UI
 
     public class ReportPrintTool
     {
-        public XtraReport Report { get; }
-
         public ReportPrintTool(XtraReport report)
         {
-            Report = report;
         }
 
         public void ShowPreviewDialog() { }

@@ -1,7 +1,7 @@
 // Stand-in for the device maker's device link and barcode scanner (plain stand-in): no device
 // answers and no scanner is attached. Searches find nothing, a Wi-Fi device is listed but never
-// connects, the setters record their values on the selected devices, the commands reach no
-// device, and the events are never raised.
+// connects, SetMode and SetUnitsOfMeasurement record their values on the selected devices and
+// the other setters store nothing, the commands reach no device, and the events are never raised.
 #pragma warning disable CS0067 // events of a device link and scanner that never report
 using System;
 using System.Collections.Generic;
@@ -36,14 +36,6 @@ namespace EZMetrology.EZAnything
         public Location Location { get; set; }
         public DeviceMode Mode { get; set; }
         public UnitsOfMeasurement UnitsOfMeasurement { get; set; }
-        public double UpperTolerance { get; set; }
-        public double LowerTolerance { get; set; }
-        public double UpperWarning { get; set; }
-        public double LowerWarning { get; set; }
-        public double GapTolerance { get; set; }
-        public double MaxAngle { get; set; }
-        public double AngleforSpeed { get; set; }
-        public double RadiusofCurvature { get; set; }
         public ObservableCollection<Measurement> CurSessionMeasurements { get; } = new ObservableCollection<Measurement>();
     }
 
@@ -100,14 +92,14 @@ namespace EZMetrology.EZAnything
 
         public Connect SetMode(DeviceMode mode) => Set(d => d.Mode = mode);
         public Connect SetUnitsOfMeasurement(UnitsOfMeasurement units) => Set(d => d.UnitsOfMeasurement = units);
-        public Connect SetUpperTolerance(double value) => Set(d => d.UpperTolerance = value);
-        public Connect SetLowerTolerance(double value) => Set(d => d.LowerTolerance = value);
-        public Connect SetUpperWarning(double value) => Set(d => d.UpperWarning = value);
-        public Connect SetLowerWarning(double value) => Set(d => d.LowerWarning = value);
-        public Connect SetGapTolerance(double value) => Set(d => d.GapTolerance = value);
-        public Connect SetMaxAngle(double value) => Set(d => d.MaxAngle = value);
-        public Connect SetAngleforSpeed(double value) => Set(d => d.AngleforSpeed = value);
-        public Connect SetRadiusofCurvature(double value) => Set(d => d.RadiusofCurvature = value);
+        public Connect SetUpperTolerance(double value) => this;
+        public Connect SetLowerTolerance(double value) => this;
+        public Connect SetUpperWarning(double value) => this;
+        public Connect SetLowerWarning(double value) => this;
+        public Connect SetGapTolerance(double value) => this;
+        public Connect SetMaxAngle(double value) => this;
+        public Connect SetAngleforSpeed(double value) => this;
+        public Connect SetRadiusofCurvature(double value) => this;
 
         // The device does not answer, so a connection attempt leaves it not initialized.
         public Connect ConnectToDevice() => Set(d => d.Status = InitializationStatus.NotInitialized);

@@ -1,7 +1,8 @@
 // Stand-in for the device maker's libraries (working replacement): the enums the program names,
 // one member per meaning (the callers that spelled a value otherwise read these members).
 // UnitsOfMeasurement starts with the speed units in the order of the speed
-// combo box, whose index the code casts to the enum.
+// combo box, whose index the code casts to the enum. MeasurementType keeps the numbers old
+// databases store (DBConversion casts them): 7 is not used.
 namespace EZMetrology.EZAnything.Data
 {
     public enum DeviceType
@@ -22,7 +23,7 @@ namespace EZMetrology.EZAnything.Data
 
     public enum LedState { UNDEFINED, Red, Yellow, Green, All }
 
-    public enum MeasurementType { Speed, Force, Energy, Pressure, Vacuum, Time, EnergySpeed, EnergyForce, KineticEnergy, Angle, Torque }
+    public enum MeasurementType { Speed, Force, Energy, Pressure, Vacuum, Time, EnergySpeed, KineticEnergy = 8, Angle, Torque }
 
     public enum CurveType { ForwardCurve, Force, Speed, Pressure, Gyro }
 
