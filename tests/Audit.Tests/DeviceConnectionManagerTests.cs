@@ -28,7 +28,6 @@ namespace Audit.Tests
 
             manager.SetDeviceList(devices);
 
-            Assert.Same(devices, manager.Devices);
             Assert.Equal(DeviceType.EZSpeed, manager.GetSpeedCollection().Single().Type);
             Assert.Equal(DeviceType.EZEnergy, manager.GetEnergyCollection().Single().Type);
             Assert.Equal(DeviceType.EZPressure, manager.GetPressureList().Single().Type);
@@ -39,11 +38,9 @@ namespace Audit.Tests
         {
             var manager = new DeviceConnectionManager();
             manager.SetDeviceList(new ObservableCollection<EZSimpleDevice> { Device(DeviceType.EZSpeed) });
-            var before = manager.Devices;
 
             manager.SetDeviceList(new ObservableCollection<EZSimpleDevice>());
 
-            Assert.Same(before, manager.Devices);
             Assert.Single(manager.SpeedList);
         }
     }

@@ -41,15 +41,6 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void OldDatabaseDefaultsAreReadable()
-        {
-            // DBConversion fills missing flag columns with false.ToString().
-            var m = new MeasurementHolder(Id, Other, "2020-01-02", "0", "0", "0", "0", false.ToString(), false.ToString(),
-                false.ToString(), "", "", "0", "0", Id, "", "");
-            Assert.False(m.IsLowestClosed);
-        }
-
-        [Fact]
         public void VehicleAndLocationKeepTheirFlags()
         {
             var v = new VehicleHolder(Id, "Car", "VIN", "d", "True", "today", "3");

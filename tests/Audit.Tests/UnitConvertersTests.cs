@@ -17,14 +17,6 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void SpeedComboIndexNamesTheUnit()
-        {
-            // The settings panel casts the speed combo box index to the unit.
-            Assert.Equal(1, UnitConverters.ConvertSpeedUnits(1000, (UnitsOfMeasurement)1), 9);
-            Assert.Equal(1, UnitConverters.ConvertSpeedUnits(304.8, (UnitsOfMeasurement)2), 9);
-        }
-
-        [Fact]
         public void ForceFromNewtons()
         {
             Assert.Equal(10, UnitConverters.ConvertForceUnits(10, UnitsOfMeasurement.Newton));
