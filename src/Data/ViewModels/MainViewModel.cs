@@ -73,9 +73,9 @@ namespace Audit.Data.ViewModels
         #region Constructors
 
         /// <summary>
-        /// Opens data.mdf; when none exists, Entity Framework creates it. When the database is new and DBArchive holds
-        /// files, the newest archive is converted and a restart is offered. Any failure is logged
-        /// and shown, and the process exits with code 1.
+        /// Opens data.mdf; when none exists, Entity Framework creates it. When the database is new
+        /// and DBArchive holds files, the newest archive is converted and a restart is offered. Any
+        /// failure is logged and shown, and the process exits with code 1.
         /// </summary>
         public MainViewModel()
         {

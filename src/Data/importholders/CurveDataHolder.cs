@@ -31,8 +31,8 @@ namespace Audit.Data.importholders
         }
         
         /// <summary>
-        /// Reads an enum name (or number), as DBConversion and the archive export write it. Matching is
-        /// case-sensitive. Any other name, including null, falls back to Force.
+        /// Reads an enum name (or number), as DBConversion and the archive export write it.
+        /// Matching is case-sensitive. Any other name, including null, falls back to Force.
         /// </summary>
         public CurveType ConvertToType(string type)
         {

@@ -87,9 +87,10 @@ namespace Audit.Data.importholders
         }
 
         /// <summary>
-        /// An enum name (or number), as DBConversion and the archive export write it, is read first. Two other
-        /// names are known: "PeakPressure" maps to Pressure and "TimeDifference" maps to Time. An
-        /// unknown name falls back to Force, so it cannot be told apart from a real Force entry.
+        /// An enum name (or number), as DBConversion and the archive export write it, is read
+        /// first. Two other names are known: "PeakPressure" maps to Pressure and "TimeDifference"
+        /// maps to Time. An unknown name falls back to Force, so it cannot be told apart from a
+        /// real Force entry.
         /// </summary>
         public MeasurementType ConvertToMesType(string type)
         {
