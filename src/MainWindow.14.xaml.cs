@@ -399,6 +399,19 @@ namespace Audit
         {
             return string.Format("{0:n2} {1}", UnitConverters.ConvertSpeedUnits(value,units).ToString(), Utility.GetUnitAbbrevation(units));
         }
+
+        /// <summary>
+        /// Writes the texts the vehicles grid shows for a location. Only the Copy properties are
+        /// written; the speeds are formatted in the session units, and the energies stay bare
+        /// numbers that the grid gives "J".
+        /// </summary>
+        private void WriteLocationTexts(EZMetrology.EZAnything.Data.Models.Location loc)
+        {
+            loc.LowestClosedSpeedCopy = FormatLocationsMeasurements(loc.LowestClosedSpeed, App.SessionSettings.SpeedUnits);
+            loc.SpeedGapValueCopy = FormatLocationsMeasurements(loc.SpeedGapValue, App.SessionSettings.SpeedUnits);
+            loc.LowestClosedEnergyCopy = loc.LowestClosedEnergy.ToString();
+            loc.EnergyGapValueCopy = loc.EnergyGapValue.ToString();
+        }
         private void exportMeasurementsCsvButton_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
         {
             if (measurementGrid.VisibleRowCount > 0)

@@ -117,12 +117,7 @@ namespace Audit
             //Convert location values
             foreach (var loc in mainViewModel.LocationViewModel.Locations)
             {
-                // Only the Copy properties are written. The values they show are read but never
-                // changed here; the energy ones stay bare numbers that the grid gives "J".
-                loc.LowestClosedSpeedCopy = FormatLocationsMeasurements(loc.LowestClosedSpeed,App.SessionSettings.SpeedUnits);
-                loc.SpeedGapValueCopy = FormatLocationsMeasurements(loc.SpeedGapValue, App.SessionSettings.SpeedUnits);
-                loc.LowestClosedEnergyCopy = loc.LowestClosedEnergy.ToString();
-                loc.EnergyGapValueCopy = loc.EnergyGapValue.ToString();
+                WriteLocationTexts(loc);
             }
             locationsGrid.RefreshData();
             SetToleranceValues();

@@ -47,10 +47,7 @@ namespace Audit
                         // skipped but the refresh still runs.
                         var loc = mainViewModel.LocationViewModel.Locations.FirstOrDefault(m => m.IsActive == true);
                         loc.UpdateLowestClosed();
-                        loc.LowestClosedSpeedCopy = FormatLocationsMeasurements(loc.LowestClosedSpeed, App.SessionSettings.SpeedUnits);
-                        loc.SpeedGapValueCopy = FormatLocationsMeasurements(loc.SpeedGapValue, App.SessionSettings.SpeedUnits);
-                        loc.LowestClosedEnergyCopy = loc.LowestClosedEnergy.ToString();
-                        loc.EnergyGapValueCopy = loc.EnergyGapValue.ToString();
+                        WriteLocationTexts(loc);
                     }
                     // Not awaited, so the chart and grid refresh below runs without waiting for
                     // the save to finish.
