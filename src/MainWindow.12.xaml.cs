@@ -302,8 +302,8 @@ namespace Audit
 
                     // For a selected handle above zero, columns are only ever shown, never hidden:
                     // a data column becomes visible if it already was or the selected row has a
-                    // value in it.
-                    if (measurementGrid.GetSelectedRowHandles()[0] > 0)
+                    // value in it. With no selected row the column set is rebuilt below.
+                    if (measurementGrid.GetSelectedRowHandles().Length != 0 && measurementGrid.GetSelectedRowHandles()[0] > 0)
                     {
                         foreach (var item in measurementGrid.Columns)
                         {

@@ -307,7 +307,8 @@ namespace Audit
                         if (locationTableView.FocusedRow !=
                             mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive).FirstOrDefault())
                         {
-                            ((Location)locationTableView.FocusedRow).IsActive = false;
+                            if (locationTableView.FocusedRow != null)
+                                ((Location)locationTableView.FocusedRow).IsActive = false;
 
                             locationTableView.FocusedRow =
                                 mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive).FirstOrDefault();

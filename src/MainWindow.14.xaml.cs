@@ -182,7 +182,11 @@ namespace Audit
                 dlg.InitialDirectory = "";
                 dlg.Filter = "Zip file | *.zip";
                 dlg.AddExtension = true;
-                dlg.ShowDialog();
+                if (dlg.ShowDialog() != true)
+                {
+                    EnableSplashScreen(false);
+                    return;
+                }
 
                 // No separate save call is made. The outcome is read from SaveSuccessful right
                 // after construction.
@@ -290,10 +294,10 @@ namespace Audit
             
             if (e.Column.FieldName == "IsSelected")
             {                
-                // The row handle is converted to a list index so it can index Locations. This
-                // needs at least one selected row.
-                int selectedRow = locationsGrid.GetListIndexByRowHandle(locationsGrid.GetSelectedRowHandles()[0]);
-                this.mainViewModel.LocationViewModel.Locations[selectedRow].IsSelected = true;
+                // The edited row's handle is converted to a list index so it can index Locations,
+                // and that location takes the new checkbox value.
+                int selectedRow = locationsGrid.GetListIndexByRowHandle(e.RowHandle);
+                this.mainViewModel.LocationViewModel.Locations[selectedRow].IsSelected = (bool)e.Value;
             }
             else if (e.Column.FieldName == "IsActive")
             {
@@ -305,7 +309,7 @@ namespace Audit
                 ezEnergyForceChart.UpdateData();
                 ezSpeedChart.UpdateData();
                 ezenergyEnergyChart.UpdateData();
-                int i = locationsGrid.GetListIndexByRowHandle(locationsGrid.GetSelectedRowHandles()[0]);
+                int i = locationsGrid.GetListIndexByRowHandle(e.RowHandle);
                 // The same list index is used for ExpLocations and Locations, so the rename only
                 // lands on the matching vehicle while both lists keep the same order.
                 this.mainViewModel.LocationViewModel.ExpLocations[i].Vehicle.Name = e.Value.ToString();
@@ -397,7 +401,7 @@ namespace Audit
         /// </summary>
         private string FormatLocationsMeasurements(double value, UnitsOfMeasurement units)
         {
-            return string.Format("{0:n2} {1}", UnitConverters.ConvertSpeedUnits(value,units).ToString(), Utility.GetUnitAbbrevation(units));
+            return string.Format("{0:n2} {1}", UnitConverters.ConvertSpeedUnits(value,units), Utility.GetUnitAbbrevation(units));
         }
 
         /// <summary>

@@ -95,41 +95,43 @@ namespace Audit
 
         private void exportCurrentGraphPngButton_ItemClick(object sender, ItemClickEventArgs e)
         {
-            var SelectedChartTab = new ChartControl();
-            // Tab indices map to charts as shown. Any index not listed exports nothing.
+            ChartControl SelectedChartTab = null;
+            // Tab indices map to charts as shown. Any index not listed exports nothing and warns.
             var SelectedGraph = graphTabControl.SelectedIndex;
 
             if (SelectedGraph == 1) //Speed screen
             {
-                ExportChartPNG(ezSpeedChart);
+                SelectedChartTab = ezSpeedChart;
             }
             else if (SelectedGraph == 3) //Energy screen
             {
-                ExportChartPNG(ezenergyEnergyChart);
+                SelectedChartTab = ezenergyEnergyChart;
             }
             else if (SelectedGraph == 4) //Energy by Force screen
             {
-                ExportChartPNG(ezenergyEnergyForceChart);
+                SelectedChartTab = ezenergyEnergyForceChart;
             }
             else if (SelectedGraph == 2) //Pressure screen
             {
-                ExportChartPNG(ezPressureChart);
+                SelectedChartTab = ezPressureChart;
             }
             else if (SelectedGraph == 6) //Energy by Force screen
             {
-                ExportChartPNG(ezEnergyForceChart);
+                SelectedChartTab = ezEnergyForceChart;
             }
             else if (SelectedGraph == 5)
             {
-                ExportChartPNG(ezEnergySpeedChart);
+                SelectedChartTab = ezEnergySpeedChart;
             }
 
             if (SelectedChartTab == null)
                 SetStatusText(WarningColor, "No curve selected to export");
+            else
+                ExportChartPNG(SelectedChartTab);
         }
 
         /// <summary>
-        /// The image goes to an in-memory bitmap stream and is shown in a GraphReport print
+        /// The image goes to an in-memory PNG stream and is shown in a GraphReport print
         /// preview. Nothing is written to disk here.
         /// </summary>
         private async void ExportChartPNG(ChartControl SelectedChartTab)
@@ -151,7 +153,7 @@ namespace Audit
                 await Application.Current.Dispatcher.BeginInvoke((Action) (() =>
                 {
                     chart.ExportToImage(s,
-                        new ImageExportOptions(System.Drawing.Imaging.ImageFormat.MemoryBmp));
+                        new ImageExportOptions(System.Drawing.Imaging.ImageFormat.Png));
                 }));
                 ThemeManager.SetThemeName(chart, "EZM");
                 if (chart.Diagram is XYDiagram2D)
@@ -240,13 +242,20 @@ namespace Audit
 
                     bmp.Render(dv);
                     Clipboard.SetImage(bmp);
-                    ThemeManager.SetThemeName(SelectedChartTab, "EZM");
-                    ((XYDiagram2D) SelectedChartTab.Diagram).EnableAxisXNavigation = true;
-                    ((XYDiagram2D) SelectedChartTab.Diagram).EnableAxisYNavigation = true;
                 }
                 catch
                 {
                     SetStatusText(WarningColor, "Please select a graph to export");
+                }
+                finally
+                {
+                    // The theme and navigation are put back whether or not the copy succeeded.
+                    ThemeManager.SetThemeName(SelectedChartTab, "EZM");
+                    if (SelectedChartTab.Diagram is XYDiagram2D)
+                    {
+                        ((XYDiagram2D) SelectedChartTab.Diagram).EnableAxisXNavigation = true;
+                        ((XYDiagram2D) SelectedChartTab.Diagram).EnableAxisYNavigation = true;
+                    }
                 }
             }
             else

@@ -226,55 +226,67 @@ namespace Audit
         {
             if (q == "Left Front Door")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrontLeftDoor.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.FrontLeftDoor);
             }
             else if (q == "Left Rear Door")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.RearLeftDoor.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.RearLeftDoor);
             }
             else if (q == "Right Front Door")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrontRightDoor.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.FrontRightDoor);
             }
             else if (q == "Right Rear Door")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.RearRightDoor.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.RearRightDoor);
             }
             else if (q == "Trunk")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Trunk.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.Trunk);
             }
             else if (q == "Hood")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Hood.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.Hood);
             }
             else if (q == "Left Front Window")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrontLeftWindow.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.FrontLeftWindow);
             }
             else if (q == "Left Rear Window")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.RearLeftWindow.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.RearLeftWindow);
             }
             else if (q == "Right Front Window")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrontRightWindow.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.FrontRightWindow);
             }
             else if (q == "Right Rear Window")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.RearRightWindow.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.RearRightWindow);
             }
             else if(q == "Default Door")
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.carbutton.GetHbitmap(),
-                        IntPtr.Zero,
-                        Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.carbutton);
             }
             else
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.NoDoor.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ToImageSource(Properties.Resources.NoDoor);
             }
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        /// <summary>
+        /// Copies a resource bitmap into a BitmapSource and deletes the GDI bitmap handle the copy
+        /// was made from, which GetHbitmap leaves to the caller.
+        /// </summary>
+        private static ImageSource ToImageSource(System.Drawing.Bitmap bitmap)
+        {
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            var source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            return source;
         }
 
         private async void averageForceSpeedEditor_EditValueChanged(object sender, DevExpress.Xpf.Editors.EditValueChangedEventArgs e)

@@ -239,13 +239,13 @@ namespace Audit
                         doorLocation = DoorLocation.Trunk;
                     }
                     EnableSplashScreen(true);
-                    // Display and activation run as thread-pool tasks that are not awaited, so the
-                    // loop goes on without waiting for the device.
+                    // Display and activation run as thread-pool tasks that are not awaited; the
+                    // loop waits 4 s after starting the display and 8 s after the activation.
                     Task.Run(() => mainViewModel.Connect.Select(device).DisplayDoors(doorLocation));
-                   Task.Delay(4000);
+                   await Task.Delay(4000);
 
                     Task.Run(() => mainViewModel.Connect.Select(device).ActivateDoor(doorLocation));
-                    Task.Delay(8000);
+                    await Task.Delay(8000);
                     // The device keeps a reference to the active Location object itself.
                     // ActiveVehicle_Unselected sets it back to null.
                     device.Location = mainViewModel.LocationViewModel.Locations.Where(m => m.IsActive).FirstOrDefault();
@@ -292,7 +292,7 @@ namespace Audit
                 ActiveDoorImage.Source = FindRightImage(ActiveDoorLocation.Text);
                 CheckActiveDoorLocation();
                 EnableSplashScreen(true);
-                Task.Delay(1000);
+                await Task.Delay(1000);
 
 
                 // Any other value calls none of the view handlers.
@@ -323,7 +323,7 @@ namespace Audit
             EnableSplashScreen(false);
         }
 
-        private void ActiveVehicle_Unselected(object sender, RoutedEventArgs e)
+        private async void ActiveVehicle_Unselected(object sender, RoutedEventArgs e)
         {
             // This acts only when the location list is empty. The selection is cleared, and on
             // DFV-licensed units every initialized device is told to show and activate no door and
@@ -336,7 +336,7 @@ namespace Audit
                     foreach (EZSimpleDevice device in mainViewModel.Connect.Devices.Where(m => m.Status == InitializationStatus.Initialized))
                     {
                         mainViewModel.Connect.Select(device).DisplayDoors(DoorLocation.None);
-                        Task.Delay(2000);
+                        await Task.Delay(2000);
                         mainViewModel.Connect.Select(device).ActivateDoor(DoorLocation.None);
                         device.Location = null;
                     }

@@ -249,5 +249,6 @@ namespace DevExpress.Xpf.Grid
     {
         public GridColumn Column { get; internal set; }
         public object Value { get; internal set; }
+        public int RowHandle { get; internal set; }
     }
 }
