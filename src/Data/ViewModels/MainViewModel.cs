@@ -305,14 +305,13 @@ namespace Audit.Data.ViewModels
                                             await Task.Delay(1000);
                                         }
 
-                                        // A stop without data returns at once. Saving, graphing
-                                        // and the reset of Downloading, ManualMode and
-                                        // DownloadIsReady are skipped, and the old curves removed
-                                        // above are already gone from the context.
+                                        // A stop without data ends the download of every gauge.
+                                        // The curves collected so far are then saved and graphed,
+                                        // and Downloading, ManualMode and DownloadIsReady reset.
                                         if (stopdownload && !isdownloaded)
                                         {
                                             DXMessageBox.Show("Data download stopped");
-                                            return;
+                                            break;
                                         }
                                         UpdateProgess(true, "Downloading...");
                                         targetCm.CurveData.AddRange(curvevalue);
@@ -338,7 +337,7 @@ namespace Audit.Data.ViewModels
                                         if (stopdownload && !isdownloaded)
                                         {
                                             DXMessageBox.Show("Data download stopped");
-                                            return;
+                                            break;
                                         }
                                         UpdateProgess(true, "Downloading...");
                                         targetCm.CurveData.AddRange(curvevalue);
@@ -362,7 +361,7 @@ namespace Audit.Data.ViewModels
                                         if (stopdownload && !isdownloaded)
                                         {
                                             DXMessageBox.Show("Data download stopped");
-                                            return;
+                                            break;
                                         }
                                         UpdateProgess(true, "Downloading...");
                                         targetCm.CurveData.AddRange(curvevalue);
@@ -398,7 +397,7 @@ namespace Audit.Data.ViewModels
                             if (stopdownload && !isdownloaded)
                             {
                                 DXMessageBox.Show("Data download stopped");
-                                return;
+                                break;
                             }
                             else
                             {
@@ -409,8 +408,8 @@ namespace Audit.Data.ViewModels
                                 await Task.Delay(3000);
                             }
                         }
-                        // Both flags are reset only after every queued device has finished. A stop
-                        // returns before reaching this point.
+                        // Both flags are reset once every queued device has finished or a stop
+                        // ended the queue.
                         CompleteMeasurementsViewModel.DownloadLastData = false;
                         CompleteMeasurementsViewModel.downloadingdataalready = false;
                     }
@@ -489,7 +488,7 @@ namespace Audit.Data.ViewModels
                 case MessageBoxResult.No:
                     Connect.Select(e.Device).DeviceInfo();
                     // Makes the waiting loop in DownloadData show "Data download stopped" and
-                    // return.
+                    // end the download.
                     stopdownload = true;
                     break;
             }
@@ -961,27 +960,27 @@ namespace Audit.Data.ViewModels
                     return;
                 }
 
-                DataContext.CurveData.RemoveRange(cd);
-
-                DataContext.CompleteMeasurements.RemoveRange(finalCmList);
-
-                foreach (Vehicle v in DataContext.Vehicles.ToList())
-                {
-                    if (!DataContext.Locations.Local.Any(l => l.Vehicle == v))
-                    {
-                        DataContext.Vehicles.Remove(v);
-                    }
-                }
-                foreach (ExpVehicle v in LocationViewModel.ExpVehicles.ToList())
-                {
-                    if (!LocationViewModel.ExpLocations.Any(l => l.Vehicle.Name == v.Name && l.Vehicle.Vin == v.Vin))
-                    {
-                        LocationViewModel.ExpVehicles.Remove(v);
-                    }
-                }
-
                 Application.Current.Dispatcher.Invoke(delegate
                 {
+                    DataContext.CurveData.RemoveRange(cd);
+
+                    DataContext.CompleteMeasurements.RemoveRange(finalCmList);
+
+                    foreach (Vehicle v in DataContext.Vehicles.ToList())
+                    {
+                        if (!DataContext.Locations.Local.Any(l => l.Vehicle == v))
+                        {
+                            DataContext.Vehicles.Remove(v);
+                        }
+                    }
+                    foreach (ExpVehicle v in LocationViewModel.ExpVehicles.ToList())
+                    {
+                        if (!LocationViewModel.ExpLocations.Any(l => l.Vehicle.Name == v.Name && l.Vehicle.Vin == v.Vin))
+                        {
+                            LocationViewModel.ExpVehicles.Remove(v);
+                        }
+                    }
+
                     CompleteMeasurementsViewModel.CurrentEZSpeedGraphData.RemoveRange(deletedSpeeds);
                     CompleteMeasurementsViewModel.CurrentEnergyGraphData.RemoveRange(deletedEnergys);
 
@@ -1192,14 +1191,15 @@ namespace Audit.Data.ViewModels
                                     file.Write("device,pressure" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ",");
                                 }
                                 file.WriteLine("time(ms)");
-                                for (int j = 0; j < datax[0].Count; j++)
+                                for (int j = 0; j < datax.Min(d => d.Count); j++)
                                 {
                                     string data = "";
                                     for (int k = 0; k < pressureDevices.Count(); k++)
                                     {
                                         // A row pairs the j-th point of every gauge, so every
-                                        // gauge list is indexed with the same j. The time
-                                        // comes from the first gauge's curve.
+                                        // gauge list is indexed with the same j and the rows
+                                        // end with the shortest list. The time comes from the
+                                        // first gauge's curve.
                                         data += datax[k][j].DeviceName + "," + UnitConverters.ConvertPressureUnits(datax[k][j].RawValue) + ",";
                                     }
                                     file.WriteLine((data + (datax[0][j].Time)));
@@ -1258,7 +1258,7 @@ namespace Audit.Data.ViewModels
                                 sh1.Cells[letters[a++].ToString() + "1"].Value = "pressure(" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ")";
                             }
                             sh1.Cells[letters[a] + "1"].Value = "time(sec)";
-                            for (int j = 0; j < datax[0].Count; j++)
+                            for (int j = 0; j < datax.Min(d => d.Count); j++)
                             {
                                 a = 0;
                                 for (int i = 0; i < pressureDevices.Count(); i++)
