@@ -169,6 +169,7 @@ namespace Audit.Data.ViewModels {
 
         public void Dispose() {
             measurementTimer.Dispose();
+            duodownloadtimer.Dispose();
         }
 
         /// <summary>
@@ -316,7 +317,7 @@ namespace Audit.Data.ViewModels {
                     CurrentEZEnergyAngleGraphData =
                         new BulkObservableCollection<Measurement>(
                             Measurements.Local.Where(
-                                m => m.Location.IsActive && m.Location.IsViewed && m.Type == MeasurementType.Force &&
+                                m => m.Location.IsActive && m.Location.IsViewed && m.Type == MeasurementType.Angle &&
                                                           m.EZDevice_Type == DeviceType.EZEnergy)
                             );
 
@@ -326,7 +327,7 @@ namespace Audit.Data.ViewModels {
             } else {
                 CurrentEZEnergyAngleGraphData =
                         new BulkObservableCollection<Measurement>(
-                            Measurements.Local.Where(m => m.Location.IsViewed && m.Type == MeasurementType.Force &&
+                            Measurements.Local.Where(m => m.Location.IsViewed && m.Type == MeasurementType.Angle &&
                                                           m.EZDevice_Type == DeviceType.EZEnergy)
                             );
 
@@ -744,26 +745,30 @@ namespace Audit.Data.ViewModels {
 
         }
         /// <summary>
-        /// This hands the EZTouch group collected so far to measurementTimer. The group becomes the
-        /// current measurement, and IKnowAWay restarts empty for the next group.
+        /// This hands the EZTouch group collected so far to measurementTimer. A new current
+        /// measurement takes the group's readings, and IKnowAWay restarts empty for the next group.
         /// </summary>
         private void duodownloadtimer_elapsed(object sender, ElapsedEventArgs e) {
-            duodownloadtimerdone = true;
-            currentCompleteMeasurement = IKnowAWay;
-            Console.WriteLine("m added");
-            foreach (Measurement m in IKnowAWay.Measurements) {
-                m.CompleteMeasurementId = currentCompleteMeasurement.Id;
-                currentCompleteMeasurement.Measurements.Add(m);
+            // MeasurementAddedFromDevice is called under this lock too, so no reading joins
+            // IKnowAWay mid-handover.
+            lock (MeasurementLocker) {
+                duodownloadtimerdone = true;
+                currentCompleteMeasurement = new CompleteMeasurement(true);
+                Console.WriteLine("m added");
+                foreach (Measurement m in IKnowAWay.Measurements) {
+                    m.CompleteMeasurementId = currentCompleteMeasurement.Id;
+                    currentCompleteMeasurement.Measurements.Add(m);
+                }
+                IKnowAWay = new CompleteMeasurement();
+
+                duodownloadtimerdone = false;
+                duodownloadtimer.Stop();
+
+                // Starting the timeout here, instead of closing the group directly, lets the normal
+                // close path finish it, including the missing-device warning and the download
+                // requests.
+                measurementTimer.Start();
             }
-            IKnowAWay = new CompleteMeasurement();
-
-            duodownloadtimerdone = false;
-            duodownloadtimer.Stop();
-
-            // Starting the timeout here, instead of closing the group directly, lets the normal
-            // close path finish it, including the missing-device warning and the download
-            // requests.
-            measurementTimer.Start();
         }
 
         public void MeasurementAddedFromDevice(

@@ -110,14 +110,14 @@ namespace Audit.Data.ViewModels
 			newLocations.Load(); // Load data from database in to local cache
             newLocations.Local.CollectionChanged += Locations_CollectionChanged;
 
-			newLocations.Include(l => l.Vehicle);
-			newLocations.Include(l => l.Measurements);
+			newLocations.Include(l => l.Vehicle).Include(l => l.Measurements).Load();
 			ExpLocations = ConvertToExpLocations(newLocations);
 
             foreach (var loc in ExpLocations)
 			{
 				loc.PropertyChanged += location_PropertyChanged;
 			}
+			ExpLocations.CollectionChanged += Locations_CollectionChanged;
 
 			// OnChangeViewedMeasurements cannot be attached yet, so this initial selection does
 			// not mark the location viewed.
@@ -341,11 +341,9 @@ namespace Audit.Data.ViewModels
             {
 				//vin exists
 				Vehicle existingVeh = Vehicles.Local.Where(x => x.Vin == vin).FirstOrDefault();
-				// This copy of the matched vehicle's fields is never added to Vehicles. If the
-				// user keeps the existing vehicle, it is only marked active, so no cached vehicle
-				// is active afterwards and CreateOrActivateLocation takes the addedVehicleTwice
-				// path instead.
-				tempVeh = new Vehicle(existingVeh.Name, existingVeh.Vin, existingVeh.Description);
+				// If the user keeps the existing vehicle, this cached vehicle is the one marked
+				// active, so CreateOrActivateLocation creates or activates its door.
+				tempVeh = existingVeh;
                 tempExpVeh = ExpVehicles.Where(x => x.Vin == vin).FirstOrDefault();
                 if (tempVeh == null || tempExpVeh == null)
                 {
@@ -434,7 +432,7 @@ namespace Audit.Data.ViewModels
             }
 			// Every vehicle is made inactive before the new or chosen one is activated, so only
 			// one is active in the cached and mirrored collections.
-			Vehicles.Where(v => v.IsActive == true).ForEach(v => v.IsActive = false);
+			Vehicles.Local.Where(v => v.IsActive == true).ForEach(v => v.IsActive = false);
             ExpVehicles.Where(v => v.IsActive == true).ForEach(v => v.IsActive = false);
 			tempVeh.IsActive = tempExpVeh.IsActive = true;
 			// Clearing the selection goes through the locked setter on the UI thread. It must
