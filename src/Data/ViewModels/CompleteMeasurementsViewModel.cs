@@ -31,8 +31,8 @@ namespace Audit.Data.ViewModels {
         /// </summary>
         private readonly System.Timers.Timer measurementTimer = new System.Timers.Timer(5000);
         /// <summary>
-        /// This is the EZTouch handover delay of 10 s; its handler passes IKnowAWay on as the
-        /// current measurement.
+        /// This is the EZTouch handover delay of 10 s; its handler passes IKnowAWay's readings on
+        /// as the current measurement.
         /// </summary>
         public readonly System.Timers.Timer duodownloadtimer = new System.Timers.Timer(10000);
 
