@@ -341,9 +341,10 @@ namespace Audit.Data.ViewModels
             {
 				//vin exists
 				Vehicle existingVeh = Vehicles.Local.Where(x => x.Vin == vin).FirstOrDefault();
-				// If the user keeps the existing vehicle, this cached vehicle is the one marked
-				// active, so CreateOrActivateLocation creates or activates its door.
-				tempVeh = existingVeh;
+				// A kept vehicle with doors is marked active only as a copy, so
+				// CreateOrActivateLocation takes the addedVehicleTwice path and selects its door. A
+				// kept vehicle with no door yet is the cached one, so its chosen door is created.
+				tempVeh = Locations.Any(l => l.Vehicle == existingVeh) ? new Vehicle(existingVeh.Name, existingVeh.Vin, existingVeh.Description) : existingVeh;
                 tempExpVeh = ExpVehicles.Where(x => x.Vin == vin).FirstOrDefault();
                 if (tempVeh == null || tempExpVeh == null)
                 {
