@@ -1142,13 +1142,13 @@ namespace Audit.Data.ViewModels {
 
                     // Points are paired by position, not by time: speed and force point x both
                     // take AngleList[x]. The angle is placed in the Time slot, so angle graphs use
-                    // it as the x value. ForceData must not hold more points than SpeedData, or
-                    // AngleList[x] throws ArgumentOutOfRangeException.
+                    // it as the x value. Force points beyond the speed curve's length have no
+                    // angle and are left out.
                     for (int x = 0; x < SpeedData.Count(); x++) {
 
                         CurrentAngleGraphData.Add(new CurveData(SpeedData[x].CompleteMeasurementId, SpeedData[x].RawValue, AngleList[x].RawValue, SpeedData[x].DeviceName, SpeedData[x].Type));
                     }
-                    for (int x = 0; x < ForceData.Count(); x++) {
+                    for (int x = 0; x < ForceData.Count() && x < AngleList.Count; x++) {
 
                         CurrentAngleGraphData.Add(new CurveData(ForceData[x].CompleteMeasurementId, ForceData[x].RawValue, AngleList[x].RawValue, ForceData[x].DeviceName, ForceData[x].Type));
                     }
