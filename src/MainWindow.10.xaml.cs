@@ -283,9 +283,9 @@ namespace Audit
                 {
                     var value = locationsGrid.GetCellValue(DataRowHandles[i], column);
 
-                    // Null cells are skipped, so positions within listrow count only non-null
-                    // cells.
-                    if (value == null) continue;
+                    // Null cells are kept as null, so positions within listrow match the
+                    // columns.
+                    if (value == null) listrow.Add(null);
                     else
                     {
                         listrow.Add(value.ToString());

@@ -369,13 +369,10 @@ namespace Audit {
                 if (i < distinctPressures.Count())
                 {
                     ezPressureChart.Diagram.Series[i].DisplayName = distinctPressures[i].Name;
-                    // A filter is only added to a series that has none, so a series keeps the
-                    // device name it was first filtered on, even if a later call puts another
-                    // gauge in that slot.
-                    if (ezPressureChart.Diagram.Series[i].DataFilters.Count == 0)
-                    {
-                        ezPressureChart.Diagram.Series[i].DataFilters.Add(new DataFilter("DeviceName", "String", DevExpress.Xpf.Charts.DataFilterCondition.Equal, distinctPressures[i].Name));
-                    }
+                    // The series' filter is replaced, so a slot that a later call gives to
+                    // another gauge plots that gauge's data under its name.
+                    ezPressureChart.Diagram.Series[i].DataFilters.Clear();
+                    ezPressureChart.Diagram.Series[i].DataFilters.Add(new DataFilter("DeviceName", "String", DevExpress.Xpf.Charts.DataFilterCondition.Equal, distinctPressures[i].Name));
                     ezPressureChart.Diagram.Series[i].Visible = true;
                     ezPressureChart.Diagram.Series[i].ShowInLegend = true;
                     ((LineSeries2D)ezPressureChart.Diagram.Series[i]).CrosshairLabelPattern = "{S}: Pressure = {V:#.00} " + Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + " - Time: {A:#.00} sec";

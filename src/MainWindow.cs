@@ -460,6 +460,14 @@ namespace Audit
 			progressBarGrid.Visibility = Visibility.Collapsed;
 			dockManager.Margin = new Thickness(0.0, 0.0, 0.0, 0.0);
 			Console.WriteLine("About to enter UPDATECHARTS()");
+			// With no measurement there is nothing to graph: the window is given back and the
+			// progress overlay hidden.
+			if (!mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Any())
+			{
+				IsEnabled = true;
+				HideorShowGraphFromMeasurements();
+				return;
+			}
 			// Series names and curve settings below are taken from the most recent measurement.
 			SetPressureSeriesNames(mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>());
 
