@@ -330,8 +330,7 @@ namespace Audit
             }
 
             // This runs on every energy line refresh. It sets tolerance and warning line
-            // visibility from the unit setting alone, so it overrides the tolerance-lines checkbox
-            // state.
+            // visibility from the unit setting and the saved tolerance-lines choice.
             if (App.SessionSettings.EnergyUnits == UnitsOfMeasurement.MaximumForces)
             {
                 // In MaximumForces mode a single max-angle line at EzEnergyMaBase replaces the
@@ -346,10 +345,10 @@ namespace Audit
             else
             {
                 this.maxAngleEnergyLine.Visible = false;
-                this.upperToleranceEnergyLine.Visible = true;
-                this.upperWarningEnergyLine.Visible = true;
-                this.lowerWarningEnergyLine.Visible = true;
-                this.lowerTolerenceEnergyLine.Visible = true;
+                this.upperToleranceEnergyLine.Visible = App.SessionSettings.ShowEzenergyToleranceLines;
+                this.upperWarningEnergyLine.Visible = App.SessionSettings.ShowEzenergyToleranceLines;
+                this.lowerWarningEnergyLine.Visible = App.SessionSettings.ShowEzenergyToleranceLines;
+                this.lowerTolerenceEnergyLine.Visible = App.SessionSettings.ShowEzenergyToleranceLines;
             }
         }
 
