@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Serialization;
@@ -71,21 +72,13 @@ namespace Audit
                 {
                     //asnc graph measurment id 
 
-                    await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(selectedMeasurment.Id).ContinueWith(t =>
-                    {
-                        // The continuation may run off the UI thread, so the chart update is sent
-                        // back through the dispatcher.
-                        Application.Current.Dispatcher.Invoke(new Action(() => UpdateCharts()));      //Update when not busy
-                    });
+                    await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(selectedMeasurment.Id).ContinueWith(UpdateChartsOnceGraphed);      //Update when not busy
 
                 }
                 else //If Selected curve has no measurment data 
                 {
 
-                    await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(Guid.Empty).ContinueWith(t =>
-                    {
-                        Application.Current.Dispatcher.Invoke(new Action(() => UpdateCharts())); //Update when not busy
-                    });
+                    await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(Guid.Empty).ContinueWith(UpdateChartsOnceGraphed); //Update when not busy
                     // Set back off after graphing, so a measurement without curve data never stays
                     // marked as shown.
                     selectedMeasurment.ShowCurve = false;
@@ -117,6 +110,22 @@ namespace Audit
                
             }
           
+        }
+
+        /// <summary>
+        /// Continues a GraphCurvesAsync task. The continuation may run off the UI thread, so the
+        /// chart update is sent back through the dispatcher; a graphing fault is logged and shown
+        /// instead, and the charts are left as they were.
+        /// </summary>
+        private void UpdateChartsOnceGraphed(Task graphing)
+        {
+            if (graphing.IsFaulted)
+            {
+                Data.Logger.Log("curve graphing error", EZMetrology.LogType.Error, graphing.Exception);
+                Application.Current.Dispatcher.Invoke(new Action(() => SetStatusText(WarningColor, "Curve data failed to load")));
+                return;
+            }
+            Application.Current.Dispatcher.Invoke(new Action(() => UpdateCharts()));
         }
         private void ShowData_UnClick(object sender, RoutedEventArgs e)
         {

@@ -466,16 +466,16 @@ namespace Audit
                 if((bool)e.Value == true && cm.HasCurveData)
                 {
                     // ContinueWith without a scheduler may run on a thread-pool thread, so
-                    // UpdateCharts is marshalled back to the UI thread.
+                    // UpdateChartsOnceGraphed marshals UpdateCharts back to the UI thread.
                     await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(cm.Id)
-                                       .ContinueWith(t => Application.Current.Dispatcher.Invoke(UpdateCharts));
+                                       .ContinueWith(UpdateChartsOnceGraphed);
                 }
                 else
                 {
                     // Guid.Empty is passed when the box is cleared or the measurement has no curve
                     // data.
                     await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(Guid.Empty)
-                                       .ContinueWith(t => Application.Current.Dispatcher.Invoke(UpdateCharts));
+                                       .ContinueWith(UpdateChartsOnceGraphed);
                 }
 
                 measurementGrid.IsEnabled = true;

@@ -491,12 +491,7 @@ namespace Audit
 				// is graphed.
 				mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>().ShowCurve = true;
 			}
-			await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>().Id).ContinueWith(delegate
-			{
-				// The continuation is not guaranteed to run on the UI thread, so UpdateCharts is
-				// sent through the Dispatcher.
-				Application.Current.Dispatcher.Invoke((Action)  UpdateCharts);
-			});
+			await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>().Id).ContinueWith(UpdateChartsOnceGraphed);
 			HideorShowGraphFromMeasurements();
 		}
 	}
