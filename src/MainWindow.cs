@@ -460,6 +460,14 @@ namespace Audit
 			progressBarGrid.Visibility = Visibility.Collapsed;
 			dockManager.Margin = new Thickness(0.0, 0.0, 0.0, 0.0);
 			Console.WriteLine("About to enter UPDATECHARTS()");
+			// With no measurement there is nothing to graph: the window is given back and the
+			// progress overlay hidden.
+			if (!mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Any())
+			{
+				IsEnabled = true;
+				HideorShowGraphFromMeasurements();
+				return;
+			}
 			// Series names and curve settings below are taken from the most recent measurement.
 			SetPressureSeriesNames(mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>());
 
@@ -483,12 +491,7 @@ namespace Audit
 				// is graphed.
 				mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>().ShowCurve = true;
 			}
-			await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>().Id).ContinueWith(delegate
-			{
-				// The continuation is not guaranteed to run on the UI thread, so UpdateCharts is
-				// sent through the Dispatcher.
-				Application.Current.Dispatcher.Invoke((Action)  UpdateCharts);
-			});
+			await mainViewModel.CompleteMeasurementsViewModel.GraphCurvesAsync(mainViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Last<CompleteMeasurement>().Id).ContinueWith(UpdateChartsOnceGraphed);
 			HideorShowGraphFromMeasurements();
 		}
 	}
