@@ -56,13 +56,10 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void BadFieldKeepsLocationDefaultsButMeasurementThrows()
+        public void BadFieldThrows()
         {
-            var l = new LocationHolder(Id, "Hood", "True", "False", "x", "2", "Hood", "3", Other);
-            Assert.Equal("Hood", l.Name);
-            Assert.Equal(DoorLocation.None, l.Door);
-            Assert.Equal(Guid.Empty, l.Vehicle_id);
-
+            Assert.Throws<FormatException>(() => new LocationHolder(Id, "Hood", "True", "False", "x", "2", "Hood", "3", Other));
+            Assert.Throws<FormatException>(() => new VehicleHolder(Id, "Car", "VIN", "d", "True", "today", "x"));
             Assert.Throws<FormatException>(() => new MeasurementHolder(Id, Other, "2020-01-02", "x", "2", "Red", "Speed",
                 "True", "False", "False", "S", "EZSpeed", "3", "4", Id, "", ""));
             Assert.Throws<FormatException>(() => new CompleteMeasurementHolder(Id, "yes", "False", "", "", "", "", ""));

@@ -20,27 +20,21 @@ namespace Audit.Data.importholders
         {
         }
 
+        /// <summary>
+        /// Builds the record from imported text. Text that does not parse throws, as in the other
+        /// holders, so a bad row is never taken for a good one.
+        /// </summary>
         public LocationHolder(string id, string name, string isviewd,string isactive, string lowestclosedspeed, string lowestclosedenergy, string door, string kineectedgapenergy, string vehicleid)
         {
-            // Any parse failure is swallowed. Fields assigned before the failure keep their values
-            // and the rest stay at defaults. For example, a bad lowest closed speed leaves Door at
-            // its default and Vehicle_id as an empty Guid.
-            try
-            {
-                this.ID = new Guid(id);
-                this.Name = name;
-                this.IsViewed = Convert.ToBoolean(isviewd);
-                this.IsActive = Convert.ToBoolean(isactive);
-                this.LowestClosedSpeed =  Convert.ToDouble(lowestclosedspeed);
-                this.LowestClosedEnergy = Convert.ToDouble(lowestclosedenergy);
-                this.Door = ConvertDoorLocation(door);
-                this.KinecticGapEnergy = Convert.ToDouble(kineectedgapenergy);
-                this.Vehicle_id = new Guid(vehicleid);
-            }
-            catch
-            {
-
-            }
+            this.ID = new Guid(id);
+            this.Name = name;
+            this.IsViewed = Convert.ToBoolean(isviewd);
+            this.IsActive = Convert.ToBoolean(isactive);
+            this.LowestClosedSpeed =  Convert.ToDouble(lowestclosedspeed);
+            this.LowestClosedEnergy = Convert.ToDouble(lowestclosedenergy);
+            this.Door = ConvertDoorLocation(door);
+            this.KinecticGapEnergy = Convert.ToDouble(kineectedgapenergy);
+            this.Vehicle_id = new Guid(vehicleid);
         }
 
         /// <summary>

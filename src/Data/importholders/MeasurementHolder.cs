@@ -30,7 +30,7 @@ namespace Audit.Data.importholders
         {
         }
         /// <summary>
-        /// Unlike LocationHolder, nothing is caught here, so one bad field makes the whole
+        /// As in the other holders, nothing is caught here, so one bad field makes the whole
         /// constructor throw. The timestamp and all doubles are parsed with the current culture.
         /// </summary>
         public MeasurementHolder(string id, string cmid, string time, string rawvalue, string rawave, string eval, string type,

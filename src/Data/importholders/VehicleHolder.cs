@@ -18,24 +18,19 @@ namespace Audit.Data.importholders
         {
         }
 
+        /// <summary>
+        /// Builds the record from imported text. Text that does not parse throws, as in the other
+        /// holders, so a bad row is never taken for a good one.
+        /// </summary>
         public VehicleHolder(string id, string name, string vin, string description, string isactive, string datecreated, string age)
         {
-            // Any parse failure is swallowed. A bad age, for example, leaves Age at 0 while the
-            // earlier fields stay set.
-            try
-            {
-                this.ID = new Guid(id);
-                this.Name = name;
-                this.Vin = vin;
-                this.Description = description;
-                this.IsActive = Convert.ToBoolean(isactive);
-                this.DateCreated = datecreated;
-                this.Age = Convert.ToInt32(age);
-            }
-            catch
-            {
-
-            }
+            this.ID = new Guid(id);
+            this.Name = name;
+            this.Vin = vin;
+            this.Description = description;
+            this.IsActive = Convert.ToBoolean(isactive);
+            this.DateCreated = datecreated;
+            this.Age = Convert.ToInt32(age);
         }
     }
 }
