@@ -43,5 +43,18 @@ namespace Audit.Tests
 
             Assert.Single(manager.SpeedList);
         }
+
+        [Fact]
+        public void NewListReplacesTheOld()
+        {
+            var manager = new DeviceConnectionManager();
+            var speed = Device(DeviceType.EZSpeed);
+            manager.SetDeviceList(new ObservableCollection<EZSimpleDevice> { speed, Device(DeviceType.EZEnergy) });
+
+            manager.SetDeviceList(new ObservableCollection<EZSimpleDevice> { speed });
+
+            Assert.Single(manager.SpeedList);
+            Assert.Empty(manager.EnergyList);
+        }
     }
 }

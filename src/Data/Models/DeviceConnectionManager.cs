@@ -34,10 +34,13 @@ namespace Audit.Data.Models
 
         /// <summary>
         /// Devices of any other type, such as EZKinetic or UNDEFINED, are left out of all three
-        /// lists.
+        /// lists. The lists are emptied first, so they hold only the current Devices.
         /// </summary>
         public void ParseDevices()
         {
+            SpeedList.Clear();
+            EnergyList.Clear();
+            PressureList.Clear();
             foreach (EZSimpleDevice d in Devices)
             {
                 // Depending on the device type, store the device in the respective list
