@@ -60,10 +60,10 @@ namespace Audit.Data
         {
             DbCommand cmd = con.CreateCommand();
             cmd.CommandText = sql;
-            DbDataReader rdr = cmd.ExecuteReader();
+            using DbDataReader rdr = cmd.ExecuteReader();
             while (rdr.Read())
             {
-                string ID = new Guid().ToString();
+                string ID = Guid.NewGuid().ToString();
                 string Name = "";
                 string Vin = "";
                 string Description = "";
@@ -146,10 +146,10 @@ namespace Audit.Data
         {
             DbCommand cmd = con.CreateCommand();
             cmd.CommandText = sql;
-            DbDataReader rdr = cmd.ExecuteReader();
+            using DbDataReader rdr = cmd.ExecuteReader();
             while (rdr.Read())
             {
-                string ID = new Guid().ToString();
+                string ID = Guid.NewGuid().ToString();
                 string Name = "";
                 string IsViewed = false.ToString();
                 string IsActive = false.ToString();
@@ -250,10 +250,10 @@ namespace Audit.Data
         {
             DbCommand cmd = con.CreateCommand();
             cmd.CommandText = sql;
-            DbDataReader rdr = cmd.ExecuteReader();
+            using DbDataReader rdr = cmd.ExecuteReader();
             while (rdr.Read())
             {
-                string ID = new Guid().ToString();
+                string ID = Guid.NewGuid().ToString();
                 string HasCurve = false.ToString();
                 string ShowCurve = false.ToString();
                 string Vin = "";
@@ -348,7 +348,7 @@ namespace Audit.Data
             {
                 DbCommand cmd2 = con.CreateCommand();
                 cmd2.CommandText = "Select * from EZDevices";
-                DbDataReader rdr2 = cmd2.ExecuteReader();
+                using DbDataReader rdr2 = cmd2.ExecuteReader();
                 while (rdr2.Read())
                 {
                     List<string> list = new List<string>();
@@ -362,10 +362,10 @@ namespace Audit.Data
 
             DbCommand cmd = con.CreateCommand();
             cmd.CommandText = sql;
-            DbDataReader rdr = cmd.ExecuteReader();
+            using DbDataReader rdr = cmd.ExecuteReader();
             while (rdr.Read())
             {
-                string ID = new Guid().ToString();
+                string ID = Guid.NewGuid().ToString();
                 string CMID = new Guid().ToString();
                 string Timestamp = DateTime.Now.ToString();
                 string RawValue = 0.ToString();
@@ -474,7 +474,7 @@ namespace Audit.Data
                 }
                 LedState state = (LedState)Convert.ToInt16(Eval);
                 MeasurementType mtype = (MeasurementType)Convert.ToInt16(Type);
-                DeviceType devtype = (DeviceType)Convert.ToInt16(EZDeviceType);
+                DeviceType devtype = EZDeviceType == "" ? DeviceType.UNDEFINED : (DeviceType)Convert.ToInt16(EZDeviceType);
 
                 ImportedMeasurementHolder.Add(new MeasurementHolder(ID, CMID, Timestamp, RawValue, RawAverage, state.ToString(), mtype.ToString(), IsClosed, IsLowestClosed, IsAssumedClosed, EZDeviceSerial, devtype.ToString(), RawHighestUnclosed, RawLowestUnclosed, LocationId, "", ""));
             }
@@ -530,10 +530,10 @@ namespace Audit.Data
         {
             DbCommand cmd = con.CreateCommand();
             cmd.CommandText = sql;
-            DbDataReader rdr = cmd.ExecuteReader();
+            using DbDataReader rdr = cmd.ExecuteReader();
             while (rdr.Read())
             {
-                string ID = new Guid().ToString();
+                string ID = Guid.NewGuid().ToString();
                 string CMID = new Guid().ToString();
                 string RawValue = 0.ToString();
                 string Time = DateTime.Now.ToString();
