@@ -128,7 +128,7 @@ namespace Audit.Data
             // The lists must be filled before the tabs are built. Each tab only reads the fields.
             PopulateListsWithSelectedData();
 
-            XLWorkbook archiveworkbook = CreateTempFileWIthData();
+            using XLWorkbook archiveworkbook = CreateTempFileWIthData();
             
             
             // SaveSuccessful comes from the file existing afterwards, not from the return of
@@ -232,9 +232,9 @@ namespace Audit.Data
 
             foreach (var item in AllSelectedLocations)
             {
-                string loc = item.Id.ToString() + "," + item.Name.ToString() + "," + item.IsViewed.ToString() + ","
-                    + item.IsActive.ToString() + "," + item.LowestClosedSpeed.ToString() + ","
-                    + item.LowestClosedEnergy.ToString() + "," + item.Door.ToString() + "," + item.KineticGapEnergy.ToString()
+                string loc = item.Id.ToString() + "," + CsvField(item.Name.ToString()) + "," + item.IsViewed.ToString() + ","
+                    + item.IsActive.ToString() + "," + CsvField(item.LowestClosedSpeed.ToString()) + ","
+                    + CsvField(item.LowestClosedEnergy.ToString()) + "," + item.Door.ToString() + "," + CsvField(item.KineticGapEnergy.ToString())
                     + "," + item.Vehicle.Id.ToString();
                 rows.Add(loc);
             }
@@ -243,6 +243,16 @@ namespace Audit.Data
             System.IO.File.AppendAllLines(filepath, rows);
 
 
+        }
+
+        /// <summary>
+        /// One CSV field. Text holding a comma, a quote or a line break, such as a name or a number
+        /// written with a decimal comma, is put in quotes with its quotes doubled, so the row keeps
+        /// the header's columns. ArchiveImportManager reads it back.
+        /// </summary>
+        public static string CsvField(string text)
+        {
+            return text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         public void CreateVehiclesTab(XLWorkbook workbook)
@@ -282,9 +292,9 @@ namespace Audit.Data
 
             foreach (var item in AllSelectedVehicles)
             {
-                string loc = item.Id.ToString() + "," + item.Name.ToString() + "," + item.Vin.ToString() + ","
-                    + item.Description.ToString() + "," + item.IsActive.ToString() + ","
-                    + item.DateCreated.ToString() + "," + item.Age.ToString();
+                string loc = item.Id.ToString() + "," + CsvField(item.Name.ToString()) + "," + CsvField(item.Vin.ToString()) + ","
+                    + CsvField(item.Description.ToString()) + "," + item.IsActive.ToString() + ","
+                    + CsvField(item.DateCreated.ToString()) + "," + item.Age.ToString();
                 rows.Add(loc);
             }
 
@@ -359,12 +369,12 @@ namespace Audit.Data
                         _itemModel = item.Model.Id.ToString();
                     if (item.ToleranceGroup != null)
                         _itemTolGrp = item.ToleranceGroup.Id.ToString();
-                    string loc = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + item.TimeStamp.ToString() + ","
-                    + item.RawValue.ToString() + "," + item.RawAverageValue.ToString() + ","
+                    string loc = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + CsvField(item.TimeStamp.ToString()) + ","
+                    + CsvField(item.RawValue.ToString()) + "," + CsvField(item.RawAverageValue.ToString()) + ","
                     + item.Eval.ToString() + "," + item.Type.ToString() + "," + item.IsClosed.ToString()
                     + "," + item.IsLowestClosed.ToString() + "," + item.IsAssumedClosed.ToString()
-                    + "," + item.EZDevice_Serial.ToString() + "," + item.EZDevice_Type.ToString() + ","
-                    + item.RawHighestUnclosedValue.ToString() + "," + item.RawLowestClosedValue.ToString()
+                    + "," + CsvField(item.EZDevice_Serial.ToString()) + "," + item.EZDevice_Type.ToString() + ","
+                    + CsvField(item.RawHighestUnclosedValue.ToString()) + "," + CsvField(item.RawLowestClosedValue.ToString())
                     + "," + item.Location.Id.ToString() + "," + _itemModel + "," + _itemTolGrp;
                     rows.Add(loc);
                 }
@@ -411,8 +421,8 @@ namespace Audit.Data
             foreach (var item in AllSelectedCompleteMeasurments)
             {
                 string loc = item.Id.ToString() + "," + item.HasCurveData.ToString() + "," + item.ShowCurve.ToString() + ","
-                    + item.Vin.ToString() + "," + item.Description.ToString() + ","
-                    + item.Location.ToString() + "," + item.Vehicle.ToString() + "," + item.TimeStamp.ToString();
+                    + CsvField(item.Vin.ToString()) + "," + CsvField(item.Description.ToString()) + ","
+                    + CsvField(item.Location.ToString()) + "," + CsvField(item.Vehicle.ToString()) + "," + CsvField(item.TimeStamp.ToString());
                 rows.Add(loc);
             }
 
@@ -452,8 +462,8 @@ namespace Audit.Data
 
             foreach (var item in AllSelectedCurveData)
             {
-                string loc = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + item.RawValue.ToString() + ","
-                    + item.Time.ToString() + "," + item.DeviceName.ToString() + ","
+                string loc = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + CsvField(item.RawValue.ToString()) + ","
+                    + CsvField(item.Time.ToString()) + "," + CsvField(item.DeviceName.ToString()) + ","
                     + item.Type.ToString();
                 rows.Add(loc);
             }
@@ -612,9 +622,8 @@ namespace Audit.Data
 
         }
         /// <summary>
-        /// Returns one entry per measurement, not per complete measurement. Three measurements
-        /// sharing CompleteMeasurementId 7 add record 7 three times. Curve data is de-duplicated
-        /// later, but this list is written as is.
+        /// Returns one entry per complete measurement. Three measurements sharing
+        /// CompleteMeasurementId 7 add record 7 once.
         /// </summary>
         public List<CompleteMeasurement> GetCompleteMeasurementsByMeasurements()
         {
@@ -628,7 +637,7 @@ namespace Audit.Data
                     CompleteMeasurementIDs.Add(itemCompID);
                 }
             }
-            foreach (var id in CompleteMeasurementIDs)
+            foreach (var id in CompleteMeasurementIDs.Distinct())
             {
                 // FirstOrDefault adds null when no record has that id. The CSV writer then throws
                 // on item.Id, and the constructor reports failure.

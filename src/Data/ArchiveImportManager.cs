@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Windows;
 using Audit.Data.Events;
 using Audit.Data.importholders;
@@ -105,8 +106,8 @@ namespace Audit.Data
                     KineticGapEnergy = lh.KinecticGapEnergy
                 });
             }
-            // The export writes a complete measurement once per measurement; HashSet.Add keeps
-            // the first row of each Id that is not stored yet.
+            // An archive may list a complete measurement more than once; HashSet.Add keeps the
+            // first row of each Id that is not stored yet.
             var completeMeasurementIds = new HashSet<Guid>(db.CompleteMeasurements.Select(c => c.Id));
             db.CompleteMeasurements.AddRange(completeMeasurements.Where(c => completeMeasurementIds.Add(c.ID)).Select(c => new CompleteMeasurement
             {
@@ -161,13 +162,40 @@ namespace Audit.Data
         }
 
         /// <summary>
-        /// The rows of one CSV file of the archive, split at the commas, without the header.
+        /// The rows of one CSV file of the archive, split at the commas, without the header and
+        /// empty lines. A field that starts with a quote, as ArchiveExportManager.CsvField writes
+        /// it, runs to its closing quote and may hold commas, line breaks and doubled quotes.
         /// </summary>
         private static List<string[]> ReadRows(ZipArchive zip, string name)
         {
             using (var reader = new StreamReader(zip.GetEntry(name).Open()))
             {
-                return reader.ReadToEnd().Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Split(',')).ToList();
+                string text = reader.ReadToEnd() + "\n";
+                var rows = new List<string[]>();
+                var fields = new List<string>();
+                var field = new StringBuilder();
+                bool quoted = false;
+                for (int i = 0; i < text.Length; i++)
+                {
+                    char c = text[i];
+                    if (quoted && c == '"' && i + 1 < text.Length && text[i + 1] == '"')
+                        field.Append(text[++i]);
+                    else if (c == '"' && (quoted || field.Length == 0))
+                        quoted = !quoted;
+                    else if (quoted || (c != ',' && c != '\r' && c != '\n'))
+                        field.Append(c);
+                    else
+                    {
+                        fields.Add(field.ToString());
+                        field.Clear();
+                        if (c == ',')
+                            continue;
+                        if (fields.Count > 1 || fields[0] != "")
+                            rows.Add(fields.ToArray());
+                        fields.Clear();
+                    }
+                }
+                return rows.Skip(1).ToList();
             }
         }
 
