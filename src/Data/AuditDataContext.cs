@@ -63,8 +63,8 @@ namespace Audit.Data
                 this.Database.Delete();
 
                 // A separate instance runs initialization again against the deleted database,
-                // recreating it.
-                new AuditDataContext(filepath);
+                // recreating it, and is then disposed.
+                new AuditDataContext(filepath).Dispose();
                 NewDatabase = true;
             }
         }

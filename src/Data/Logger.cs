@@ -30,22 +30,24 @@ namespace Audit.Data
         }
         public static void ThreadLogger(string message, LogType type, Task<object> task)
         {
-            var file = Path.Combine(basePath + DateTime.Now.ToString("yyyy-dd-M") + ".log");
+            var file = Path.Combine(basePath + @"Logging\" + DateTime.Now.ToString("yyyy-dd-M") + ".log");
             
             var formattedString = string.Format("{0} @ {3} - {1} v{4} - Exception Info: {2}" + Environment.NewLine, type, message, (task.Exception != null) ? task.Exception.ToString() : "None", DateTime.Now, Assembly.GetExecutingAssembly().GetName().Version);
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
                 File.AppendAllText(file, formattedString);
             }
             catch (Exception) { }
         }
         public static void ThreadLogger(string message, LogType type, Task task)
         {
-            var file = Path.Combine(basePath + DateTime.Now.ToString("yyyy-dd-M") + ".log");
+            var file = Path.Combine(basePath + @"Logging\" + DateTime.Now.ToString("yyyy-dd-M") + ".log");
 
             var formattedString = string.Format("{0} @ {3} - {1} v{4} - Exception Info: {2}" + Environment.NewLine, type, message, (task.Exception != null) ? task.Exception.ToString() : "None", DateTime.Now, Assembly.GetExecutingAssembly().GetName().Version);
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
                 File.AppendAllText(file, formattedString);
             }
             catch (Exception) { }
