@@ -6,7 +6,7 @@ namespace Audit
 {
     /// <summary>
     /// The program's start: it holds the session settings and the licence checker, then builds
-    /// and shows the main window (MainWindow.19.xaml.cs puts the window together).
+    /// and shows the main window (MainWindow.Controls.cs puts the window together).
     /// </summary>
     public partial class App : Application
     {

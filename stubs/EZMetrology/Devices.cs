@@ -25,7 +25,7 @@ namespace EZMetrology.EZAnything
         public string SerialNumber { get; set; }
         public DeviceType Type { get; set; }
         // The grid and the complete measurements name a device "EZ" + its type without the
-        // leading "EZ" + its serial number (MainWindow.11).
+        // leading "EZ" + its serial number (MainWindow.UnboundColumns).
         public string Name => $"EZ {Type.ToString().Substring(2)} {SerialNumber}";
         public InitializationStatus Status { get; set; }
         public string ConnectionStatus { get; set; } = "Disconnected";

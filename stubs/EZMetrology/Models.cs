@@ -98,7 +98,7 @@ namespace EZMetrology.EZAnything.Data.Models
         // For speed and for energy readings at this location: flags the lowest closed reading,
         // keeps its value as the device sent it (the window converts it), and the gap from it
         // down to the highest reading that is neither closed nor assumed closed (0 when either is
-        // missing), as MainWindow.6 draws them.
+        // missing), as MainWindow.ChartOptions draws them.
         public void UpdateLowestClosed()
         {
             LowestClosedSpeed = UpdateLowestClosed(MeasurementType.Speed, out var speedGap);
