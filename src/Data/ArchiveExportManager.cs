@@ -128,7 +128,7 @@ namespace Audit.Data
             // The lists must be filled before the tabs are built. Each tab only reads the fields.
             PopulateListsWithSelectedData();
 
-            using XLWorkbook archiveworkbook = CreateTempFileWIthData();
+            using XLWorkbook archiveworkbook = CreateWorkbookWithData();
             
             
             // SaveSuccessful comes from the file existing afterwards, not from the return of
@@ -172,7 +172,7 @@ namespace Audit.Data
             AllSelectedCurveData = GetCurveDataByCompleteMeasurementID(); //Populates the class with the Curvedata related to the complete measurements that are selected.
         }
 
-        public XLWorkbook CreateTempFileWIthData()
+        public XLWorkbook CreateWorkbookWithData()
         {
             XLWorkbook wb = new XLWorkbook();
            
@@ -292,10 +292,10 @@ namespace Audit.Data
 
             foreach (var item in AllSelectedVehicles)
             {
-                string loc = item.Id.ToString() + "," + CsvField(item.Name.ToString()) + "," + CsvField(item.Vin.ToString()) + ","
+                string row = item.Id.ToString() + "," + CsvField(item.Name.ToString()) + "," + CsvField(item.Vin.ToString()) + ","
                     + CsvField(item.Description.ToString()) + "," + item.IsActive.ToString() + ","
                     + CsvField(item.DateCreated.ToString()) + "," + item.Age.ToString();
-                rows.Add(loc);
+                rows.Add(row);
             }
 
             System.IO.File.AppendAllLines(filepath, rows);
@@ -369,14 +369,14 @@ namespace Audit.Data
                         _itemModel = item.Model.Id.ToString();
                     if (item.ToleranceGroup != null)
                         _itemTolGrp = item.ToleranceGroup.Id.ToString();
-                    string loc = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + CsvField(item.TimeStamp.ToString()) + ","
+                    string row = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + CsvField(item.TimeStamp.ToString()) + ","
                     + CsvField(item.RawValue.ToString()) + "," + CsvField(item.RawAverageValue.ToString()) + ","
                     + item.Eval.ToString() + "," + item.Type.ToString() + "," + item.IsClosed.ToString()
                     + "," + item.IsLowestClosed.ToString() + "," + item.IsAssumedClosed.ToString()
                     + "," + CsvField(item.EZDevice_Serial.ToString()) + "," + item.EZDevice_Type.ToString() + ","
                     + CsvField(item.RawHighestUnclosedValue.ToString()) + "," + CsvField(item.RawLowestClosedValue.ToString())
                     + "," + item.Location.Id.ToString() + "," + _itemModel + "," + _itemTolGrp;
-                    rows.Add(loc);
+                    rows.Add(row);
                 }
             }
 
@@ -420,10 +420,10 @@ namespace Audit.Data
 
             foreach (var item in AllSelectedCompleteMeasurments)
             {
-                string loc = item.Id.ToString() + "," + item.HasCurveData.ToString() + "," + item.ShowCurve.ToString() + ","
+                string row = item.Id.ToString() + "," + item.HasCurveData.ToString() + "," + item.ShowCurve.ToString() + ","
                     + CsvField(item.Vin.ToString()) + "," + CsvField(item.Description.ToString()) + ","
                     + CsvField(item.Location.ToString()) + "," + CsvField(item.Vehicle.ToString()) + "," + CsvField(item.TimeStamp.ToString());
-                rows.Add(loc);
+                rows.Add(row);
             }
 
             System.IO.File.AppendAllLines(filepath, rows);
@@ -462,10 +462,10 @@ namespace Audit.Data
 
             foreach (var item in AllSelectedCurveData)
             {
-                string loc = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + CsvField(item.RawValue.ToString()) + ","
+                string row = item.Id.ToString() + "," + item.CompleteMeasurementId.ToString() + "," + CsvField(item.RawValue.ToString()) + ","
                     + CsvField(item.Time.ToString()) + "," + CsvField(item.DeviceName.ToString()) + ","
                     + item.Type.ToString();
-                rows.Add(loc);
+                rows.Add(row);
             }
 
             System.IO.File.AppendAllLines(filepath, rows);

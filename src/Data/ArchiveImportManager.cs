@@ -136,7 +136,7 @@ namespace Audit.Data
                 EZDevice_Serial = m.EZDeviceSerial,
                 EZDevice_Type = m.EZDeviceType,
                 RawHighestUnclosedValue = m.RawHighestUnclosed,
-                RawLowestClosedValue = m.RawLowestUnclosed,
+                RawLowestClosedValue = m.RawLowestClosed,
                 Location = locationById.TryGetValue(m.LocationId, out var location) ? location : null
             }).ToList());
             var curveDataIds = new HashSet<Guid>(db.CurveData.Select(c => c.Id));

@@ -378,7 +378,7 @@ namespace Audit.Data
                 string EZDeviceSerial = "";
                 string EZDeviceType = "";
                 string RawHighestUnclosed = 0.ToString();
-                string RawLowestUnclosed = 0.ToString();
+                string RawLowestClosed = 0.ToString();
                 string LocationId = new Guid().ToString();
 
                 try
@@ -448,7 +448,7 @@ namespace Audit.Data
                 catch { }
                 try
                 {
-                    RawLowestUnclosed = rdr["RawLowestClosedValue"].ToString();
+                    RawLowestClosed = rdr["RawLowestClosedValue"].ToString();
                 }
                 catch { }
                 try
@@ -476,7 +476,7 @@ namespace Audit.Data
                 MeasurementType mtype = (MeasurementType)Convert.ToInt16(Type);
                 DeviceType devtype = EZDeviceType == "" ? DeviceType.UNDEFINED : (DeviceType)Convert.ToInt16(EZDeviceType);
 
-                ImportedMeasurementHolder.Add(new MeasurementHolder(ID, CMID, Timestamp, RawValue, RawAverage, state.ToString(), mtype.ToString(), IsClosed, IsLowestClosed, IsAssumedClosed, EZDeviceSerial, devtype.ToString(), RawHighestUnclosed, RawLowestUnclosed, LocationId, "", ""));
+                ImportedMeasurementHolder.Add(new MeasurementHolder(ID, CMID, Timestamp, RawValue, RawAverage, state.ToString(), mtype.ToString(), IsClosed, IsLowestClosed, IsAssumedClosed, EZDeviceSerial, devtype.ToString(), RawHighestUnclosed, RawLowestClosed, LocationId, "", ""));
             }
         }
 
@@ -500,7 +500,7 @@ namespace Audit.Data
                     EZDevice_Serial = MH.EZDeviceSerial,
                     EZDevice_Type = MH.EZDeviceType,
                     RawHighestUnclosedValue = MH.RawHighestUnclosed,
-                    RawLowestClosedValue = MH.RawLowestUnclosed,
+                    RawLowestClosedValue = MH.RawLowestClosed,
                     Location = loc
                 };
                 this.ImportedMeasurements.Add(M);

@@ -31,10 +31,10 @@ namespace Audit.Data.ViewModels {
         /// </summary>
         private readonly System.Timers.Timer measurementTimer = new System.Timers.Timer(5000);
         /// <summary>
-        /// This is the EZTouch handover delay of 10 s; its handler passes IKnowAWay's readings on
+        /// This is the EZTouch handover delay of 10 s; its handler passes PendingEZTouchMeasurement's readings on
         /// as the current measurement.
         /// </summary>
-        public readonly System.Timers.Timer duodownloadtimer = new System.Timers.Timer(10000);
+        public readonly System.Timers.Timer ezTouchHandoverTimer = new System.Timers.Timer(10000);
 
         #endregion Static Fields
         #region Public Fields
@@ -46,13 +46,13 @@ namespace Audit.Data.ViewModels {
         public DbSet<CompleteMeasurement> completeMeasurements;
         public DbSet<CurveData> curveData;
         public List<EZSimpleDevice> CurrentlyConnectedDevices = new List<EZSimpleDevice>();
-        public CompleteMeasurement IKnowAWay = new CompleteMeasurement();
+        public CompleteMeasurement PendingEZTouchMeasurement = new CompleteMeasurement();
         #endregion Public Fields
 
         #region Private Fields
         private CompleteMeasurement currentCompleteMeasurement;
         private Guid lastCompleteMeasurementId;
-        private bool duodownloadtimerdone = false;
+        private bool ezTouchHandoverInProgress = false;
         private IEnumerable<EZSimpleDevice> latestConnectedDevices;
         private bool measurementInProgress;
         private List<Measurement> manualmodeindividualmeasurements = new List<Measurement>();
@@ -100,8 +100,8 @@ namespace Audit.Data.ViewModels {
             CurrentEnergyGraphData = new BulkObservableCollection<Measurement>();
             CurrentKineticGraphData = new BulkObservableCollection<Measurement>();
 
-            duodownloadtimer.Elapsed += duodownloadtimer_elapsed;
-            duodownloadtimer.AutoReset = true;
+            ezTouchHandoverTimer.Elapsed += EZTouchHandoverTimer_Elapsed;
+            ezTouchHandoverTimer.AutoReset = true;
 
 
             // EUStandard is fixed from the thread culture at construction; later culture changes
@@ -169,7 +169,7 @@ namespace Audit.Data.ViewModels {
 
         public void Dispose() {
             measurementTimer.Dispose();
-            duodownloadtimer.Dispose();
+            ezTouchHandoverTimer.Dispose();
         }
 
         /// <summary>
@@ -721,17 +721,17 @@ namespace Audit.Data.ViewModels {
                 var currentDevices = latestConnectedDevices.Where(t => t.SessionActive);
                 // The warning is suppressed only when every session-active device is in EZTouch
                 // USB mode. A single device in another mode sets the flag false and ends the loop.
-                var isAllEQmodes = false;
+                var allInEZTouchMode = false;
                 foreach (EZSimpleDevice x in currentDevices) {
                     if (x.Mode == DeviceMode.EZTouchUSBMode) {
-                        isAllEQmodes = true;
+                        allInEZTouchMode = true;
                     } else {
-                        isAllEQmodes = false;
+                        allInEZTouchMode = false;
                         break;
                     }
 
                 }
-                if (isAllEQmodes == false) {
+                if (allInEZTouchMode == false) {
 
                     Application.Current.Dispatcher.Invoke(() => {
                         DXMessageBox.Show("A measurement wasn't received from " + deviceList +
@@ -746,23 +746,23 @@ namespace Audit.Data.ViewModels {
         }
         /// <summary>
         /// This hands the EZTouch group collected so far to measurementTimer. A new current
-        /// measurement takes the group's readings, and IKnowAWay restarts empty for the next group.
+        /// measurement takes the group's readings, and PendingEZTouchMeasurement restarts empty for the next group.
         /// </summary>
-        private void duodownloadtimer_elapsed(object sender, ElapsedEventArgs e) {
+        private void EZTouchHandoverTimer_Elapsed(object sender, ElapsedEventArgs e) {
             // MeasurementAddedFromDevice is called under this lock too, so no reading joins
-            // IKnowAWay mid-handover.
+            // PendingEZTouchMeasurement mid-handover.
             lock (MeasurementLocker) {
-                duodownloadtimerdone = true;
+                ezTouchHandoverInProgress = true;
                 currentCompleteMeasurement = new CompleteMeasurement(true);
                 Console.WriteLine("m added");
-                foreach (Measurement m in IKnowAWay.Measurements) {
+                foreach (Measurement m in PendingEZTouchMeasurement.Measurements) {
                     m.CompleteMeasurementId = currentCompleteMeasurement.Id;
                     currentCompleteMeasurement.Measurements.Add(m);
                 }
-                IKnowAWay = new CompleteMeasurement();
+                PendingEZTouchMeasurement = new CompleteMeasurement();
 
-                duodownloadtimerdone = false;
-                duodownloadtimer.Stop();
+                ezTouchHandoverInProgress = false;
+                ezTouchHandoverTimer.Stop();
 
                 // Starting the timeout here, instead of closing the group directly, lets the normal
                 // close path finish it, including the missing-device warning and the download
@@ -891,24 +891,24 @@ namespace Audit.Data.ViewModels {
 
 
                         //if yes in EZTouch mode
-                        IKnowAWay.Measurements.Add(measurement);
+                        PendingEZTouchMeasurement.Measurements.Add(measurement);
 
-                        // In EZTouch mode, readings collect in IKnowAWay until there is one for
+                        // In EZTouch mode, readings collect in PendingEZTouchMeasurement until there is one for
                         // each entry in CurrentlyConnectedDevices. The group then becomes the
                         // current measurement, and the next tick of measurementTimer closes it.
-                        // The duo download timer is stopped so its own handover does not replace
+                        // The EZTouch handover timer is stopped so its own handover does not replace
                         // the current measurement.
-                        if (IKnowAWay.Measurements.Count == CurrentlyConnectedDevices.Count) {//if all the measurements are there
+                        if (PendingEZTouchMeasurement.Measurements.Count == CurrentlyConnectedDevices.Count) {//if all the measurements are there
 
-                            currentCompleteMeasurement = IKnowAWay;
+                            currentCompleteMeasurement = PendingEZTouchMeasurement;
 
                             Console.WriteLine("m added");
                             measurement.CompleteMeasurementId = currentCompleteMeasurement.Id;
 
-                            IKnowAWay = new CompleteMeasurement();
+                            PendingEZTouchMeasurement = new CompleteMeasurement();
 
-                            duodownloadtimerdone = false;
-                            duodownloadtimer.Stop();
+                            ezTouchHandoverInProgress = false;
+                            ezTouchHandoverTimer.Stop();
 
                             measurementTimer.Start();
 
@@ -1109,20 +1109,20 @@ namespace Audit.Data.ViewModels {
                     var AngleList = new List<CurveData>();
                     // Because this is a running sum, each angle accumulates from the first speed
                     // sample in time order.
-                    double addemup = 0;
+                    double speedSum = 0;
 
                     // This block runs on the UI thread. Invoke is synchronous, so AngleList and
-                    // addemup are filled before the loops below read them.
+                    // speedSum are filled before the loops below read them.
                     Application.Current.Dispatcher.Invoke(() => {
                         foreach (CurveData ele in cm.CurveData.Where(x => x.Type == CurveType.Speed).OrderBy(m => m.Time)) {
 
                             double currentelevalue = ele.RawValue;
-                            addemup += currentelevalue;
+                            speedSum += currentelevalue;
 
                             radius = App.SessionSettings.EzEnergyRaBase;
 
                             convertedradius = radius * 1000;
-                            top = addemup * pollingrate;
+                            top = speedSum * pollingrate;
                             bottom = convertedradius;
 
                             // The angle is the running sum of speed samples times pollingrate,

@@ -153,17 +153,17 @@ namespace Audit.Data.ViewModels
 		{
 			if (e.Action == NotifyCollectionChangedAction.Add)
 			{
-				foreach (var newMeasurement in e.NewItems.Cast<Location>())
+				foreach (var location in e.NewItems.Cast<Location>())
 				{
-					newMeasurement.PropertyChanged += location_PropertyChanged;
+					location.PropertyChanged += location_PropertyChanged;
 				}
 			}
 
 			if (e.Action == NotifyCollectionChangedAction.Remove)
 			{
-				foreach (var newMeasurement in e.OldItems.Cast<Location>())
+				foreach (var location in e.OldItems.Cast<Location>())
 				{
-					newMeasurement.PropertyChanged -= location_PropertyChanged;
+					location.PropertyChanged -= location_PropertyChanged;
 				}
 			}
 
@@ -331,8 +331,8 @@ namespace Audit.Data.ViewModels
 
 			ExpVehicle tempExpVeh = ExpVehicles.FirstOrDefault(veh => veh.Vin == vin && veh.Name == name && veh.Description == description);
 			Vehicle tempVeh = Vehicles.Local.FirstOrDefault(veh => veh.Vin == vin && veh.Name == name && veh.Description == description);
-            List<string> al = new List<string>();
-            List<string> b = new List<string>();
+            List<string> sameBaseNames = new List<string>();
+            List<string> sameBaseVins = new List<string>();
             var basicCarNameCount = 1;
             var vinCount = 1;
 
@@ -363,7 +363,7 @@ namespace Audit.Data.ViewModels
 
 						if (tempnameexpexist == name)
 						{
-							al.Add(tempnameexpexist);
+							sameBaseNames.Add(tempnameexpexist);
 						}
 					}
 					foreach (var item1 in ExpVehicles)
@@ -372,21 +372,21 @@ namespace Audit.Data.ViewModels
 
 						if (tempvinexpexist == vin)
 						{
-							b.Add(tempvinexpexist);
+							sameBaseVins.Add(tempvinexpexist);
 						}
 					}
-					if (al != null && al.Count > 0)
+					if (sameBaseNames != null && sameBaseNames.Count > 0)
 					{
-						basicCarNameCount = al.Count();
+						basicCarNameCount = sameBaseNames.Count();
 						// The suffix is the count of existing vehicles whose base name equals this
 						// one. With "NewVehicle" and "NewVehicle(001)" present, the count is 2,
 						// giving "NewVehicle(002)". A count above 999 pads to four digits, which
 						// the five-character strip does not expect.
 						name = (name + "(" + basicCarNameCount.ToString().PadLeft(3, '0') + ")");
 					}
-					if (b != null && b.Count > 0)
+					if (sameBaseVins != null && sameBaseVins.Count > 0)
 					{
-						vinCount = b.Count();
+						vinCount = sameBaseVins.Count();
 						// The VIN gets its own counter, built the same way from base VINs, so name
 						// and VIN suffixes can differ.
 						vin = (vin + "(" + vinCount.ToString().PadLeft(3, '0') + ")");
@@ -414,12 +414,12 @@ namespace Audit.Data.ViewModels
 
 					if (tempnameexp == name)
 					{
-						al.Add(tempnameexp);
+						sameBaseNames.Add(tempnameexp);
 					}
 				}
-				if (al != null && al.Count > 0)
+				if (sameBaseNames != null && sameBaseNames.Count > 0)
 				{
-					basicCarNameCount = al.Count();
+					basicCarNameCount = sameBaseNames.Count();
 					tempVeh = new Vehicle(name + "(" + basicCarNameCount.ToString().PadLeft(3, '0') + ")", vin, description);
 					tempExpVeh = new ExpVehicle(name + "(" + basicCarNameCount.ToString().PadLeft(3, '0') + ")", vin, description);
 				}
@@ -687,9 +687,9 @@ namespace Audit.Data.ViewModels
                     if (addedVehicleTwice == true)
                     {
                         // do what i would do when a vehicle exists already and user wants to use the one that exists already
-                        Location temploc = locations.Where(x => x.Vehicle.Vin == vin && x.Vehicle.Name == name).FirstOrDefault();
-                        ExpLocation temptemploc = ExpLocations.Where(x => x.Vehicle.Vin == vin && x.Vehicle.Name == name).FirstOrDefault();
-                        if (temploc != null && temptemploc != null)
+                        Location existingLocation = locations.Where(x => x.Vehicle.Vin == vin && x.Vehicle.Name == name).FirstOrDefault();
+                        ExpLocation existingExpLocation = ExpLocations.Where(x => x.Vehicle.Vin == vin && x.Vehicle.Name == name).FirstOrDefault();
+                        if (existingLocation != null && existingExpLocation != null)
                         {
                             foreach (var el in ExpLocations)
                             {
@@ -699,11 +699,11 @@ namespace Audit.Data.ViewModels
                             {
                                 el.IsActive = false;
                             }
-                            temptemploc.IsViewed = true;
-                            temptemploc.IsActive = true;
-                            temploc.IsViewed = true;
-                            temploc.IsActive = true;
-                            temploc.Vehicle.IsActive = true;
+                            existingExpLocation.IsViewed = true;
+                            existingExpLocation.IsActive = true;
+                            existingLocation.IsViewed = true;
+                            existingLocation.IsActive = true;
+                            existingLocation.Vehicle.IsActive = true;
                             addedVehicleTwice = false;
 
                             Application.Current.Dispatcher.BeginInvoke(

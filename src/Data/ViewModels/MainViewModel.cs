@@ -166,7 +166,7 @@ namespace Audit.Data.ViewModels
         {
 
             System.Data.Common.DbConnection connection = null;
-            string str1 = this.GetConnectionString(databaseFile, password);
+            string connectionString = this.GetConnectionString(databaseFile, password);
             try
             {
                 Assembly dbAssembly = Assembly.Load("System.Data.SqlServerCe, Version=4.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91");
@@ -174,7 +174,7 @@ namespace Audit.Data.ViewModels
                 {
                     connection = (System.Data.Common.DbConnection)dbAssembly.CreateInstance("System.Data.SqlServerCe.SqlCeConnection", false, BindingFlags.CreateInstance, null, new object[]
                     {
-                        str1
+                        connectionString
                     }, null, null);
                     if (connection == null)
                         return false;
@@ -193,25 +193,25 @@ namespace Audit.Data.ViewModels
         {
             // Example: "C:\x\old.sdf" gives Data Source="C:\x\old.sdf"; Max Database Size=4091.
             // The quotes keep paths with spaces intact.
-            string str = "Data Source=\"" + databaseFile + "\"; Max Database Size=4091";
+            string connectionString = "Data Source=\"" + databaseFile + "\"; Max Database Size=4091";
             // The password clause is added only for a non-empty password. The constructor passes
             // "", so no clause is added there.
             if (!string.IsNullOrEmpty(password))
-                str = str + "; Password=\"" + password + "\"";
-            bool flag = false;
+                connectionString = connectionString + "; Password=\"" + password + "\"";
+            bool isReadOnly = false;
             try
             {
                 FileInfo fileInfo = new FileInfo(databaseFile);
-                // If the attributes cannot be read, flag stays false and the file is opened
+                // If the attributes cannot be read, isReadOnly stays false and the file is opened
                 // read-write.
-                flag = (fileInfo.Attributes & FileAttributes.ReadOnly) != 0;
+                isReadOnly = (fileInfo.Attributes & FileAttributes.ReadOnly) != 0;
             }
             catch
             {
             }
-            if (flag)
-                str = str + "; Mode=Read Only; Temp Path=\"" + Path.GetTempPath() + "\"";
-            return str;
+            if (isReadOnly)
+                connectionString = connectionString + "; Mode=Read Only; Temp Path=\"" + Path.GetTempPath() + "\"";
+            return connectionString;
         }
         /// <summary>
         /// Only marks the download as ready. No transfer starts here.
@@ -252,11 +252,11 @@ namespace Audit.Data.ViewModels
             // Progress steps: each force gauge yields two curves (force, then gyro) and each
             // pressure gauge one. For example, 2 force and 1 pressure gauges give 2*2+1 = 5, and
             // the bar maximum is 6.
-            var val2 = ((newDevice.Where(m => m.Type == DeviceType.EZEnergy).Count()) * 2) + (newDevice.Where(m => m.Type == DeviceType.EZPressure).Count());
-            SetupProgess(val2 + 1);
-            // With no force or pressure gauge, val2 is 0 and only a warning is shown. Existing
+            var curveCount = ((newDevice.Where(m => m.Type == DeviceType.EZEnergy).Count()) * 2) + (newDevice.Where(m => m.Type == DeviceType.EZPressure).Count());
+            SetupProgess(curveCount + 1);
+            // With no force or pressure gauge, curveCount is 0 and only a warning is shown. Existing
             // curves stay untouched in that case.
-            if (targetCm != null && val2 != 0)
+            if (targetCm != null && curveCount != 0)
             {
                 #region power down
                 // Old curves are removed from the context under DatabaseLock, so they cannot be
@@ -380,13 +380,13 @@ namespace Audit.Data.ViewModels
                         // Manual path, used only when devices are queued in
                         // CurrentDevicesToDownloadManual. Exactly those devices are downloaded, in
                         // queue order, and gauge status is not checked while waiting.
-                        foreach (var devices in CurrentDevicesToDownloadManual)
+                        foreach (var device in CurrentDevicesToDownloadManual)
                         {
-                            devices.IsActive = true;
+                            device.IsActive = true;
                             stopdownload = false;
                             isdownloaded = false;
                             CompleteMeasurementsViewModel.downloadingdataalready = true;
-                            Connect.Select(devices).DownloadManualData();
+                            Connect.Select(device).DownloadManualData();
                             await Task.Delay(2000);
                             while (!isdownloaded && !stopdownload)
                             {
@@ -990,17 +990,17 @@ namespace Audit.Data.ViewModels
                         if (CompleteMeasurementsViewModel.FilteredMeasurements.Contains(cm))
                             CompleteMeasurementsViewModel.FilteredMeasurements.Remove(cm);
                     }
-                    Vehicle dummyveh = location.Vehicle;
+                    Vehicle locationVehicle = location.Vehicle;
                     // First throws unless an ExpVehicle has the same Name and Vin as the
                     // location's vehicle. The location must also have a vehicle.
-                    var dummyExpVeh = LocationViewModel.ExpVehicles.First(t => t.Name == dummyveh.Name && t.Vin == dummyveh.Vin);
+                    var locationExpVehicle = LocationViewModel.ExpVehicles.First(t => t.Name == locationVehicle.Name && t.Vin == locationVehicle.Vin);
                     LocationViewModel.Locations.Remove(location);
                     LocationViewModel.ExpLocations.Remove(locationExp);
                     // The vehicle is dropped only when no remaining location uses it.
-                    if (!LocationViewModel.Locations.Any(l => l.Vehicle == dummyveh))
+                    if (!LocationViewModel.Locations.Any(l => l.Vehicle == locationVehicle))
                     {
-                        LocationViewModel.Vehicles.Remove(dummyveh);
-                        LocationViewModel.ExpVehicles.Remove(dummyExpVeh);
+                        LocationViewModel.Vehicles.Remove(locationVehicle);
+                        LocationViewModel.ExpVehicles.Remove(locationExpVehicle);
                     }
                 });
 
@@ -1162,18 +1162,18 @@ namespace Audit.Data.ViewModels
                     // Get all the distinct pressure devices in this CM
                     var measurements = cm.Measurements.Where(_ => _.EZDevice_Type == DeviceType.EZPressure).ToList();
                     List<string> pressureDevices = measurements.Select(u => u.EZDevice_Serial).Distinct().ToList();
-                    List<List<CurveData>> datax = new List<List<CurveData>>();
+                    List<List<CurveData>> gaugeCurves = new List<List<CurveData>>();
                     for (int j = 0; j < pressureDevices.Count(); j++)
                     {
                         // A curve belongs to a gauge when the last four characters of its
                         // DeviceName equal the gauge serial. For example, "Gauge 1234" matches
                         // "1234". A DeviceName shorter than four characters throws.
-                        datax.Add(cm.CurveData.Select(c => c).Where(_ =>
+                        gaugeCurves.Add(cm.CurveData.Select(c => c).Where(_ =>
                             _.DeviceName.Substring(_.DeviceName.Length - 4, 4) == pressureDevices[j])
                             .OrderBy(_ => _.Time).ToList());
                     }
                     // With no pressure gauge in this measurement, no file is written.
-                    if (datax.Count == 0)
+                    if (gaugeCurves.Count == 0)
                     {
                         return;
                     }
@@ -1191,7 +1191,7 @@ namespace Audit.Data.ViewModels
                                     file.Write("device,pressure" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ",");
                                 }
                                 file.WriteLine("time(ms)");
-                                for (int j = 0; j < datax.Min(d => d.Count); j++)
+                                for (int j = 0; j < gaugeCurves.Min(d => d.Count); j++)
                                 {
                                     string data = "";
                                     for (int k = 0; k < pressureDevices.Count(); k++)
@@ -1200,9 +1200,9 @@ namespace Audit.Data.ViewModels
                                         // gauge list is indexed with the same j and the rows
                                         // end with the shortest list. The time comes from the
                                         // first gauge's curve.
-                                        data += datax[k][j].DeviceName + "," + UnitConverters.ConvertPressureUnits(datax[k][j].RawValue) + ",";
+                                        data += gaugeCurves[k][j].DeviceName + "," + UnitConverters.ConvertPressureUnits(gaugeCurves[k][j].RawValue) + ",";
                                     }
-                                    file.WriteLine((data + (datax[0][j].Time)));
+                                    file.WriteLine((data + (gaugeCurves[0][j].Time)));
                                 }
                             }
                         }
@@ -1258,18 +1258,18 @@ namespace Audit.Data.ViewModels
                                 sh1.Cells[letters[a++].ToString() + "1"].Value = "pressure(" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.PressureUnits) + ")";
                             }
                             sh1.Cells[letters[a] + "1"].Value = "time(sec)";
-                            for (int j = 0; j < datax.Min(d => d.Count); j++)
+                            for (int j = 0; j < gaugeCurves.Min(d => d.Count); j++)
                             {
                                 a = 0;
                                 for (int i = 0; i < pressureDevices.Count(); i++)
                                 {
                                     // Data starts on row 2, below the bold header row.
-                                    sh1.Cells[letters[a].ToString() + (j + 2)].Value = datax[i][j].DeviceName;
+                                    sh1.Cells[letters[a].ToString() + (j + 2)].Value = gaugeCurves[i][j].DeviceName;
                                     a++;
-                                    sh1.Cells[letters[a].ToString() + (j + 2)].Value = UnitConverters.ConvertPressureUnits(datax[i][j].RawValue);
+                                    sh1.Cells[letters[a].ToString() + (j + 2)].Value = UnitConverters.ConvertPressureUnits(gaugeCurves[i][j].RawValue);
                                     a++;
                                 }
-                                sh1.Cells[letters[a].ToString() + (j + 2)].Value = datax[0][j].Time;
+                                sh1.Cells[letters[a].ToString() + (j + 2)].Value = gaugeCurves[0][j].Time;
                             }
                             sh1.Cells[sh1.Dimension.Address].AutoFitColumns();
                             excel.Save();
@@ -1305,15 +1305,15 @@ namespace Audit.Data.ViewModels
                                 file.WriteLine("device,force(" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.EnergyForceUnits) + "), speed(" + EZMetrology.Utility.GetUnitAbbrevation(App.SessionSettings.EnergySpeedUnits) + "),time(sec)");
                                 foreach (var device in deviceNames)
                                 {
-                                    var datX = dataSpeed.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
-                                    var datY = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
+                                    var speedPoints = dataSpeed.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
+                                    var forcePoints = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
                                     // Row j pairs the j-th force and speed points of one device,
                                     // both sorted by time. The time is taken from the speed point.
-                                    for (int j = 0; j < datX.Count && j < datY.Count; j++)
+                                    for (int j = 0; j < speedPoints.Count && j < forcePoints.Count; j++)
                                     {
-                                        var y = UnitConverters.ConvertForceUnits(datY[j].RawValue, App.SessionSettings.EnergyForceUnits);
-                                        var x = UnitConverters.ConvertSpeedUnits(datX[j].RawValue, App.SessionSettings.EnergySpeedUnits);
-                                        var t = datX[j].Time;
+                                        var y = UnitConverters.ConvertForceUnits(forcePoints[j].RawValue, App.SessionSettings.EnergyForceUnits);
+                                        var x = UnitConverters.ConvertSpeedUnits(speedPoints[j].RawValue, App.SessionSettings.EnergySpeedUnits);
+                                        var t = speedPoints[j].Time;
                                         file.WriteLine("{0},{1},{2},{3}", device, y, x, t);
                                     }
                                 }
@@ -1375,13 +1375,13 @@ namespace Audit.Data.ViewModels
                                 sh1.Cells["d1"].Value = "time(ms)";
                                 foreach (var device in deviceNames)
                                 {
-                                    var datX = dataSpeed.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
-                                    var datY = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
-                                    for (int j = 0; j < datX.Count && j < datY.Count; j++)
+                                    var speedPoints = dataSpeed.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
+                                    var forcePoints = dataForce.Where(d => d.DeviceName == device).OrderBy(p => p.Time).ToList();
+                                    for (int j = 0; j < speedPoints.Count && j < forcePoints.Count; j++)
                                     {
-                                        var y = UnitConverters.ConvertForceUnits(datY[j].RawValue, App.SessionSettings.EnergyForceUnits);
-                                        var x = UnitConverters.ConvertSpeedUnits(datX[j].RawValue, App.SessionSettings.EnergySpeedUnits);
-                                        var t = datX[j].Time;
+                                        var y = UnitConverters.ConvertForceUnits(forcePoints[j].RawValue, App.SessionSettings.EnergyForceUnits);
+                                        var x = UnitConverters.ConvertSpeedUnits(speedPoints[j].RawValue, App.SessionSettings.EnergySpeedUnits);
+                                        var t = speedPoints[j].Time;
                                         sh1.Cells["a" + k].Value = device;
                                         sh1.Cells["b" + k].Value = y;
                                         sh1.Cells["c" + k].Value = x;
@@ -1410,11 +1410,11 @@ namespace Audit.Data.ViewModels
             {
                 try
                 {
-                    var barcode = MotorolaBarcodeScanner.Scanners.FirstOrDefault();
+                    var scanner = MotorolaBarcodeScanner.Scanners.FirstOrDefault();
 
-                    if (barcode != null)
+                    if (scanner != null)
                     {
-                        barcode.OnBarCodeReceived += OnBarCodeReceived;
+                        scanner.OnBarCodeReceived += OnBarCodeReceived;
                     }
                     else
                     {

@@ -21,7 +21,7 @@ namespace Audit.Data.importholders
         public string EZDeviceSerial;
         public DeviceType EZDeviceType;
         public Double RawHighestUnclosed;
-        public Double RawLowestUnclosed;
+        public Double RawLowestClosed;
         public Guid LocationId;
         public Guid Model_Id;
         public Guid ToleranceGroup_Id;
@@ -35,7 +35,7 @@ namespace Audit.Data.importholders
         /// </summary>
         public MeasurementHolder(string id, string cmid, string time, string rawvalue, string rawave, string eval, string type,
                                                 string isclosed, string islowestclosed, string isassumedclosed, string ezdeviceserial, string ezdevicetype, string rawhighunclosed,
-                                                string rawlowestunclosed, string locationid, string modelid, string tolid)
+                                                string rawlowestclosed, string locationid, string modelid, string tolid)
         {
 
             this.ID = new Guid(id);
@@ -52,7 +52,7 @@ namespace Audit.Data.importholders
             this.EZDeviceSerial = ezdeviceserial;
             this.EZDeviceType = ConvertToDeviceType(ezdevicetype);
             this.RawHighestUnclosed = Convert.ToDouble(rawhighunclosed);
-            this.RawLowestUnclosed = Convert.ToDouble(rawlowestunclosed);
+            this.RawLowestClosed = Convert.ToDouble(rawlowestclosed);
             this.LocationId = new Guid(locationid);
             // An empty model or tolerance group id is allowed and leaves that Guid empty. Null is
             // not equal to "", so a null id reaches new Guid and throws.
