@@ -296,17 +296,17 @@ namespace Audit
 
 
                 // Any other value calls none of the view handlers.
-                if (c == "none")
+                if (locationViewMode == "none")
                 {
                     viewNoneButton_Click(sender, e);
                 }
 
-                else if (c== "all")
+                else if (locationViewMode== "all")
                 {
                     viewAllButton_Click(sender, e);
                 }
 
-                else if (c == "active")
+                else if (locationViewMode == "active")
                 {
                     viewActiveButton_Click(sender, e);
                 }

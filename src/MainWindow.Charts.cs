@@ -131,10 +131,10 @@ namespace Audit
 
             }
 
-                // Pressure goes through convert rather than the force or speed settings, and it is
+                // Pressure goes through ConvertRawPressure rather than the force or speed settings, and it is
                 // refreshed in both the time and the angle view.
                 for (int i = 0; i < mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Count(); i++)
-                    mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData[i].GraphValue = convert(mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData[i].RawValue);
+                    mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData[i].GraphValue = ConvertRawPressure(mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData[i].RawValue);
                 ezPressureChart.DataSource = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData;
                 // Runs after the pressure series is bound again, so the reference lines are set
                 // against the refreshed pressure data.

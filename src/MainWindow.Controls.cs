@@ -436,7 +436,7 @@ namespace Audit
 
             // Docking
             dockManager.ShowingMenu += GridContextMenuShowing;
-            dockManager.DockItemHidden += Trythishandler;
+            dockManager.DockItemHidden += dockManager_DockItemHidden;
             dockManager.DockItemClosed += dockManager_DockItemClosed;
 
             // Device list
@@ -590,7 +590,7 @@ namespace Audit
             // Energy curve graph
             averageForceSpeedEditor.EditValueChanged += averageForceSpeedEditor_EditValueChanged;
             btnresetforcecurvezoom.Click += btnResetForceCurveZoom_Click;
-            cmbcurvetime.SelectionChanged += cmbangletime_changed;
+            cmbcurvetime.SelectionChanged += cmbcurvetime_SelectionChanged;
             AttachLegend(ezenergyEnergyForceChart);
             energyForceDiagram.Zoom += energyForceDiagram_Zoom;
             energyForceDiagram.Scroll += energyForceDiagram_Scroll;

@@ -314,7 +314,7 @@ namespace Audit
 
             mainRibbonControl.AllowMinimizeRibbon = true;
 
-            UpdateDoorMenuIcon();
+            ApplyActiveDoorGraphFilters();
             // Append: Our required measurement columns
             PopulateMeasurementColumns();
             //apply the database tolerance values to the grid
@@ -383,7 +383,7 @@ namespace Audit
             {
                 // BeginInvoke queues the icon update on the UI thread, so this handler returns
                 // without waiting, whatever thread raised the change.
-                Application.Current.Dispatcher.BeginInvoke(new Action(UpdateDoorMenuIcon));
+                Application.Current.Dispatcher.BeginInvoke(new Action(ApplyActiveDoorGraphFilters));
             }
         }
 

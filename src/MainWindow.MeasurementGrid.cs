@@ -477,13 +477,13 @@ namespace Audit
 
 
                                 // If doors remain but none is active, the first becomes active. It
-                                // is also viewed and shown only when c is "active".
+                                // is also viewed and shown only when locationViewMode is "active".
                                 if (mainViewModel.LocationViewModel.Locations.Any())
                                 {
                                     if (!mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive == true))
                                     {
                                         mainViewModel.LocationViewModel.Locations.FirstOrDefault().IsActive = true;
-                                        if(c == "active")
+                                        if(locationViewMode == "active")
                                         {
                                             mainViewModel.LocationViewModel.Locations.FirstOrDefault().IsViewed = true;
                                             mainViewModel.LocationViewModel.SelectedLocation = new ExpLocation(mainViewModel.LocationViewModel.Locations.FirstOrDefault());
@@ -554,7 +554,7 @@ namespace Audit
             viewNoneButton.IsEnabled = true;
             locationsGrid.ShowLoadingPanel = false;
 
-            c = "none";
+            locationViewMode = "none";
             HideorShowGraphFromMeasurements();
         }
     }

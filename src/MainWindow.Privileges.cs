@@ -450,15 +450,15 @@ namespace Audit
         }
 
         /// <summary>
-        /// Refocuses the recorded element only when it differs from the one stored in Temp, so
+        /// Refocuses the recorded element only when it differs from the one stored in lastRefocusedElement, so
         /// repeated calls do not refocus the same element.
         /// </summary>
         private void SetFocusedElement()
         {
             IInputElement currentFocus = FocusManager.GetFocusedElement(devicesSettingsTab);
-            if (this.Temp != currentFocus && currentFocus != null)
+            if (this.lastRefocusedElement != currentFocus && currentFocus != null)
             {
-                this.Temp = currentFocus;
+                this.lastRefocusedElement = currentFocus;
                 currentFocus.Focus();
             }
         }

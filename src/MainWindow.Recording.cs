@@ -232,7 +232,7 @@ namespace Audit {
             ZoomOutInGraphs();
         }
 
-        private void cmbangletime_changed(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
+        private void cmbcurvetime_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
             // The chart field is null while the window is still being built, and the selection can
             // change before then.
             if (ezenergyEnergyForceChart!=null) {

@@ -647,7 +647,7 @@ namespace Audit
         #endregion
         #region Dev Tooling
 
-        private void Trythishandler(object sender, ItemEventArgs e)
+        private void dockManager_DockItemHidden(object sender, ItemEventArgs e)
         {
             // This applies only to the panel captioned exactly "Devices" that has no recorded dock
             // situation. It gets a placeholder in its current parent.

@@ -52,7 +52,7 @@ namespace Audit
                         m = c.Measurements.Where(m1 => ($"EZ {m1.EZDevice_Type.ToString().Substring(2)} {m1.EZDevice_Serial.ToString()}" == name) && m1.Type == MeasurementType.Pressure).FirstOrDefault();
                         
                         if (m != null)
-                            pr = convert(m.RawValue);
+                            pr = ConvertRawPressure(m.RawValue);
                     }
                     else if (e.Column.FieldName.Contains("EZ Pressure") && e.Column.FieldName.Contains("Vacuum") && c != null)
                     {
@@ -61,7 +61,7 @@ namespace Audit
                         m = c.Measurements.Where(m1 => ($"EZ {m1.EZDevice_Type.ToString().Substring(2)} {m1.EZDevice_Serial.ToString()}" == name) && m1.Type == MeasurementType.Pressure).FirstOrDefault();
 
                         if (m != null)
-                            pr = convert(m.RawHighestUnclosedValue);
+                            pr = ConvertRawPressure(m.RawHighestUnclosedValue);
                     }
                     else if (e.Column.FieldName.Contains("EZ Pressure") && e.Column.FieldName.Contains("Time") && c != null)
                     {
@@ -229,7 +229,7 @@ namespace Audit
         /// are not rounded, while Mmhg and MmH2O results are rounded to two decimals. For example,
         /// raw 2.5 gives 250 for Pascal and 1.88 for Mmhg (1.87515…).
         /// </summary>
-        private double convert(double rawpressure)
+        private double ConvertRawPressure(double rawpressure)
         {
 
             switch (App.SessionSettings.PressureUnits)

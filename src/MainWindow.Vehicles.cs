@@ -95,7 +95,7 @@ namespace Audit
 
             // The recorded mode is replayed after a vehicle is created. The values used are
             // "none", "all", "active" and "".
-            c = "active";
+            locationViewMode = "active";
             mainViewModel.SaveDatabase();
             HideorShowGraphFromMeasurements();
 
@@ -202,7 +202,7 @@ namespace Audit
             viewNoneButton.IsEnabled = true;
             locationsGrid.ShowLoadingPanel = false;
 
-            c = "all";
+            locationViewMode = "all";
             mainViewModel.SaveDatabase();
             HideorShowGraphFromMeasurements();
 
@@ -337,15 +337,15 @@ namespace Audit
                     // Replays the last view mode so the grids include the new vehicle. These async
                     // handlers are not awaited, so they keep running while the device loop below
                     // starts.
-                    if (c == "none")
+                    if (locationViewMode == "none")
                     {
                         viewNoneButton_Click(sender, e);
                     }
-                    else if (c == "all")
+                    else if (locationViewMode == "all")
                     {
                         viewAllButton_Click(sender, e);
                     }
-                    else if (c == "active" || c == "")
+                    else if (locationViewMode == "active" || locationViewMode == "")
                     {
                         viewActiveButton_Click(sender,e);
                     }

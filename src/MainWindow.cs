@@ -149,12 +149,12 @@ namespace Audit
 			progressControl.Visibility = Visibility.Visible;
 			progressTextblock.Text = "Disconnecting... Please Wait";
 			IsEnabled = false;
-			var glss = new GridControlLayoutSavior();
+			var layoutSaver = new GridControlLayoutSavior();
 
 			// Layouts and settings are written before any device is disconnected.
-			glss.SaveLayout(locationsGrid, locationGridLayoutPath);
+			layoutSaver.SaveLayout(locationsGrid, locationGridLayoutPath);
 			dockManager.SaveLayoutToXml(dockLayoutPath);
-			glss.SaveLayout(measurementGrid, measurementGridLayoutPath);
+			layoutSaver.SaveLayout(measurementGrid, measurementGridLayoutPath);
 			App.SessionSettings.SaveSettings();
 			// ToList iterates a copy, so DevicesConnected can change during the disconnects
 			// without breaking the loop.
@@ -340,7 +340,7 @@ namespace Audit
 		/// Reapplies the active-door filter to each graph set to show only the active door. Nothing
 		/// happens when no location is selected.
 		/// </summary>
-		private void UpdateDoorMenuIcon()
+		private void ApplyActiveDoorGraphFilters()
 		{
 			if (mainViewModel.LocationViewModel.SelectedLocation != null)
 			{
@@ -369,7 +369,7 @@ namespace Audit
 			// activating it succeeds.
 			if (await mainViewModel.LocationViewModel.CreateOrActivateLocation(e.Item.Content.ToString(), "", "") == Result.Ok)
 			{
-				UpdateDoorMenuIcon();
+				ApplyActiveDoorGraphFilters();
 				// This covers only devices whose initialization succeeded.
 				foreach (EZSimpleDevice d in mainViewModel.Connect.Devices.Where((EZSimpleDevice m) => m.Status == InitializationStatus.Initialized))
 				{
@@ -413,15 +413,15 @@ namespace Audit
 				ActiveDoorVehicle.Text = mainViewModel.LocationViewModel.Locations.Where((Location m) => m.IsActive).FirstOrDefault<Location>().Vehicle.Name.ToString();
 				ActiveDoorLocation.Text = mainViewModel.LocationViewModel.Locations.Where((Location m) => m.IsActive).FirstOrDefault<Location>().Name.ToString();
 				ActiveDoorImage.Source = FindRightImage(ActiveDoorLocation.Text);
-				if (c == "none")
+				if (locationViewMode == "none")
 				{
 					viewNoneButton_Click(sender, e);
 				}
-				else if (c == "all")
+				else if (locationViewMode == "all")
 				{
 					viewAllButton_Click(sender, e);
 				}
-				else if (c == "active")
+				else if (locationViewMode == "active")
 				{
 					viewActiveButton_Click(sender, e);
 				}

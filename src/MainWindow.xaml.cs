@@ -101,7 +101,7 @@ namespace Audit
         private int numConnectedDevices = 0;
 
         private bool autoupdate = true;
-        string c = "active";
+        string locationViewMode = "active";
 
         private bool PermaSplashScreen = false;
 
@@ -123,7 +123,7 @@ namespace Audit
         public ObservableCollection<EZSimpleDevice> EnergyList = new ObservableCollection<EZSimpleDevice>();
         public ObservableCollection<EZSimpleDevice> PressureList = new ObservableCollection<EZSimpleDevice>();
 
-        private IInputElement Temp;
+        private IInputElement lastRefocusedElement;
 
         public bool NoDevices = false;
 
