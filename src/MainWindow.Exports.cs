@@ -619,17 +619,17 @@ namespace Audit
         }
         private void exportCurrentGraphButton_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
         {
-            // Tabs 1, 3, 5 and 6 have no curve export, so both buttons are disabled there. On any
+            // The point tabs have no curve export, so both buttons are disabled there. On any
             // other tab the buttons are only enabled, and only when the license list includes
             // CurveData. This method never disables them on those other tabs.
-            int SelectedGraph = this.graphTabControl.SelectedIndex;
+            var SelectedGraph = (GraphControlTab)this.graphTabControl.SelectedIndex;
             
             switch (SelectedGraph)
             {
-                case 1:
-                case 3:
-                case 5:
-                case 6:
+                case GraphControlTab.EZSpeedPoints:
+                case GraphControlTab.EZEnergyPoints:
+                case GraphControlTab.EZEnergySpeedPoints:
+                case GraphControlTab.EZEnergyForcePoint:
                     this.exportCurrnetGraphCsvButton.IsEnabled = false;
                     this.exportCurrnetGraphExcelButton.IsEnabled = false;
                     break;
@@ -644,10 +644,10 @@ namespace Audit
         }
         private async void exportCurrentGraphCsvButton_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
         {
-            int SelectedGraph = this.graphTabControl.SelectedIndex;
+            var SelectedGraph = (GraphControlTab)this.graphTabControl.SelectedIndex;
             switch (SelectedGraph)
             {
-                case 4:
+                case GraphControlTab.EZEnergyCurve:
                     // Only the first filtered measurement with ShowCurve set is exported, and it
                     // must hold at least one energy point.
                     var energyMeasurements = this.mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.FirstOrDefault(m => m.ShowCurve);
@@ -674,7 +674,7 @@ namespace Audit
                         SetStatusText(this.WarningColor, "No data to export");
                     }                    
                     break;
-                case 2:
+                case GraphControlTab.EZPressureCurve:
                     // The pressure export also requires HasCurveData, and like the energy export
                     // it takes only the first matching measurement.
                     var pressureMeasuremnts =

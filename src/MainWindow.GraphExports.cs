@@ -38,11 +38,11 @@ namespace Audit
         private async void exportCurrentGraphExcelButton_ItemClick(object sender, ItemClickEventArgs e)
         {
             var ExcelGraph = new ChartControl();
-            var SelectedGraph = graphTabControl.SelectedIndex;
+            var SelectedGraph = (GraphControlTab)graphTabControl.SelectedIndex;
 
-            // Tab 4 exports energy data and tab 2 exports pressure data. Any other tab does
-            // nothing.
-            if (SelectedGraph == 4)
+            // The energy curve tab exports energy data and the pressure curve tab pressure data. Any
+            // other tab does nothing.
+            if (SelectedGraph == GraphControlTab.EZEnergyCurve)
             {
                 // The energy export takes the first filtered measurement with a visible curve.
                 var EnergyGraph =
@@ -67,7 +67,7 @@ namespace Audit
                     SetStatusText(WarningColor, "No data to export");
                 }
             }
-            else if (SelectedGraph == 2)
+            else if (SelectedGraph == GraphControlTab.EZPressureCurve)
             {
                 // The pressure export also requires curve data on the measurement.
                 var PressureGraph =
@@ -97,29 +97,29 @@ namespace Audit
         {
             ChartControl SelectedChartTab = null;
             // Tab indices map to charts as shown. Any index not listed exports nothing and warns.
-            var SelectedGraph = graphTabControl.SelectedIndex;
+            var SelectedGraph = (GraphControlTab)graphTabControl.SelectedIndex;
 
-            if (SelectedGraph == 1) //Speed screen
+            if (SelectedGraph == GraphControlTab.EZSpeedPoints)
             {
                 SelectedChartTab = ezSpeedChart;
             }
-            else if (SelectedGraph == 3) //Energy screen
+            else if (SelectedGraph == GraphControlTab.EZEnergyPoints)
             {
                 SelectedChartTab = ezenergyEnergyChart;
             }
-            else if (SelectedGraph == 4) //Energy by Force screen
+            else if (SelectedGraph == GraphControlTab.EZEnergyCurve)
             {
                 SelectedChartTab = ezenergyEnergyForceChart;
             }
-            else if (SelectedGraph == 2) //Pressure screen
+            else if (SelectedGraph == GraphControlTab.EZPressureCurve)
             {
                 SelectedChartTab = ezPressureChart;
             }
-            else if (SelectedGraph == 6) //Energy by Force screen
+            else if (SelectedGraph == GraphControlTab.EZEnergyForcePoint)
             {
                 SelectedChartTab = ezEnergyForceChart;
             }
-            else if (SelectedGraph == 5)
+            else if (SelectedGraph == GraphControlTab.EZEnergySpeedPoints)
             {
                 SelectedChartTab = ezEnergySpeedChart;
             }
@@ -183,29 +183,29 @@ namespace Audit
         private async void exportCurrentGraphCopyButton_ItemClick(object sender, ItemClickEventArgs e)
         {
             var SelectedChartTab = new ChartControl();
-            var SelectedGraph = graphTabControl.SelectedIndex;
+            var SelectedGraph = (GraphControlTab)graphTabControl.SelectedIndex;
 
-            if (SelectedGraph == 1) //Speed screen
+            if (SelectedGraph == GraphControlTab.EZSpeedPoints)
             {
                 SelectedChartTab = ezSpeedChart;
             }
-            else if (SelectedGraph == 3) //Energy screen
+            else if (SelectedGraph == GraphControlTab.EZEnergyPoints)
             {
                 SelectedChartTab = ezenergyEnergyChart;
             }
-            else if (SelectedGraph == 4) //Energy by Force screen
+            else if (SelectedGraph == GraphControlTab.EZEnergyCurve)
             {
                 SelectedChartTab = ezenergyEnergyForceChart;
             }
-            else if (SelectedGraph == 2) //Pressure screen
+            else if (SelectedGraph == GraphControlTab.EZPressureCurve)
             {
                 SelectedChartTab = ezPressureChart;
             }
-            else if (SelectedGraph == 6) //Energy by Force screen
+            else if (SelectedGraph == GraphControlTab.EZEnergyForcePoint)
             {
                 SelectedChartTab = ezEnergyForceChart;
             }
-            else if (SelectedGraph == 5)
+            else if (SelectedGraph == GraphControlTab.EZEnergySpeedPoints)
             {
                 SelectedChartTab = ezEnergySpeedChart;
             }

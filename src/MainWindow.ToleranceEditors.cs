@@ -261,11 +261,11 @@ namespace Audit
 
         private async void ezspeedUpperWarningEditor_LostFocus(object sender, RoutedEventArgs e)
         {            
-            var upperTolerance = (double)ezspeedUpperWarningToleranceEditor.Value;
+            var newValue = (double)ezspeedUpperWarningToleranceEditor.Value;
             // Negative input becomes 0 before the four limits are reconciled.
-            if (upperTolerance < 0)
+            if (newValue < 0)
             {
-                upperTolerance = 0;
+                newValue = 0;
                 ezspeedUpperWarningToleranceEditor.Value = 0;
             }
             
@@ -274,9 +274,9 @@ namespace Audit
             double lowerWarningBase = App.SessionSettings.ActualEzSpeedLowerWarning;
             double lowerTolleranceBase = App.SessionSettings.ActualEzSpeedLowerTolerance;
 
-            HandleUpperWarningInput(ref upperTolerance, ref upperTolleranceBase, ref upperWarningBase, ref lowerWarningBase, ref lowerTolleranceBase);
+            HandleUpperWarningInput(ref newValue, ref upperTolleranceBase, ref upperWarningBase, ref lowerWarningBase, ref lowerTolleranceBase);
 
-            ezspeedUpperWarningToleranceEditor.Value = (decimal)upperTolerance;
+            ezspeedUpperWarningToleranceEditor.Value = (decimal)newValue;
             App.SessionSettings.ActualEzSpeedUpperTolerance = upperTolleranceBase;
             App.SessionSettings.ActualEzSpeedUpperWarning = upperWarningBase;
             App.SessionSettings.ActualEzSpeedLowerWarning = lowerWarningBase;
@@ -305,10 +305,10 @@ namespace Audit
 
         private async void ezspeedLowerWarningEditor_LostFocus(object sender, RoutedEventArgs e)
         {            
-            var upperTolerance = (double)ezspeedLowerWarningToleranceEditor.Value;
-            if (upperTolerance < 0)
+            var newValue = (double)ezspeedLowerWarningToleranceEditor.Value;
+            if (newValue < 0)
             {
-                upperTolerance = 0;
+                newValue = 0;
                 ezspeedLowerWarningToleranceEditor.Value = 0;
             }
             
@@ -317,9 +317,9 @@ namespace Audit
             double lowerWarningBase = App.SessionSettings.ActualEzSpeedLowerWarning;
             double lowerTolleranceBase = App.SessionSettings.ActualEzSpeedLowerTolerance;
 
-            HandleLowerWarningInput(ref upperTolerance, ref upperTolleranceBase, ref upperWarningBase, ref lowerWarningBase, ref lowerTolleranceBase);
+            HandleLowerWarningInput(ref newValue, ref upperTolleranceBase, ref upperWarningBase, ref lowerWarningBase, ref lowerTolleranceBase);
 
-            ezspeedLowerWarningToleranceEditor.Value = (decimal)upperTolerance;
+            ezspeedLowerWarningToleranceEditor.Value = (decimal)newValue;
             App.SessionSettings.ActualEzSpeedUpperTolerance = upperTolleranceBase;
             App.SessionSettings.ActualEzSpeedUpperWarning = upperWarningBase;
             App.SessionSettings.ActualEzSpeedLowerWarning = lowerWarningBase;
@@ -348,11 +348,11 @@ namespace Audit
 
         private async void ezspeedLowerToleranceEditor_LostFocus(object sender, RoutedEventArgs e)
         {            
-            var upperTolerance = (double)ezspeedLowerToleranceEditor.Value;
+            var newValue = (double)ezspeedLowerToleranceEditor.Value;
 
-            if (upperTolerance < 0)
+            if (newValue < 0)
             {
-                upperTolerance = 0;
+                newValue = 0;
                 ezspeedLowerToleranceEditor.Value = 0;
             }
             
@@ -361,9 +361,9 @@ namespace Audit
             double lowerWarningBase = App.SessionSettings.ActualEzSpeedLowerWarning;
             double lowerTolleranceBase = App.SessionSettings.ActualEzSpeedLowerTolerance;
 
-            HandleLowerToleranceInput(ref upperTolerance, ref upperTolleranceBase, ref upperWarningBase, ref lowerWarningBase, ref lowerTolleranceBase);
+            HandleLowerToleranceInput(ref newValue, ref upperTolleranceBase, ref upperWarningBase, ref lowerWarningBase, ref lowerTolleranceBase);
 
-            ezspeedLowerToleranceEditor.Value = (decimal)upperTolerance;
+            ezspeedLowerToleranceEditor.Value = (decimal)newValue;
             App.SessionSettings.ActualEzSpeedUpperTolerance = upperTolleranceBase;
             App.SessionSettings.ActualEzSpeedUpperWarning = upperWarningBase;
             App.SessionSettings.ActualEzSpeedLowerWarning = lowerWarningBase;
