@@ -239,7 +239,7 @@ namespace Audit
                     // continuation, which starts after that task has completed.
                     imported = importer.SuccessfullImport;
                 })
-                    .ContinueWith((Action) =>
+                    .ContinueWith(importTask =>
                     {
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {

@@ -45,10 +45,10 @@ namespace Audit
             if (SelectedGraph == GraphControlTab.EZEnergyCurve)
             {
                 // The energy export takes the first filtered measurement with a visible curve.
-                var EnergyGraph =
+                var energyMeasurement =
                     mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.FirstOrDefault(
                         m => m.ShowCurve);
-                if (EnergyGraph != null && EnergyGraph.GetNumberOfEnergyMeasurements() > 0)
+                if (energyMeasurement != null && energyMeasurement.GetNumberOfEnergyMeasurements() > 0)
                 {
                     var dlg = new SaveFileDialog
                     {
@@ -57,7 +57,7 @@ namespace Audit
                     };
                     if (dlg.ShowDialog() == true)
                     {
-                        await mainViewModel.ExportEnergyData(false, dlg.FileName, EnergyGraph.Id);
+                        await mainViewModel.ExportEnergyData(false, dlg.FileName, energyMeasurement.Id);
                         // The message box is shown on the UI thread after the export completes.
                         Application.Current.Dispatcher.Invoke(() => DXMessageBox.Show("Export Complete"));
                     }
@@ -70,10 +70,10 @@ namespace Audit
             else if (SelectedGraph == GraphControlTab.EZPressureCurve)
             {
                 // The pressure export also requires curve data on the measurement.
-                var PressureGraph =
+                var pressureMeasurement =
                     mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.FirstOrDefault(
                         m => m.HasCurveData && m.ShowCurve);
-                if (PressureGraph != null && PressureGraph.GetNumberOfPressureMeasurements() > 0)
+                if (pressureMeasurement != null && pressureMeasurement.GetNumberOfPressureMeasurements() > 0)
                 {
                     var dlg = new SaveFileDialog
                     {
@@ -82,7 +82,7 @@ namespace Audit
                     };
                     if (dlg.ShowDialog() == true)
                     {
-                        await mainViewModel.ExportPressureData(false, dlg.FileName, PressureGraph.Id);
+                        await mainViewModel.ExportPressureData(false, dlg.FileName, pressureMeasurement.Id);
                         Application.Current.Dispatcher.Invoke(() => DXMessageBox.Show("Export Complete"));
                     }
                 }

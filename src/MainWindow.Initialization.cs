@@ -33,7 +33,7 @@ namespace Audit
                 // The current selection is kept so it can be put back at the end, because
                 // Select(e.Device) retargets the chained configuration calls to the device that
                 // just became ready.
-                ObservableCollection<EZSimpleDevice> temp = mainViewModel.Connect.DevicesSelected;
+                ObservableCollection<EZSimpleDevice> previousSelection = mainViewModel.Connect.DevicesSelected;
                 if (e.Device.Type == DeviceType.EZEnergy)
                 {
                     mainViewModel.Connect.Select(e.Device).SetMode(App.SessionSettings.EZEnergyMode).SetUnitsOfMeasurement(App.SessionSettings.EnergyUnits).SetGapTolerance(App.SessionSettings.EzEnergyGtBase).ConfigureDevice();
@@ -54,11 +54,11 @@ namespace Audit
 
                 // Puts back the selection saved above, after ConfigureDevice has gone to the ready
                 // device.
-                mainViewModel.Connect.Select(temp);
+                mainViewModel.Connect.Select(previousSelection);
             }
             else if (e.Type == ReadyType.Location)
             {
-                ObservableCollection<EZMetrology.EZAnything.EZSimpleDevice> temp = mainViewModel.Connect.DevicesSelected;
+                ObservableCollection<EZMetrology.EZAnything.EZSimpleDevice> previousSelection = mainViewModel.Connect.DevicesSelected;
                 {
                     // With no active location the device is sent DoorLocation.None for both values
                     // and its Location is left unchanged.
@@ -118,7 +118,7 @@ namespace Audit
                         });
                     }
                 }
-                mainViewModel.Connect.Select(temp);
+                mainViewModel.Connect.Select(previousSelection);
 
             }
         }

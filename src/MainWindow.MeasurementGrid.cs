@@ -434,7 +434,7 @@ namespace Audit
                     {
                         if (r == MessageBoxResult.Yes)
                         {
-                            var currentSelectedRowHandle = 0;
+                            var selectedListIndex = 0;
 
                             progressControl.Visibility = Visibility.Visible;
                             progressTextblock.Text = "Deleting... Please Wait";
@@ -447,9 +447,9 @@ namespace Audit
                                 // The grid row handle is turned into a list index and used
                                 // directly on Locations.Local, so the grid's source order must
                                 // match that collection.
-                                currentSelectedRowHandle = locationsGrid.GetListIndexByRowHandle(locationsGrid.GetSelectedRowHandles()[0]);
+                                selectedListIndex = locationsGrid.GetListIndexByRowHandle(locationsGrid.GetSelectedRowHandles()[0]);
 
-                                EZMetrology.EZAnything.Data.Models.Location l = mainViewModel.DataContext.Locations.Local[currentSelectedRowHandle];
+                                EZMetrology.EZAnything.Data.Models.Location l = mainViewModel.DataContext.Locations.Local[selectedListIndex];
 
                                 if (l.IsViewed == true)
                                 {
@@ -464,7 +464,7 @@ namespace Audit
                                     mainViewModel.LocationViewModel.SelectedLocation = null;
                                 }
 
-                                await mainViewModel.DeleteLocation(currentSelectedRowHandle);
+                                await mainViewModel.DeleteLocation(selectedListIndex);
 
 
                                 UpdateWindowTitle();

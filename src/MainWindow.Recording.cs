@@ -142,9 +142,9 @@ namespace Audit {
             });
 
             List<EZSimpleDevice> manDevices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure || m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.Status == InitializationStatus.Initialized).ToList();
-            foreach (EZSimpleDevice i in manDevices) {
-                i.SessionActive = false;
-                mainViewModel.Connect.Select(i).EndSession();
+            foreach (EZSimpleDevice device in manDevices) {
+                device.SessionActive = false;
+                mainViewModel.Connect.Select(device).EndSession();
             }
             if (mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Count > 0) {
                 mainViewModel.CompleteMeasurementsViewModel.FilteredMeasurements.Last().ShowCurve = false;

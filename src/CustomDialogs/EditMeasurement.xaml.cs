@@ -432,7 +432,7 @@ namespace Audit.CustomDialogs
             {
                 string vehicle = "";
                 string location = "";
-                string vehiclelocationguid = "";
+                string vehicleId = "";
                 string id = "";
                 string door = "";
 
@@ -453,7 +453,7 @@ namespace Audit.CustomDialogs
 
                         vehicle = s2.Name;
 
-                        vehiclelocationguid = s2.ID;
+                        vehicleId = s2.ID;
                     }
 
                     if (c.Name.Contains("cmbLocations"))
@@ -488,7 +488,7 @@ namespace Audit.CustomDialogs
                 //Done if door string is blank, stack panel not found or success. Basically runs once  
                 if (door != "")
                 {
-                    MakeDataBaseChangeAndSave(vehicle, location, vehiclelocationguid, id, door);
+                    MakeDataBaseChangeAndSave(vehicle, location, vehicleId, id, door);
                 }
             }
 
@@ -498,7 +498,7 @@ namespace Audit.CustomDialogs
         private bool SaveLocationChangesToDataBaseAllAsOne()
         {
             string vehicle = "";
-            string vehiclelocationguid = "";
+            string vehicleId = "";
 
             VehicleClassShort s2 = (VehicleClassShort)cmbVehicleAll.SelectedItem;
 
@@ -509,7 +509,7 @@ namespace Audit.CustomDialogs
             }
 
             vehicle = s2.Name;
-            vehiclelocationguid = s2.ID;
+            vehicleId = s2.ID;
             if (cmbLocationAll.SelectedItem == null)
             {
                 return false;
@@ -545,7 +545,7 @@ namespace Audit.CustomDialogs
                 //Done if door string is blank, stack panel not found or success. Basically runs once  
                 if (door != "")
                 {
-                    MakeDataBaseChangeAndSave(vehicle, location, vehiclelocationguid, id, door);
+                    MakeDataBaseChangeAndSave(vehicle, location, vehicleId, id, door);
                 }
             }
 
@@ -564,9 +564,9 @@ namespace Audit.CustomDialogs
                 Location NewLocation = null;
 
                 //Gets the measurement & assigns the new vehicle locaton
-                CompleteMeasurement Measurement = ViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Where(x => x.Id.ToString() == currentid).FirstOrDefault();
-                Measurement.Vehicle = newvehiclename;
-                Measurement.Location = newvehiclelocation;
+                CompleteMeasurement completeMeasurement = ViewModel.CompleteMeasurementsViewModel.CompleteMeasurements.Where(x => x.Id.ToString() == currentid).FirstOrDefault();
+                completeMeasurement.Vehicle = newvehiclename;
+                completeMeasurement.Location = newvehiclelocation;
 
                 //Gets all the experiment locations at specified vehicle
                 List<ExpLocation> ExpLocations = new List<ExpLocation>();
@@ -616,10 +616,10 @@ namespace Audit.CustomDialogs
                 }
 
                 //Assigns measurement to specific vehicle & location
-                Measurement.Vin = NewLocation.Vehicle.Vin;
-                Measurement.Description = NewLocation.Vehicle.Description;
+                completeMeasurement.Vin = NewLocation.Vehicle.Vin;
+                completeMeasurement.Description = NewLocation.Vehicle.Description;
 
-                foreach (Measurement m in Measurement.Measurements)
+                foreach (Measurement m in completeMeasurement.Measurements)
                 {
                     m.Location = NewLocation;
                     m.Location.IsActive = false;
