@@ -37,7 +37,6 @@ namespace Audit
 
         private async void exportCurrentGraphExcelButton_ItemClick(object sender, ItemClickEventArgs e)
         {
-            var ExcelGraph = new ChartControl();
             var SelectedGraph = (GraphControlTab)graphTabControl.SelectedIndex;
 
             // The energy curve tab exports energy data and the pressure curve tab pressure data. Any

@@ -37,15 +37,6 @@ namespace Audit
                     var energyspeed = mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergySpeedGraphData;
                     var energyforce = mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergyForceGraphData;
 
-                    if (mainViewModel.CompleteMeasurementsViewModel != null)
-                    {
-                        if (mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Count > 0)
-                        {
-                            var maxBy = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.MaxBy(m => m.GraphValue);
-                            var maxBy2 = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.MaxBy(m => m.ActualValue);
-                        }
-                    }
-
                     if (angle.Count == 0)
                     {
                         energyCurveGraphTab.Visibility = Visibility.Collapsed;

@@ -148,7 +148,6 @@ namespace Audit
                 Title = "ReAssign Measurements To Another Vehicle",
                 Content = editMeaurement
             };
-            Window mainWindow = Window.GetWindow(this);
             Theme newtheme = new Theme("DRADAVO", "DevExpress.Xpf.Themes.DRADAVO.v14.2", "Custom Themes");
             ThemeManager.SetTheme(editmeasurementWindow, newtheme);
             // The handler is attached before ShowDialog, which blocks until the window closes, so
@@ -239,7 +238,6 @@ namespace Audit
                 Width = 500
             };
 
-            Window mainWindow = Window.GetWindow(this);
             Theme newtheme = new Theme("DRADAVO", "DevExpress.Xpf.Themes.DRADAVO.v14.2", "Custom Themes");
             ThemeManager.SetTheme(editlocationWindow, newtheme);
             editlocationWindow.Closed += editLocations_closed;

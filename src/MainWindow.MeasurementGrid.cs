@@ -283,7 +283,6 @@ namespace Audit
                                 energyspeedgraphtab.Visibility = Visibility.Visible;
                                 energyforcegraphtab.Visibility = Visibility.Visible;
 
-                                var ds = mainViewModel.CompleteMeasurementsViewModel.CurrentEZEnergyForceGraphData;
 
                                 HideorShowGraphFromMeasurements();
                             }

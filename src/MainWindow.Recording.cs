@@ -30,8 +30,7 @@ namespace Audit {
         /// </summary>
         private async void downloadDataButton_ItemClick(object sender, ItemClickEventArgs e) {
             if (listLicTypes.Contains(AuditFeature.PressureCurve) == true) {
-                var activeLocation = mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive);
-                if (activeLocation == true) {
+                if (mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive)) {
                     // This keeps only gauges in an active session that have at least one
                     // measurement, so the Last() calls below never run on an empty list.
                     List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => {
@@ -112,10 +111,7 @@ namespace Audit {
         }
         
         private async void recordDataButton_ItemClick(object sender, ItemClickEventArgs e) {
-            List<EZSimpleDevice> devices = mainViewModel.Connect.Devices.Where(m => (m.Type == EZMetrology.EZAnything.Data.DeviceType.EZPressure || m.Type == EZMetrology.EZAnything.Data.DeviceType.EZEnergy) && m.Status == InitializationStatus.Initialized).ToList();
-
-            var activeLocation = mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive);
-            if (activeLocation == true) {
+            if (mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive)) {
                 IsManual = true;
                 countdownWin	= new CountDownWindow(mainViewModel, this);
                 countdownWin.Closed += CountdownClosed;

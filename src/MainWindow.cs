@@ -454,8 +454,7 @@ namespace Audit
 			}
 			catch (Exception ex)
 			{
-				Exception value = ex;
-				Data.Logger.Log("download error. main.cs line 443", LogType.Error, value);
+				Data.Logger.Log("download error. main.cs line 443", LogType.Error, ex);
 			}
 			progressBarGrid.Visibility = Visibility.Collapsed;
 			dockManager.Margin = new Thickness(0.0, 0.0, 0.0, 0.0);

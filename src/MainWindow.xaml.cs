@@ -213,12 +213,10 @@ namespace Audit
             mainViewModel.UpdateDBSaveStatus += UpdateDBSaveStatus;
             // Both delete commands share CanExecuteDeleteCommand, so one rule enables or disables
             // both buttons.
-            var cb = new CommandBinding(deleteMeasurementCommand, ExecutedDeleteMeasurementCommand, CanExecuteDeleteCommand);
-            CommandBindings.Add(cb);
+            CommandBindings.Add(new CommandBinding(deleteMeasurementCommand, ExecutedDeleteMeasurementCommand, CanExecuteDeleteCommand));
             deleteMeasurementButton.Command = deleteMeasurementCommand;
 
-            var cb2 = new CommandBinding(deleteLocationCommand, ExecutedDeleteLocationCommand, CanExecuteDeleteCommand);
-            CommandBindings.Add(cb2);
+            CommandBindings.Add(new CommandBinding(deleteLocationCommand, ExecutedDeleteLocationCommand, CanExecuteDeleteCommand));
             deleteLocationButton.Command = deleteLocationCommand;
 
             ConnectBarcodeScanner();

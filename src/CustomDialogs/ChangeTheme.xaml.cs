@@ -41,7 +41,6 @@ namespace Audit.CustomDialogs
         {
             string selecteditem = ((ComboBox)sender).SelectedItem.ToString();
 
-            Window window = Window.GetWindow(this);
 
             // This handler only sets SelectedUserTheme on the view model. Nothing here applies a
             // theme to the window directly.

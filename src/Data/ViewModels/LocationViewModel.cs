@@ -355,7 +355,6 @@ namespace Audit.Data.ViewModels
                 w.ShowDialog();
                 if (w.Result == "New")
                 {
-					var distinct = ExpVehicles.DistinctBy(x => x.Vin).ToList();
 
 						foreach (var item in ExpVehicles)
 					{
@@ -406,7 +405,6 @@ namespace Audit.Data.ViewModels
 			}
             else
             {
-				var distinct = ExpVehicles.DistinctBy(x => x.Vin).ToList();
 
 						foreach (var item in ExpVehicles)
 				{

@@ -178,7 +178,7 @@ namespace Audit.Data.ViewModels
                     }, null, null);
                     if (connection == null)
                         return false;
-                    DBConversion conv = new DBConversion(connection, this);
+                    new DBConversion(connection, this);
                     connection.Close();
                     return true;
                 }
@@ -721,7 +721,6 @@ namespace Audit.Data.ViewModels
                         else
                         {
                             var newVehicle = new Vehicle("Unassigned Vehicle", "", "");
-                            var newExpVehicle = new ExpVehicle(newVehicle);
                             LocationViewModel.CreateLocation("Unassigned Vehicle", "Unassigned Location");
                             newLocation = LocationViewModel.Locations.First(m => m.Name == "Unassigned Location");
                             // The vehicle is attached only if the new location has none yet.
