@@ -464,8 +464,8 @@ namespace Audit
                 {
                     // SaveSuccessful is read straight after construction, with no other call on
                     // the manager in between.
-                    ArchiveExportManager aem = new ArchiveExportManager(saveDialog.FileName,mainViewModel);
-                    if (aem.SaveSuccessful)
+                    ArchiveExportManager archiveExporter = new ArchiveExportManager(saveDialog.FileName,mainViewModel);
+                    if (archiveExporter.SaveSuccessful)
                     {
 
                         SetStatusText(PositiveColor, "Data successfully archived");

@@ -38,9 +38,9 @@ namespace Audit
 	{
 		public void UpdateWindowTitle()
 		{
-			string bv = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+			string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 			Title = "Audit ";
-			Title = Title + "v. " + bv;
+			Title = Title + "v. " + version;
 		}
 
 		private void PopulateSettingsPanel()

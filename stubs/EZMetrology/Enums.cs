@@ -1,5 +1,5 @@
 // Stand-in for the device maker's libraries (working replacement): the enums the program names,
-// one member per meaning (the callers that spelled a value otherwise read these members).
+// one member per meaning.
 // UnitsOfMeasurement starts with the speed units in the order of the speed
 // combo box, whose index the code casts to the enum. MeasurementType keeps the numbers old
 // databases store (DBConversion casts them): 7 is not used.

@@ -828,11 +828,11 @@ namespace Audit.Data.ViewModels
         public bool RestoreBackUpDatabase()
         {
             string srcPath = Path.Combine(EZMetrology.Data.Settings.AppFullPath, "DBArchive\\data.mdf");
-            string dir = "C:\\Users\\Public\\Documents\\EZMetrology\\Audit\\data.mdf";
+            string dataFilePath = "C:\\Users\\Public\\Documents\\EZMetrology\\Audit\\data.mdf";
             try
             {
                 if (File.Exists(srcPath))
-                    File.Copy(srcPath, dir, true);
+                    File.Copy(srcPath, dataFilePath, true);
                 return true;
             }
             catch (Exception)
