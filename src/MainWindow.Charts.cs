@@ -131,8 +131,8 @@ namespace Audit
 
             }
 
-                // Pressure goes through ConvertRawPressure rather than the force or speed settings, and it is
-                // refreshed in both the time and the angle view.
+                // Pressure goes through ConvertRawPressure rather than the force or speed settings,
+                // and it is refreshed in both the time and the angle view.
                 for (int i = 0; i < mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData.Count(); i++)
                     mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData[i].GraphValue = ConvertRawPressure(mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData[i].RawValue);
                 ezPressureChart.DataSource = mainViewModel.CompleteMeasurementsViewModel.CurrentEZPressureGraphData;

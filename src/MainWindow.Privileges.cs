@@ -450,8 +450,8 @@ namespace Audit
         }
 
         /// <summary>
-        /// Refocuses the recorded element only when it differs from the one stored in lastRefocusedElement, so
-        /// repeated calls do not refocus the same element.
+        /// Refocuses the recorded element only when it differs from the one stored in
+        /// lastRefocusedElement, so repeated calls do not refocus the same element.
         /// </summary>
         private void SetFocusedElement()
         {

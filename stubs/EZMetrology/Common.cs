@@ -29,7 +29,8 @@ namespace EZMetrology
 
     public static class Utility
     {
-        // The texts the settings panel shows in its titles (MainWindow.DeviceUnits) and the grids test for.
+        // The texts the settings panel shows in its titles (MainWindow.DeviceUnits) and the grids
+        // test for.
         public static string GetUnitAbbrevation(UnitsOfMeasurement unit)
         {
             switch (unit)

@@ -31,8 +31,8 @@ namespace Audit.Data.ViewModels {
         /// </summary>
         private readonly System.Timers.Timer measurementTimer = new System.Timers.Timer(5000);
         /// <summary>
-        /// This is the EZTouch handover delay of 10 s; its handler passes PendingEZTouchMeasurement's readings on
-        /// as the current measurement.
+        /// This is the EZTouch handover delay of 10 s; its handler passes the readings of
+        /// PendingEZTouchMeasurement on as the current measurement.
         /// </summary>
         public readonly System.Timers.Timer ezTouchHandoverTimer = new System.Timers.Timer(10000);
 
@@ -746,7 +746,8 @@ namespace Audit.Data.ViewModels {
         }
         /// <summary>
         /// This hands the EZTouch group collected so far to measurementTimer. A new current
-        /// measurement takes the group's readings, and PendingEZTouchMeasurement restarts empty for the next group.
+        /// measurement takes the group's readings, and PendingEZTouchMeasurement restarts empty for
+        /// the next group.
         /// </summary>
         private void EZTouchHandoverTimer_Elapsed(object sender, ElapsedEventArgs e) {
             // MeasurementAddedFromDevice is called under this lock too, so no reading joins
@@ -893,8 +894,8 @@ namespace Audit.Data.ViewModels {
                         //if yes in EZTouch mode
                         PendingEZTouchMeasurement.Measurements.Add(measurement);
 
-                        // In EZTouch mode, readings collect in PendingEZTouchMeasurement until there is one for
-                        // each entry in CurrentlyConnectedDevices. The group then becomes the
+                        // In EZTouch mode, readings collect in PendingEZTouchMeasurement until there
+                        // is one for each entry in CurrentlyConnectedDevices. The group then becomes the
                         // current measurement, and the next tick of measurementTimer closes it.
                         // The EZTouch handover timer is stopped so its own handover does not replace
                         // the current measurement.
