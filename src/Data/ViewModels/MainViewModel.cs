@@ -721,6 +721,10 @@ namespace Audit.Data.ViewModels
                         else
                         {
                             var newVehicle = new Vehicle("Unassigned Vehicle", "", "");
+                            var newExpVehicle = new ExpVehicle(newVehicle);
+                            // Mirrored as CreateVehicle does, so CreateLocation gives the new
+                            // ExpLocation this vehicle and DeleteLocation finds both.
+                            LocationViewModel.ExpVehicles.Add(newExpVehicle);
                             LocationViewModel.CreateLocation("Unassigned Vehicle", "Unassigned Location");
                             newLocation = LocationViewModel.Locations.First(m => m.Name == "Unassigned Location");
                             // The vehicle is attached only if the new location has none yet.
