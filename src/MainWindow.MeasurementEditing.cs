@@ -327,6 +327,8 @@ namespace Audit
             {
                 // Only the first location with this name is removed.
                 mainViewModel.LocationViewModel.Locations.Remove(mainViewModel.LocationViewModel.Locations.Where(x => x.Vehicle.Name == "Unassigned Vehicle").FirstOrDefault());
+                // Its ExpLocation goes too, so both lists still line up by index for DeleteLocation.
+                mainViewModel.LocationViewModel.ExpLocations.Remove(mainViewModel.LocationViewModel.ExpLocations.Where(x => x.Vehicle.Name == "Unassigned Vehicle").FirstOrDefault());
             }
 
 
