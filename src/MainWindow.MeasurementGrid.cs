@@ -482,6 +482,10 @@ namespace Audit
                                     if (!mainViewModel.LocationViewModel.Locations.Any(m => m.IsActive == true))
                                     {
                                         mainViewModel.LocationViewModel.Locations.FirstOrDefault().IsActive = true;
+                                        // Its vehicle becomes the one active vehicle with it, so
+                                        // the door menu adds doors to the vehicle shown.
+                                        mainViewModel.LocationViewModel.Vehicles.Local.Where(v => v.IsActive == true).ForEach(v => v.IsActive = false);
+                                        mainViewModel.LocationViewModel.Locations.FirstOrDefault().Vehicle.IsActive = true;
                                         if(locationViewMode == "active")
                                         {
                                             mainViewModel.LocationViewModel.Locations.FirstOrDefault().IsViewed = true;
